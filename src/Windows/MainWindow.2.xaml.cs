@@ -1,0 +1,47 @@
+using CashRt;
+using CashRt.Bema.Qr;
+using CashRt.Ingenico.Common;
+using CashRt.Input;
+using Common.Model;
+using DbCashManager;
+using DbManager;
+
+using E_Payments;
+using FidelityEngineManager;
+
+using SymeLor.Helpers;
+using SymeLor.Services;
+using SymeLor.Windows;
+
+using NerpLabels.Label;
+
+using PosManager;
+
+using ServiceStack.Text;
+
+using StandardHelper;
+using StandardHelper.Models;
+
+using System.Data.Common;
+using System.Printing;
+using System.Windows;
+
+using VisualApplicationFramework;
+
+using static CashRt.Ingenico.Core.HS350ClientComm;
+using Devices.Arduino;
+using AutomaticCashManager;
+
+
+
+
+
+namespace SymeLor.Windows
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainDashboard : PageCashAncestral
+    {
+    }
+}
