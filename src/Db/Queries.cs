@@ -716,7 +716,9 @@ namespace SymeLor.Db
                     switch (((int)cashOperations.OperationType).ToEnum<CashOperationType>())
                     {
                         case CashOperationType.OpenCash:
-                            // Opening the drawer subtracts each variation from its running total.
+                        case CashOperationType.Withdrawal:
+                            // Opening the drawer and a withdrawal subtract each variation from its
+                            // running total.
                             cashContent.Cash = Math.Round(cashContent.Cash - cashOperations.CashVariation, 2);
                             cashContent.Pos = Math.Round(cashContent.Pos - cashOperations.PosVariation, 2);
                             cashContent.Ticket = Math.Round(cashContent.Ticket - cashOperations.TicketVariation, 2);
@@ -726,6 +728,9 @@ namespace SymeLor.Db
                             break;
 
                         case CashOperationType.Sell:
+                        case CashOperationType.Deposit:
+                        case CashOperationType.Transfer:
+                        case CashOperationType.Check:
                             cashContent.Cash = Math.Round(cashContent.Cash + cashOperations.CashVariation, 2);
                             cashContent.Pos = Math.Round(cashContent.Pos + cashOperations.PosVariation, 2);
                             cashContent.Ticket = Math.Round(cashContent.Ticket + cashOperations.TicketVariation, 2);

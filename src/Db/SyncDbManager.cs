@@ -1,8 +1,5 @@
 using Common.Model;
 using DbCashManager;
-using SymeLor.Configs;
-using PosManager.Configs;
-using StandardHelper.Class;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;

@@ -1,0 +1,8 @@
+namespace Common.Enum
+{
+    public enum Genders
+    {
+        Male,
+        Female
+    }
+}

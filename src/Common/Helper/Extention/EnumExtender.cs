@@ -1,0 +1,29 @@
+using System;
+using System.Reflection;
+
+namespace Common.Helper.Extention
+{
+    public static class EnumExtender
+    {
+        /// <summary>The attribute of type <typeparamref name="TAttr"/> on the enum member, or null.</summary>
+        public static TAttr GetAttribute<TAttr>(this System.Enum value) where TAttr : Attribute
+        {
+            return value.GetType().GetField(value.ToString())?.GetCustomAttribute<TAttr>();
+        }
+
+        public static T ToEnum<T>(this int value) where T : struct, System.Enum
+        {
+            return (T)System.Enum.ToObject(typeof(T), value);
+        }
+
+        public static T? ToEnumOrNull<T>(this int? value) where T : struct, System.Enum
+        {
+            return value.HasValue ? value.Value.ToEnum<T>() : (T?)null;
+        }
+
+        public static int? ToIntOrNull<T>(this T? value) where T : struct, System.Enum
+        {
+            return value.HasValue ? Convert.ToInt32(value.Value) : (int?)null;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+
+namespace DbCashManager
+{
+    /// <summary>A bill or receipt; dates are ticks.</summary>
+    public partial class Documents
+    {
+        public Documents()
+        {
+            DocumentLines = new HashSet<DocumentLines>();
+        }
+
+        public long ID { get; set; }
+        public string Code { get; set; }
+        public int Type { get; set; }
+        public long Date { get; set; }
+        public long CreationDate { get; set; }
+        public string CreatedBy { get; set; }
+        public long UpdateDate { get; set; }
+        public string UpdateBy { get; set; }
+        public int? OpenBill { get; set; }
+        public bool Closed { get; set; }
+        public long? CustomerId { get; set; }
+        public string FidelityCard { get; set; }
+        public string Info { get; set; }
+        public string Coupons { get; set; }
+        public double Total { get; set; }
+        public double TotalNoVat { get; set; }
+        public int TotalRow { get; set; }
+        public int TotalItems { get; set; }
+        public int? TotalPoint { get; set; }
+        public double TotalDiscount { get; set; }
+        public double? TotalDiscountRow { get; set; }
+        public double? TotalDiscountHeader { get; set; }
+        public double? TotalToPaid { get; set; }
+        public double? PaymentCash { get; set; }
+        public double? PaymentPos { get; set; }
+        public double? PaymentTicket { get; set; }
+        public double? PaymentTicketCollected { get; set; }
+        public double? PaymentCoupon { get; set; }
+        public double? PaymentFidelity { get; set; }
+        public double? Credits { get; set; }
+        public double? Quotations { get; set; }
+        public double? CashIn { get; set; }
+        public double? CashOut { get; set; }
+        public bool? Reverted { get; set; }
+        public bool? IsVoid { get; set; }
+        public double? TicketSingleValue { get; set; }
+        public int? TicketsNumber { get; set; }
+        public long? TicketsTypeID { get; set; }
+        public bool PaiedCash { get; set; }
+        public bool PaiedPos { get; set; }
+        public bool PaiedTicket { get; set; }
+
+        public virtual ICollection<DocumentLines> DocumentLines { get; set; }
+    }
+}

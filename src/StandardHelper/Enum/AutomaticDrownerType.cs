@@ -1,0 +1,10 @@
+namespace StandardHelper.Enum
+{
+    public enum AutomaticDrownerType
+    {
+        VneCastelli,
+        Ditron,
+        Cashmatic,
+        Glory
+    }
+}

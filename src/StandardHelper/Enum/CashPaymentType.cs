@@ -1,0 +1,12 @@
+namespace StandardHelper.Enum
+{
+    public enum CashPaymentType
+    {
+        Cash,
+        Credito,
+        Coupon,
+        Fidelity,
+        Ticket,
+        Credits
+    }
+}

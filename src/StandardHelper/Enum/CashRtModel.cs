@@ -1,0 +1,10 @@
+namespace StandardHelper.Enum
+{
+    public enum CashRtModel
+    {
+        None,
+        Ditron,
+        Epson,
+        Custom
+    }
+}

@@ -1,0 +1,11 @@
+namespace StandardHelper.Enum
+{
+    public enum CeDiType
+    {
+        None,
+        Ard,
+        Cds,
+        Coop,
+        Sisa
+    }
+}

@@ -1,0 +1,10 @@
+namespace StandardHelper.Enum
+{
+    public enum LoggerLevel
+    {
+        Error,
+        Warning,
+        Info,
+        Debug
+    }
+}

@@ -1,0 +1,8 @@
+namespace StandardHelper.Enum
+{
+    public enum PrinterConnectionType
+    {
+        USB,
+        LAN
+    }
+}

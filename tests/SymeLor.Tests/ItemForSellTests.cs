@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using Common.Model;
+using DbCashManager;
+using SymeLor.Db;
+using StandardHelper.Enum;
+using Xunit;
+
+namespace SymeLor.Tests
+{
+    public class ItemForSellTests
+    {
+        private const long DefaultGroup = 1, CustomerGroup = 2, SpecificGroup = 3;
+        private static readonly long Today = DateTime.Now.Date.Ticks;
+
+        public ItemForSellTests()
+        {
+            TestDatabase.Create();
+            TestDatabase.Add(
+                new VAT { ID = 1, VatCode = "22", VatValue = 22 },
+                new Items { ID = 10, ItemCode = "A10", Description = "Acqua", VatID = 1, SellType = (int)SellType.Normal },
+                new Barcodes { ID = 1, ItemId = 10, Barcode = "8001234567890" },
+                new PriceTable { ID = 1, ItemID = 10, PriceGroupID = DefaultGroup, Price = 2.5 },
+                new PriceTable { ID = 2, ItemID = 10, PriceGroupID = CustomerGroup, Price = 2 },
+                new PriceTable { ID = 3, ItemID = 10, PriceGroupID = SpecificGroup, Price = 1.5 });
+        }
+
+        private static ItemCashModel find(string barcode = null, long? itemId = null, string itemCode = null,
+            long? custPriceGroup = null, long? specificPriceGroup = null, DocumentsModel doc = null)
+        {
+            return Queries.GetItemForSell(barcode, itemId, itemCode, DefaultGroup, custPriceGroup, doc ?? new DocumentsModel(), specificPriceGroup);
+        }
+
+        private static void addPromo(long id, long item, DateTime from, DateTime to, int? onlyFidelity = null)
+        {
+            TestDatabase.Add(
+                new SellPromo { ID = id, FromDateTime = from.Ticks, ToDateTime = to.Ticks, CashOnlyFidelity = onlyFidelity },
+                new SellPromoLines { ID = id, ID_SellPromo = id, ID_Item = item, PricePromo = 1.99 });
+        }
+
+        [Fact]
+        public void FindsTheItemByBarcodeIdOrCode()
+        {
+            Assert.Equal("A10", find(barcode: "8001234567890").ItemCode);
+            Assert.Equal("A10", find(itemId: 10).ItemCode);
+            Assert.Equal(10, find(itemCode: "A10").ID);
+            // The number pad passes what was typed as both barcode and code.
+            Assert.Equal(10, find(barcode: "A10", itemCode: "A10").ID);
+            Assert.Null(find(barcode: "0000"));
+        }
+
+        [Fact]
+        public void PriceComesFromTheSpecificThenTheCustomerThenTheDefaultGroup()
+        {
+            Assert.Equal(2.5, find(itemId: 10).DefaultPrice);
+            Assert.Equal(2, find(itemId: 10, custPriceGroup: CustomerGroup).DefaultPrice);
+            var specific = find(itemId: 10, custPriceGroup: CustomerGroup, specificPriceGroup: SpecificGroup);
+            Assert.Equal(1.5, specific.DefaultPrice);
+            Assert.Equal(SpecificGroup, specific.PriceGroupID);
+            // A group that has no price for the item gives way to the next one.
+            Assert.Equal(2.5, find(itemId: 10, specificPriceGroup: 99).DefaultPrice);
+        }
+
+        [Fact]
+        public void PromotionAppliesOnlyInsideItsDates()
+        {
+            addPromo(1, 10, DateTime.Today.AddDays(-10), DateTime.Today.AddDays(-1));
+            Assert.Null(find(itemId: 10).PricePromo);
+
+            addPromo(2, 10, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1));
+            var item = find(itemId: 10);
+            Assert.True(item.Promo);
+            Assert.Equal(1.99, item.PricePromo);
+        }
+
+        [Fact]
+        public void PromotionForLoyaltyCardsNeedsACardOrACustomer()
+        {
+            addPromo(1, 10, DateTime.Today, DateTime.Today.AddDays(1), onlyFidelity: 1);
+
+            Assert.Null(find(itemId: 10).PricePromo);
+            Assert.Equal(1.99, find(itemId: 10, doc: new DocumentsModel { FidelityCode = "2900000000017" }).PricePromo);
+            Assert.Equal(1.99, find(itemId: 10, doc: new DocumentsModel { Customer = new CustomerModel { ID = 5 } }).PricePromo);
+        }
+
+        [Fact]
+        public void ZeroPriceIsSoldOnlyAtOpenPrice()
+        {
+            TestDatabase.Add(
+                new Items { ID = 11, ItemCode = "B11", VatID = 1, SellType = (int)SellType.Normal },
+                new PriceTable { ID = 11, ItemID = 11, PriceGroupID = DefaultGroup, Price = 0 },
+                new Items { ID = 12, ItemCode = "C12", VatID = 1, SellType = (int)SellType.Open },
+                new PriceTable { ID = 12, ItemID = 12, PriceGroupID = DefaultGroup, Price = 0 });
+
+            Assert.Null(find(itemId: 11));
+            Assert.Equal(SellType.Open, find(itemId: 12).SellType);
+        }
+
+        [Fact]
+        public void TriggersOfAGroupCarryTheGroupItems()
+        {
+            TestDatabase.Add(
+                new SellPromo { ID = 1, FromDateTime = Today, ToDateTime = Today },
+                new SellPromoTrigger { ID = 1, ID_SellPromo = 1, ID_Item = 10, DiscountPrice = 1, TriggerItemID = 10, Quantity = 2 },
+                new SellPromoTrigger { ID = 2, ID_SellPromo = 1, ID_Item = 10, DiscountPrice = 0.5, TriggerGroupID = 7, TriggerValue = 20 },
+                new GroupLines { ID = 1, GroupsID = 7, ItemID = 20 },
+                new GroupLines { ID = 2, GroupsID = 7, ItemID = 21 });
+
+            var item = find(itemId: 10);
+
+            Assert.Equal(2, item.PairTriggerModel.Single().TriggerQuantity);
+            Assert.Equal(new long?[] { 20, 21 }, item.SellPromoTriggerModel.Single(t => t.TriggerGroupId == null && t.GroupItemIDs != null).GroupItemIDs);
+            Assert.Equal(20, Queries.GetItemTriggerValue()[10]);
+        }
+    }
+}

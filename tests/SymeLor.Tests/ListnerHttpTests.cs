@@ -1,0 +1,29 @@
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using SymeLor.Listners;
+using Xunit;
+
+namespace SymeLor.Tests
+{
+    public class ListnerHttpTests
+    {
+        [Fact]
+        public void AnswersARequestOnItsPrefix()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listner = new ListnerHttp(new[] { $"http://127.0.0.1:{port}/" });
+
+            listner.Start();
+
+            using (var client = new HttpClient())
+            {
+                Assert.Equal("Message Content", client.GetStringAsync($"http://127.0.0.1:{port}/cash").Result);
+            }
+            listner.Stop();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.GlobalProperties;
+using Common.Helper.Extention;
+using SymeLor.Db;
+using StandardHelper.Enum;
+using Xunit;
+
+namespace SymeLor.Tests
+{
+    public class SettingsTests
+    {
+        public SettingsTests()
+        {
+            TestDatabase.Create();
+        }
+
+        [Fact]
+        public void InitSeedsEveryKeyWithItsDefault()
+        {
+            var stored = Queries.GetSettings();
+
+            foreach (CashSetting setting in Enum.GetValues(typeof(CashSetting)))
+                Assert.Equal(setting.GetAttribute<CashSettingDescriptorAttribute>().DefaultValue, stored[setting]);
+            Assert.Equal(stored, GlobalPropertyCash.Instance().CashSettings);
+        }
+
+        [Fact]
+        public void InitKeepsStoredValues()
+        {
+            Queries.SetSetting(CashSetting.ListenHttpPort, "9000");
+
+            Queries.Init();
+
+            Assert.Equal("9000", Queries.GetSettings()[CashSetting.ListenHttpPort]);
+        }
+
+        [Fact]
+        public void SetSettingsAndSetSettingAreReadBackWithTheirTypes()
+        {
+            Queries.SetSettings(new Dictionary<CashSetting, string>
+            {
+                { CashSetting.WithCashDrawerRt, "1" },
+                { CashSetting.Rt, ((int)CashRtModel.Epson).ToString() },
+                { CashSetting.CRt, "COM3" }
+            });
+            Queries.SetSetting(CashSetting.BaudRateRt, "19200");
+
+            var cash = GlobalPropertyCash.Instance();
+            Assert.True(cash.GetSetting<bool>(CashSetting.WithCashDrawerRt));
+            Assert.Equal(CashRtModel.Epson, cash.GetSetting<CashRtModel>(CashSetting.Rt));
+            Assert.Equal("COM3", cash.GetSetting<string>(CashSetting.CRt));
+            Assert.Equal(19200, cash.GetSetting<int>(CashSetting.BaudRateRt));
+            Assert.Equal("19200", Queries.GetSettings()[CashSetting.BaudRateRt]);
+        }
+
+        [Fact]
+        public void OneSettingSpelledTwoWaysIsOneValue()
+        {
+            Queries.SetSetting(CashSetting.Rt, ((int)CashRtModel.Ditron).ToString());
+
+            Assert.Equal(CashRtModel.Ditron, GlobalPropertyCash.Instance().GetSetting<CashRtModel>(CashSetting.CashRtModelPresent));
+            Assert.Single(Queries.GetSettings().Keys, k => k == CashSetting.Rt);
+        }
+    }
+}
