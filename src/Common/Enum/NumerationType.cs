@@ -1,0 +1,10 @@
+namespace Common.Enum
+{
+    /// <summary>Kind of document a numeration numbers.</summary>
+    public enum NumerationType
+    {
+        Ivoice,
+        /// <summary>Warehouse adjustments.</summary>
+        WarehouseAdj
+    }
+}
