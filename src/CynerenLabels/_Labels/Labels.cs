@@ -1,0 +1,216 @@
+namespace CynerenLabels._Labels
+{
+    /// <summary>
+    /// Texts of the till screens, popups and printouts. The images are all one blank placeholder.
+    /// </summary>
+    public static class Labels
+    {
+        /// <summary>
+        /// A 1x1 transparent PNG.
+        /// </summary>
+        private static readonly byte[] _blankImg =
+        {
+            0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48,
+            0x44, 0x52, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00, 0x01, 0x08, 0x06, 0x00, 0x00,
+            0x00, 0x1F, 0x15, 0xC4, 0x89, 0x00, 0x00, 0x00, 0x0B, 0x49, 0x44, 0x41, 0x54, 0x78,
+            0xDA, 0x63, 0x60, 0x00, 0x02, 0x00, 0x00, 0x05, 0x00, 0x01, 0xE9, 0xFA, 0xDC, 0xD8,
+            0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82
+        };
+
+        public static string Active => "attiva";
+        public static byte[] Add_Img => _blankImg;
+        public static string AddInfo => "Aggiungi info";
+        public static string AddOrUpdateError => "Salvataggio del cliente non riuscito";
+        public static string Address => "Indirizzo";
+        public static string Amount => "Importo";
+        public static string Bill => "Scontrino";
+        public static byte[] Bills_Img => _blankImg;
+        public static string CancelTicket => "Annulla scontrino";
+        public static byte[] CancelTicket_Img => _blankImg;
+        public static string CannotManageManualCoupon => "Coupon manuale non ammesso con coupon già letti";
+        public static string CantApplyDiscount => "Impossibile applicare lo sconto";
+        public static string CantApplyDiscountIsTooHigh => "Sconto oltre il massimo consentito";
+        public static string CantEditPriceForReturnedLineFromTicket => "Impossibile modificare il prezzo di un reso da scontrino";
+        public static string CantEditQuantity => "Impossibile modificare la quantità";
+        public static string CantEditQuantityForReturnedLineFromTicket => "Impossibile modificare la quantità di un reso da scontrino";
+        public static string Cash => "Contanti";
+        public static string CashContent => "Contenuto cassa";
+        public static byte[] CashContent_Img => _blankImg;
+        public static byte[] CashContentAlarm_Img => _blankImg;
+        public static byte[] CashCounter_Img => _blankImg;
+        public static string CashDate => "Data cassa";
+        public static string CashDemoLicense => "Licenza demo: importo massimo 1 €";
+        public static string CashFound => "Fondo cassa";
+        public static string CashOperation => "Operazioni di cassa";
+        public static byte[] CashOperation_Img => _blankImg;
+        public static string CashOperationError => "Errore nell'operazione di cassa";
+        public static string CashPaymentOnError => "Errore nel pagamento in contanti";
+        public static string CashUser => "Cassiere";
+        public static string Categories => "Categorie";
+        public static string Cell => "Cellulare";
+        public static string Check => "Verifica cassa";
+        public static byte[] CheckMoney_Img => _blankImg;
+        public static string Close => "Chiudi";
+        public static byte[] Close_Img => _blankImg;
+        public static byte[] CloseWindows_Img => _blankImg;
+        public static string CollectAutoCash => "Ritiro cassa automatica";
+        public static byte[] CollectAutoCash_Img => _blankImg;
+        public static string ComunicationWithServerOnError => "Errore di comunicazione con il server";
+        public static string ConfirmClear => "Cancellare lo scontrino?";
+        public static string ContentAutoCash => "Contenuto cassa automatica";
+        public static byte[] ContentAutoCash_Img => _blankImg;
+        public static string Counter => "Conteggio contanti";
+        public static string Coupon => "Coupon";
+        public static byte[] Coupon_Img => _blankImg;
+        public static string Credits => "Crediti";
+        public static byte[] Credits_Img => _blankImg;
+        public static byte[] CustInvoice_Img => _blankImg;
+        public static string Customer => "Cliente";
+        public static string CustomerNotFoundUpdateCash => "Cliente non trovato: scontrino salvato senza cliente";
+        public static string Customers => "Clienti";
+        public static string Cyneren => "SymeLor";
+        public static byte[] CYNEREN_Img => _blankImg;
+        public static string DailyClosing => "Chiusura giornaliera";
+        public static byte[] DailyClosing_Img => _blankImg;
+        public static string DailyClosingOnError => "Chiusura giornaliera non riuscita";
+        public static string DailyClosingOnProgress => "Chiusura giornaliera in corso...";
+        public static string DailyClosingSuccess => "Chiusura giornaliera eseguita";
+        public static string DailyRead => "Lettura giornaliera";
+        public static byte[] DailyRead_Img => _blankImg;
+        public static string Date => "Data";
+        public static string DbNotFound => "Database non trovato";
+        public static byte[] Default_Img => _blankImg;
+        public static byte[] Delete_Img => _blankImg;
+        public static string Deposit => "Versamento";
+        public static byte[] Deposit_Img => _blankImg;
+        public static string DepositOnProgress => "Versamento in corso";
+        public static string DoYouWantCreateMovementToCashFound => "Creare il movimento per riportare la cassa al fondo cassa?";
+        public static string DoYouWantResetCashContent => "Allineare il contenuto della cassa ai contanti contati?";
+        public static string DoYouWantReturnItems => "Rendere l'articolo?";
+        public static byte[] Edit_Img => _blankImg;
+        public static string Error => "Errore";
+        public static string Fidelity => "Fidelity";
+        public static byte[] Fidelity_Img => _blankImg;
+        public static string FidelityCard => "Carta fidelity";
+        public static byte[] FidelityCard_Img => _blankImg;
+        public static string FidelityCardNotValid => "Carta fidelity non valida";
+        public static string FidelityCheck => "Carta {0}: saldo {1}";
+        public static string FidelityCheckArd => "Cliente {0}: carta {1}";
+        public static string FidelityCustomer => "Cliente fidelity";
+        public static string FidelityEndpointNotValid => "Indirizzo del servizio fidelity non valido";
+        public static string FidelityPasswordNotValid => "Password del servizio fidelity non valida";
+        public static string FidelitySocietyCodeNotValid => "Codice società fidelity non valido";
+        public static string FidelityUseFailed => "Uso della fidelity non riuscito";
+        public static byte[] File_Img => _blankImg;
+        public static string FiscalCode => "Codice fiscale";
+        public static byte[] Folder_Img => _blankImg;
+        public static string GiftCard => "Gift card";
+        public static byte[] GiftCard_Img => _blankImg;
+        public static string GiftCardNotValid => "Gift card non valida";
+        public static string GiftCardPaymentFailed => "Pagamento con gift card non riuscito";
+        public static string GiftCardPaymentNotValid => "Gift card non valida o credito insufficiente";
+        public static string Inactive => "non attiva";
+        public static string Info => "Info";
+        public static string InitPosError => "Inizializzazione del POS non riuscita";
+        public static string InProgress => "in corso";
+        public static string InputFidelityCard => "Leggere o digitare la carta fidelity";
+        public static string InputGiftCard => "Leggere o digitare la gift card";
+        public static string Insert => "Inserito";
+        public static string InvalidSingleTicketValue => "Il valore del singolo ticket non divide l'importo";
+        public static string Invoice => "Fattura";
+        public static string IsNecessaryFiscalClose => "È necessaria la chiusura giornaliera";
+        public static string ItemDiscountRowBillFormat => "Sconto {0:0.##}%";
+        public static string ItemMismatch => "Articolo {0} {1}: codice uguale al PLU {2} del gruppo bilancia {3}";
+        public static string ItemNotFound => "Articolo non trovato";
+        public static string ItemNotValid => "Articolo non valido";
+        public static string Items => "Articoli";
+        public static string ItemsReturnedYet => "Articolo già reso";
+        public static byte[] Maximize_img => _blankImg;
+        public static string MaximumAmountExceeded => "Importo massimo superato";
+        public static byte[] Menu_Img => _blankImg;
+        public static byte[] Minimize_Img => _blankImg;
+        public static byte[] Next_Img => _blankImg;
+        public static string NextCustomer => "Prossimo cliente";
+        public static string NotAuth => "Operazione non autorizzata";
+        public static string OperationComplete => "Operazione completata";
+        public static string OperationDone => "Operazione eseguita";
+        public static string OperationFailed => "Operazione non riuscita";
+        public static string Operations => "Operazioni";
+        public static byte[] Operations_Img => _blankImg;
+        public static string Operator => "Operatore";
+        public static string OtherPayments => "Altri pagamenti";
+        public static string PasswordMissing => "Inserire la password";
+        public static string PaymentCash => "Pagamento contanti";
+        public static string PaymentCompleted => "Pagamento completato";
+        public static string PaymentElettronic => "Pagamento elettronico";
+        public static string PaymentFailed => "Pagamento fallito";
+        public static string PaymentOnProgress => "Pagamento in corso";
+        public static string Points => "Punti";
+        public static string Pos1AndPos2HaveTheSameIp => "POS 1 e POS 2 hanno lo stesso indirizzo IP";
+        public static string PosOnError => "POS in errore";
+        public static string PosPaymentOnError => "Errore nel pagamento POS";
+        public static string PreBill => "Preconto";
+        public static string PreBillDelivery => "Preconto consegna";
+        public static byte[] PreBillDelivery_Img => _blankImg;
+        public static byte[] Previus_Img => _blankImg;
+        public static string PrinterError => "Errore della stampante";
+        public static string QuantityNotValid => "Quantità non valida";
+        public static string ReadFidelityCard => "Leggi carta fidelity";
+        public static byte[] ReadFidelityCard_Img => _blankImg;
+        public static string RePrintTicket => "Ristampa scontrino";
+        public static byte[] RePrintTicket_Img => _blankImg;
+        public static string Rest => "Resto";
+        public static string RestartAppAutomaticCash => "Riavvia cassa automatica";
+        public static byte[] RestartAppAutomaticCash_Img => _blankImg;
+        public static string RestartAppForApplied => "Riavviare il programma per applicare le modifiche";
+        public static byte[] Restore_Img => _blankImg;
+        public static string ReturnFromTicket => "Reso da scontrino";
+        public static string RtCoverOpenError => "Coperchio RT aperto";
+        public static string RtCutterIsBroken => "Taglierina RT guasta";
+        public static string RtEndPaper => "Carta RT esaurita";
+        public static string RtGenericEr => "Errore RT";
+        public static string RtNearEndPaper => "Carta quasi esaurita";
+        public static string SaveFailed => "Salvataggio non riuscito";
+        public static string SaveSuccess => "Salvataggio eseguito";
+        public static byte[] Search_Img => _blankImg;
+        public static string SendLottery => "Invia lotteria";
+        public static byte[] SendLottery_Img => _blankImg;
+        public static string SendRT => "Invia corrispettivi";
+        public static byte[] SendRT_Img => _blankImg;
+        public static string SendRtDefaultSettings => "Impostazioni RT predefinite";
+        public static string SetFidelityCard => "Imposta carta fidelity";
+        public static string Settings => "Impostazioni";
+        public static string SF_Currency => "{0:0.00} €";
+        public static string SpecificTicketUnitValue => "Valore del singolo ticket";
+        public static string SubTotal => "Subtotale";
+        public static string SystemStartup => "Avvio del sistema in corso...";
+        public static string Ticket => "Ticket";
+        public static string TicketNegative => "Il totale dello scontrino deve essere maggiore di zero";
+        public static byte[] TicketsDiscovery_Img => _blankImg;
+        public static byte[] TicketsType_Img => _blankImg;
+        public static string TicketsTypes => "Tipi di ticket";
+        public static string Total => "Totale";
+        public static string TotalItem => "Totale articoli";
+        public static string TotalTicketAvailable => "Pagabile con ticket";
+        public static string Transfer => "Trasferimento";
+        public static byte[] Transfer_Img => _blankImg;
+        public static string Update => "Aggiorna";
+        public static byte[] Update_Img => _blankImg;
+        public static string UseAvailableCoupon => "Usare il coupon {0}?";
+        public static string UseCoupon => "Usa coupon";
+        public static string UseGiftCard => "Usa gift card";
+        public static string UsePaperTicket => "Usa ticket cartaceo";
+        public static string UserCashClosing => "Chiusura cassiere";
+        public static byte[] UserCashClosing_Img => _blankImg;
+        public static string UsernameMissing => "Inserire il nome utente";
+        public static string UsernameOrPasswordNotCorrect => "Nome utente o password non corretti";
+        public static string ValueMissingForItemValue => "Digitare il prezzo dell'articolo";
+        public static string WaitSystemBusy => "Sistema occupato, attendere";
+        public static byte[] WarehouseAdj_Img => _blankImg;
+        public static string WarehouseMovement => "Movimento di magazzino";
+        public static string WatchPrice => "Verifica prezzo";
+        public static string Welcome => "Benvenuto";
+        public static string Withdrawal => "Prelievo";
+        public static byte[] Withdrawal_Img => _blankImg;
+    }
+}
