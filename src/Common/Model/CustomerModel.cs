@@ -29,6 +29,8 @@ namespace Common.Model
         public int? Points { get; set; }
         /// <summary>Price group of the customer in the till's database.</summary>
         public long? _PriceGroupidLocal { get; set; }
+        /// <summary>Name of that price group.</summary>
+        public string _PriceGroupLocal { get; set; }
         public string CreatedBy { get; set; }
         public DateTime CreationDate { get; set; }
         public string UpdateBy { get; set; }

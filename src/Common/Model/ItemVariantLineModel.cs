@@ -6,5 +6,7 @@ namespace Common.Model
         public long ItemVariantID { get; set; }
         public string Description { get; set; }
         public string VariantCode { get; set; }
+        /// <summary>Ticked in the lists where several values can be chosen.</summary>
+        public bool Selected { get; set; }
     }
 }

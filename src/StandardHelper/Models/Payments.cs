@@ -1,0 +1,72 @@
+using System;
+
+namespace StandardHelper.Models
+{
+    /// <summary>How a receipt is paid, with the texts and settings for printing it.</summary>
+    public class Payments
+    {
+        public double Total { get; set; }
+        public double TotalCash { get; set; }
+        public double TotalCard { get; set; }
+        public double TotalCheck { get; set; }
+        public double TotalCoupon { get; set; }
+        public double TotalTicket { get; set; }
+        public double TotalFidelity { get; set; }
+        public double TotalCredit { get; set; }
+        public double TotalDiscount { get; set; }
+        public double TotalIncrements { get; set; }
+        /// <summary>Rounding of the total.</summary>
+        public double Arr { get; set; }
+        /// <summary>Change given back.</summary>
+        public double Rest { get; set; }
+        /// <summary>Values of the meal vouchers taken.</summary>
+        public double[] Tickets { get; set; }
+        public string LotteryCode { get; set; }
+
+        /// <summary>All that the customer has handed over, in every kind of payment.</summary>
+        public double TotalCollected
+        {
+            get
+            {
+                return Math.Round(TotalCash + TotalCard + TotalCheck + TotalCoupon + TotalTicket + TotalFidelity + TotalCredit, 2);
+            }
+        }
+
+        /// <summary>What the payments leave in the till once the change is given back.</summary>
+        public double TotalCalc
+        {
+            get
+            {
+                return Math.Round(TotalCollected - Rest, 2);
+            }
+        }
+
+        /// <summary>The part of the total paid now, without what is left on credit.</summary>
+        public double TotalToPay
+        {
+            get
+            {
+                return Math.Round(Total - TotalCredit, 2);
+            }
+        }
+
+        public string[] StartStrings { get; set; }
+        public string[] EndStrings { get; set; }
+        /// <summary>Lines of the POS terminal's receipt.</summary>
+        public string[] PosPayment { get; set; }
+        public bool PrintBarcode { get; set; }
+        public bool SeeUnitPrice { get; set; }
+
+        public string MerchantID { get; set; }
+        public string PosUUID { get; set; }
+        public string CashierID { get; set; }
+        public int PosPanID { get; set; }
+        public string PrinterName { get; set; }
+        public string PrinterPort { get; set; }
+        public bool PrinterType { get; set; }
+        public int PrinterWidth { get; set; }
+        public string RelativePath { get; set; }
+        public int TimeoutTotale { get; set; }
+        public int Type { get; set; }
+    }
+}
