@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net.Sockets;
+using System.Windows;
+using Common.Model;
 using StandardHelper.Enum;
 
 namespace Common.GlobalProperties
@@ -17,6 +20,37 @@ namespace Common.GlobalProperties
         {
             return _instance;
         }
+
+        /// <summary>The program's folder.</summary>
+        public string CashBasePath { get; set; }
+
+        public Application CurrentApplication { get; set; }
+
+        /// <summary>Version of the till program, told to the update checker and the server.</summary>
+        public int CashVersion { get; set; }
+
+        public bool Licensed { get; set; }
+
+        /// <summary>
+        /// True while the login window waits for an operator: the automatic daily closing runs
+        /// only then.
+        /// </summary>
+        public bool IsOnLogin { get; set; }
+
+        /// <summary>True while the automatic daily closing is running.</summary>
+        public bool DailyClosingProgress { get; set; }
+
+        /// <summary>The operator logged in.</summary>
+        public UserModel CashUser { get; set; }
+
+        /// <summary>The TCP listener started after the login.</summary>
+        public TcpListener ListnerHttp { get; set; }
+
+        /// <summary>Number of this till (setting MachineId), printed on its documents.</summary>
+        public int CashCode { get; set; }
+
+        /// <summary>ID of this till on the server (setting MachineCode).</summary>
+        public long CashID { get; set; }
 
         /// <summary>Settings as stored, keyed by CashSetting; filled by Queries.Init.</summary>
         public Dictionary<CashSetting, string> CashSettings { get; set; } = new Dictionary<CashSetting, string>();

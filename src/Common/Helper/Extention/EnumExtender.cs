@@ -11,6 +11,12 @@ namespace Common.Helper.Extention
             return value.GetType().GetField(value.ToString())?.GetCustomAttribute<TAttr>();
         }
 
+        /// <summary>The number the member stands for (0 for a null nullable enum).</summary>
+        public static int ToInt(this System.Enum value)
+        {
+            return Convert.ToInt32(value);
+        }
+
         public static T ToEnum<T>(this int value) where T : struct, System.Enum
         {
             return (T)System.Enum.ToObject(typeof(T), value);
