@@ -1,0 +1,8 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for check boxes.</summary>
+    public enum CheckBoxDictionary
+    {
+        Normal
+    }
+}

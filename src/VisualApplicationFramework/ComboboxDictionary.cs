@@ -1,0 +1,8 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for combo boxes.</summary>
+    public enum ComboboxDictionary
+    {
+        Default
+    }
+}

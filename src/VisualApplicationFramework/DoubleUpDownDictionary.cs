@@ -1,0 +1,9 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for decimal number boxes.</summary>
+    public enum DoubleUpDownDictionary
+    {
+        Normal,
+        CashMove
+    }
+}

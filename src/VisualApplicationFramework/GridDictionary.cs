@@ -1,0 +1,8 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for grids.</summary>
+    public enum GridDictionary
+    {
+        Grid
+    }
+}

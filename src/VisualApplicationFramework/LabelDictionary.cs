@@ -1,0 +1,40 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for labels, the captions of buttons and fields among them.</summary>
+    public enum LabelDictionary
+    {
+        Default,
+        ADD_ARTICLE,
+        Appesantito,
+        Base_WithPaddingLeft,
+        Button,
+        ButtonBase,
+        CashAccountNumber,
+        CashBottomFontBold,
+        CashButton,
+        CashMove,
+        CashMoveMaxValue,
+        CashSettingBase,
+        Cyneren,
+        Global,
+        Home,
+        Menu,
+        NavigationLabel,
+        Nerp,
+        Ok,
+        PopUp,
+        PopUpBig,
+        PopUpLabelTitle,
+        PopUpLabelValue,
+        PopupLabelLargeTitle,
+        PopupLabelLargeValue,
+        Primary_10_Bold_Centered_Right,
+        Primary_7_SemiBold_Centered_Right,
+        Search,
+        TotalCounter,
+        WaitPopup,
+        _LabelDisplay,
+        _LabelInLineMini,
+        body1
+    }
+}

@@ -1,0 +1,8 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for scroll viewers.</summary>
+    public enum ScrollViewDictionary
+    {
+        CashTicketComposition
+    }
+}

@@ -1,0 +1,8 @@
+namespace VisualApplicationFramework
+{
+    /// <summary>Style keys for tree views.</summary>
+    public enum TreeViewDictionary
+    {
+        General_Simple
+    }
+}
