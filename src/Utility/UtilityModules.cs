@@ -105,7 +105,7 @@ namespace SymeLor.Utility
         /// <param name="showPopUpNotAuth">mostrar popUp</param>
         /// <param name="min">nivel minimo do utilizador, para efetuar operação</param>
         /// <returns></returns>
-        public static bool CashPermissionAuth(CashPriviledge? cashPriviledge, bool canAuthToken, bool showPopUpNotAuth, UserLevel? min)
+        public static bool CashPermissionAuth(CashPriviledge? cashPriviledge, bool canAuthToken = false, bool showPopUpNotAuth = false, UserLevel? min = null)
         {
             //Utilizador tem de ter o nivel correto ou ter as permissões
             // ou ser valida a autenticação através do token

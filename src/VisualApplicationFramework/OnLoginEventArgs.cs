@@ -1,0 +1,8 @@
+using System;
+
+namespace VisualApplicationFramework
+{
+    public class OnLoginEventArgs : EventArgs
+    {
+    }
+}
