@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Common.Model.Internal;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
 
