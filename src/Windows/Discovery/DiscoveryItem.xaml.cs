@@ -8,6 +8,7 @@ using DbCashManager;
 using SymeLor.Classes;
 using NerpLabels._Labels;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -358,6 +359,54 @@ namespace SymeLor.Windows.Discovery
             {
                 Logger.DebugError(error);
                 return 0;
+            }
+        }
+
+        /// <summary>
+        /// Obter os artigos da página pedida, com o preço da price group do filtro
+        /// </summary>
+        /// <param name="startIndex"></param>
+        /// <param name="count"></param>
+        /// <returns></returns>
+        public IList<Common.Model.ItemCashModel> FetchRange(int startIndex, int count)
+        {
+            try
+            {
+                //Filtro guardado pelo último FetchCount
+                var filter = _filter;
+                if (filter != null)
+                {
+                    filter.ItemsPerPage = count;
+                    filter.CurrentPage = startIndex / count;
+
+                    using (var context = new SymeLorEntities(true, 60))
+                    {
+                        IQueryable<Items> query = context.Items;
+
+                        //Filtrar pela descrição
+                        if (!filter.Description.IsNullOrEmpties())
+                        {
+                            query = query.Where(w => w.Description.ToLower().Contains(filter.Description.ToLower()));
+                        }
+
+                        var (start, stop) = getStartAndStopVirtualization(query.Count(), filter);
+
+                        return query.OrderBy(o => o.Description).Skip(start).Take(stop - start).Select(item => new Common.Model.ItemCashModel()
+                        {
+                            ID = item.ID,
+                            ItemCode = item.ItemCode,
+                            Description = item.Description,
+                            DefaultPrice = context.PriceTable.Where(w => w.ItemID == item.ID && w.PriceGroupID == filter.PriceGroupID).Select(w => (double?)w.Price).FirstOrDefault() ?? 0,
+                        }).ToList();
+                    }
+                }
+
+                return new List<Common.Model.ItemCashModel>();
+            }
+            catch (Exception error)
+            {
+                Logger.DebugError(error);
+                return new List<Common.Model.ItemCashModel>();
             }
         }
 

@@ -327,6 +327,51 @@ namespace SymeLor.Windows.Discovery
                 return 0;
             }
         }
+        /// <summary>
+        /// The lines of the page asked for, from the same lines FetchCount counts, in the order
+        /// they were sold. Like the count, it uses the filter stored by the last FetchCount.
+        /// </summary>
+        public IList<DocumentLinesModel> FetchRange(int startIndex, int count)
+        {
+            try
+            {
+                var docLinesfilter = _filter;
+                if (docLinesfilter != null)
+                {
+                    docLinesfilter.ItemsPerPage = count;
+                    docLinesfilter.CurrentPage = startIndex / count;
+
+                    using (var context = new SymeLorEntities(true, 60))
+                    {
+                        var query = context.DocumentLines.Where(w => w.Documents.ID == docLinesfilter.DocId
+                        && w.Documents.OpenBill == null
+                        && w.Quantity > 0
+                        && (w.Quantity + (w.ReturnedQuantity ?? 0)) > 0
+                        && w.Returned != true);
+
+                        var (start, stop) = getStartAndStopVirtualization(query.Count(), docLinesfilter);
+
+                        return query.OrderBy(o => o.ID).Skip(start).Take(stop - start).Select(docLine => new DocumentLinesModel()
+                        {
+                            ID = docLine.ID,
+                            ItemId = docLine.ItemId,
+                            ItemCode = docLine.Items.ItemCode,
+                            Description = docLine.Description,
+                            Quantity = docLine.Quantity,
+                            UnitPrice = docLine.PriceUnit,
+                            DiscountUnitPrice = docLine.DiscountPrice,
+                            TotalLineVat = docLine.TotalLine
+                        }).ToList();
+                    }
+                }
+                return new List<DocumentLinesModel>();
+            }
+            catch (Exception ex)
+            {
+                Logger.DebugError(ex, 1000);
+                return new List<DocumentLinesModel>();
+            }
+        }
         private (int,int) getStartAndStopVirtualization(int count, GenericFilter filter)
         {
             // Page window from a zero-based page index, e.g. page 2 with 50 per page gives start
