@@ -1,5 +1,4 @@
 using StandardHelper.Enum;
-using StandardHelper.Find;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

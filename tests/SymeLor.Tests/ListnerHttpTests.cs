@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using SymeLor.Listners;
 using Xunit;
 
@@ -9,7 +10,7 @@ namespace SymeLor.Tests
     public class ListnerHttpTests
     {
         [Fact]
-        public void AnswersARequestOnItsPrefix()
+        public async Task AnswersARequestOnItsPrefix()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -21,7 +22,7 @@ namespace SymeLor.Tests
 
             using (var client = new HttpClient())
             {
-                Assert.Equal("Message Content", client.GetStringAsync($"http://127.0.0.1:{port}/cash").Result);
+                Assert.Equal("Message Content", await client.GetStringAsync($"http://127.0.0.1:{port}/cash"));
             }
             listner.Stop();
         }

@@ -1,5 +1,4 @@
 using Common.Helper;
-using StandardHelper.Find;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

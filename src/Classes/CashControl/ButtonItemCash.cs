@@ -1,5 +1,4 @@
 using Common.Model;
-using StandardHelper.Find;
 using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;

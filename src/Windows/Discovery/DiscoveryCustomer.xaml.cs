@@ -21,7 +21,6 @@ using Common.Helper.Extention;
 using Common.Enum;
 using System.Windows.Documents;
 using ServiceStack;
-using static SymeLor.Classes.Common;
 
 namespace SymeLor.Windows.Discovery
 {

@@ -18,7 +18,6 @@ using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using Common.Model.Filter;
-using VisualApplicationFramework.Resizing;
 using System.Windows.Controls.Primitives;
 
 
