@@ -6,11 +6,8 @@ using Common.Model;
 using SymeLor.Classes;
 using SymeLor.Classes.CashControl;
 using SymeLor.Db;
-using SymeLor.FidelityCyneren;
-using SymeLor.Function;
 using SymeLor.Utility;
 using CynerenLabels._Labels;
-using StandardHelper.Custom;
 using StandardHelper.Enum;
 using StandardHelper.Models;
 using System;
@@ -22,21 +19,11 @@ using System.Windows.Media.Imaging;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.CustomControl.BarcodeReader;
 
-using Common.Data;
-using SymeLor.Utility.ValidateModel;
-using SymeLor.Helper.Model;
-using SymeLor.StampaFiscale;
 using StandardHelper;
 using StandardHelper.Helper;
 using System.IO;
 using VirtualKeyboard.Wpf;
-using StandardHelper.Parameter;
-using SymeLor.Exceptions;
-using StandardHelper.Exceptions;
-using StandardHelper.Enum.ExceptionEnum;
-using VisualApplicationFramework.Controls.CustomControl.Barcode;
 
 namespace SymeLor.Windows
 {
@@ -90,9 +77,9 @@ namespace SymeLor.Windows
                 // The category item is created with the tree as its parent; the font registration
                 // below makes the label and image follow screen resizing.
                 TreeViewItemCategory item = new TreeViewItemCategory(row, _categoryTree, img, ResizedView.FontM, ResizedView.FontS);
-                ResizedView.AddElementFont(item.Label, FontSize._1600);
-                ResizedView.AddElementFont(item.Image, FontSize._1600);
-                ResizedView.AddElementFont(item.ImageBorder, FontSize._1600);
+                ResizedView.AddElementFont(item.Label, StandardHelper.Enum.FontSize._1600);
+                ResizedView.AddElementFont(item.Image, StandardHelper.Enum.FontSize._1600);
+                ResizedView.AddElementFont(item.ImageBorder, StandardHelper.Enum.FontSize._1600);
                 item.Selected += new RoutedEventHandler(treeViewItemSelected);
             }
         }
@@ -180,7 +167,7 @@ namespace SymeLor.Windows
                 VerticalContentAlignment = VerticalAlignment.Center,
                 Foreground = Brushes.White
             };
-            ResizedView.AddElementFont(lbl, FontSize._2000);
+            ResizedView.AddElementFont(lbl, StandardHelper.Enum.FontSize._2000);
             _logoStack.Children.Add(lbl);
         }
 
@@ -204,7 +191,7 @@ namespace SymeLor.Windows
             _lblDisplayLeft.VerticalAlignment = VerticalAlignment.Center;
             _lblDisplayLeft.HorizontalAlignment = HorizontalAlignment.Right;
             _lblDisplayLeft.HorizontalContentAlignment = HorizontalAlignment.Right;
-            ResizedView.AddElementFont(_lblDisplayLeft, FontSize._1300);
+            ResizedView.AddElementFont(_lblDisplayLeft, StandardHelper.Enum.FontSize._1300);
             DockPanel.SetDock(_lblDisplayLeft, Dock.Left);
 
             _lblDisplayRight = CiD.AddLabel(_displayPanel, "", LabelDictionary.Primary_10_Bold_Centered_Right);
@@ -212,16 +199,16 @@ namespace SymeLor.Windows
             _lblDisplayRight.VerticalAlignment = VerticalAlignment.Center;
             _lblDisplayRight.HorizontalAlignment = HorizontalAlignment.Left;
             _lblDisplayRight.HorizontalContentAlignment = HorizontalAlignment.Left;
-            ResizedView.AddElementFont(_lblDisplayRight, FontSize._1300);
+            ResizedView.AddElementFont(_lblDisplayRight, StandardHelper.Enum.FontSize._1300);
             DockPanel.SetDock(_lblDisplayRight, Dock.Right);
 
             _displayPanelCenter = CiD.AddDockPanel(_displayPanel, DockPanelDictionary.Scroll_transparent);
 
             _lblDisplayRowMain = CiD.AddLabel(_displayPanelCenter, Labels.Welcome, LabelDictionary.Primary_10_Bold_Centered_Right);
-            ResizedView.AddElementFont(_lblDisplayRowMain, FontSize._1900);
+            ResizedView.AddElementFont(_lblDisplayRowMain, StandardHelper.Enum.FontSize._1900);
             DockPanel.SetDock(_lblDisplayRowMain, Dock.Top);
             _lblDisplayRowSub = CiD.AddLabel(_displayPanelCenter, Labels.NextCustomer, LabelDictionary.Primary_7_SemiBold_Centered_Right);
-            ResizedView.AddElementFont(_lblDisplayRowSub, FontSize._2000);
+            ResizedView.AddElementFont(_lblDisplayRowSub, StandardHelper.Enum.FontSize._2000);
         }
 
         /// <summary>
@@ -251,7 +238,7 @@ namespace SymeLor.Windows
                 HorizontalContentAlignment = HorizontalAlignment.Center,
                 Foreground = Brushes.Black
             };
-            ResizedView.AddElementFont(lbl, FontSize._2000);
+            ResizedView.AddElementFont(lbl, StandardHelper.Enum.FontSize._2000);
             _itemPanel.Children.Add(lbl);
             DockPanel.SetDock(lbl, Dock.Top);
 
@@ -264,7 +251,7 @@ namespace SymeLor.Windows
             DockPanel.SetDock(dockTop, Dock.Top);
 
             _btnItemDiscovery = CiD.AddButton(dockTop, "", Labels.Search_Img, ButtonDictionary.Circular, ImageDictionary.Button_Circular, LabelDictionary.Home);
-            ResizedView.AddElementFont(_btnItemDiscovery, FontSize._400);
+            ResizedView.AddElementFont(_btnItemDiscovery, StandardHelper.Enum.FontSize._400);
             DockPanel.SetDock(_btnItemDiscovery, Dock.Right);
 
             _txtItemFilter = new TextBox()
@@ -276,7 +263,7 @@ namespace SymeLor.Windows
                 MinHeight = 0
             };
             dockTop.Children.Add(_txtItemFilter);
-            ResizedView.AddElementFont(_txtItemFilter, FontSize._400);
+            ResizedView.AddElementFont(_txtItemFilter, StandardHelper.Enum.FontSize._400);
 
             _txtItemFilter.TextChanged += new TextChangedEventHandler(txtItemFilter_TextChanged);
 
@@ -314,7 +301,7 @@ namespace SymeLor.Windows
                 bu.Code.ContentStringFormat = "Cod: {0}";
                 bu.Image.SetBinding(System.Windows.Controls.Image.SourceProperty, "Image");
                 bu.Click += new RoutedEventHandler(itemClick);
-                ResizedView.AddElementFont(bu, FontSize._400);
+                ResizedView.AddElementFont(bu, StandardHelper.Enum.FontSize._400);
                 return bu;
             });
             _itemScroll.Content = _itemsControlItem;

@@ -302,7 +302,7 @@ public partial class MainDashboard : PageCashAncestral
 				continue;
 			}
 			TabItem tabItem = CiD.AddTabItem(tabControl, item.Display);
-			ResizedView.AddElementFont(tabItem, StandardHelper.Enum.FontSize.Small, forceUpdate: true);
+			ResizedView.AddElementFont(tabItem, StandardHelper.Enum.FontSize.Small, update: true);
 			WrapPanel panel = CiD.AddWrapPanel(tabItem);
 			foreach (KeyValuePair<CashSetting, string> setting in settings)
 			{

@@ -31,7 +31,6 @@ using System.Xaml;
 using SymeLor.Db;
 using E_Payments;
 using PosManager;
-using StandardHelperWindows;
 using CynerenLabels;
 using Common.Helper;
 using StandardHelper.Models.ArdWallet;

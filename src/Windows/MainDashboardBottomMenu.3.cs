@@ -18,13 +18,11 @@ using DbCashManager;
 
 using Xceed.Wpf.Toolkit;
 
-using S2DReader;
 using StandardHelper.Enum;
 using AutomaticCashManager;
 using CashRt;
 using StandardHelper.Models;
 using System.Dynamic;
-using VisualApplicationFramework.Vkb;
 
 namespace SymeLor.Windows
 {

@@ -19,7 +19,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;
-using Common.Helper.Queues;
 using StandardHelper;
 
 namespace SymeLor.Windows
@@ -252,7 +251,7 @@ namespace SymeLor.Windows
 			if (defaultValue != null)
 				_currTextBoxPopUp.Text = defaultValue.Value.ToString("0.00");
 			_currTextBoxPopUp.Margin = new Thickness(10);
-			_currTextBoxPopUp.AddElementFont(StandardHelper.Enum.FontSize.Semibold);
+			ResizedView.AddElementFont(_currTextBoxPopUp, StandardHelper.Enum.FontSize.Semibold);
 			dp1.Children.Add(_currTextBoxPopUp);
 			DockPanel.SetDock(_currTextBoxPopUp, Dock.Top);
 			var grid = new Grid();

@@ -16,14 +16,11 @@ using DbCashManager;
 using DbManager;
 using E_Payments;
 using SymeLor.Db;
-using SymeLor.NerpService.Client;
-using SymeLor.Property;
-using SymeLor.Services;
 using SymeLor.Utility;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using PosManager;
 using ServiceStack;
-using ServiceStack.Data;
 using StandardHelper;
 using StandardHelper.Enum;
 using System;
@@ -38,7 +35,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using VisualApplicationFramework;
-using VisualApplicationFramework.Container;
 using AC = AutomaticCashManager;
 using CASHRT_API = CashRt.api;
 using CE = Common.Enum;
@@ -70,7 +66,7 @@ namespace SymeLor.Windows
                                         this,
                                         TextBlockDictionary.TitleLeft);
 
-                _txtManualRead = CiD.AddTextBox(_pu.ControlWrapPanel, _Labels.Labels.Coupon, TextBoxDictionary.Default, Property.LabelDictionary.Menu);
+                _txtManualRead = CiD.AddTextBox(_pu.ControlWrapPanel, _Labels.Labels.Coupon, TextBoxDictionary.Default, LabelDictionary.Menu);
                 // The default and cancel roles are removed so that Enter or Escape typed in the
                 // text box does not close the dialog. Only the buttons confirm or cancel.
                 _pu.Button_Ok.IsDefault = false;
@@ -257,7 +253,7 @@ namespace SymeLor.Windows
                                         this,
                                         TextBlockDictionary.TitleLeft);
 
-                _txtManualRead = CiD.AddTextBox(_pu.ControlWrapPanel, _Labels.Labels.UsePaperTicket, TextBoxDictionary.Default, Property.LabelDictionary.Default);
+                _txtManualRead = CiD.AddTextBox(_pu.ControlWrapPanel, _Labels.Labels.UsePaperTicket, TextBoxDictionary.Default, LabelDictionary.Default);
                 _pu.Button_Ok.IsDefault = false;
                 _pu.Button_Yes.IsDefault = false;
                 _pu.Button_No.IsCancel = false;

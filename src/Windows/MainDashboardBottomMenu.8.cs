@@ -14,7 +14,6 @@ using Common.Model.Filter;
 using NerpLabels;
 using ServiceStack;
 using StandardHelper.Enum;
-using StandardHelper.Helper.Extender;
 using StandardHelper.Models;
 using System;
 using System.Collections.Generic;

@@ -7,23 +7,20 @@ using VisualApplicationFramework;
 using StandardHelper;
 using Newtonsoft.Json;
 
-using StandardHelper.Extention;
 using CashRt;
 using StandardHelper.Models;
 using Common.Service.ServiceModel.Documents;
-using Common.Database;
 using Common.Enum;
-using Common.Extention;
 using SymeLor.Classes;
 using Common.GlobalProperties;
 using NerpLabels._Labels;
+using _Labels = NerpLabels._Labels;
 using Printer;
 using AutomaticCashManager;
 using System.Timers;
 using Common.ExternalFidelity;
 using StandardHelper.Helper;
 using Common.Helper;
-using VisualApplicationFramework.Enum;
 using System.Net.Http.Headers;
 using SymeLor.Db;
 using SymeLor.Utility;
@@ -31,23 +28,15 @@ using DbManager;
 using StandardHelper.Enum;
 using Common.Service.ServiceModel;
 using Common.Service.ServiceModel.Export;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Contexts;
 using System.Data.SqlClient;
 using Common.Service.ServiceModel.Documents.GetTickets;
 using System.Windows.Controls.Primitives;
-using Z.EntityFramework.Plus;
 using System.Windows.Input.StylusPlugIns;
-using Xceed.Document.NET;
 using static FidelityEngineManager.FidelityEngineClient;
-using Login.Operations;
-using SymeLor.Windows.Utility;
 using DbCashManager;
 using Common.Service.ServiceModel.Core;
-using StandardHelper.Enum.Serial;
 using PosManager;
 using E_Payments;
-using SymeLor.Windows.FiscalDocument;
 namespace SymeLor.Windows
 {
     public partial class MainDashboard

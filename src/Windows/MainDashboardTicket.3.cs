@@ -1,15 +1,12 @@
 using Common;
 using Common.Enum;
-using Common.Filters;
 using Common.GlobalProperties;
 using Common.Helper;
-using Common.Helper.Event;
 using Common.Helper.Extention;
 using Common.Model;
 using DbCashManager;
 using SymeLor.Classes.CashControl;
 using SymeLor.Db;
-using SymeLor.MouseEvent;
 using SymeLor.Utility;
 using CynerenLabels._Labels;
 using StandardHelper.Enum;

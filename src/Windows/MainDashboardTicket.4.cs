@@ -3,7 +3,6 @@ using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
-using Common.Helper.ObjectUtility;
 using Common.Model;
 using Common.PosManager;
 using Common.Printers;
@@ -29,7 +28,6 @@ namespace SymeLor.Windows
     using System.Windows;
     using VisualApplicationFramework;
     using static Common.GlobalProperties.GlobalPropertyCash;
-    using static StandardHelper.Enum.Tax;
 
     public partial class MainDashboard : PageCashAncestral
     {

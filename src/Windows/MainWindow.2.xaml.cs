@@ -9,11 +9,8 @@ using DbManager;
 using E_Payments;
 using FidelityEngineManager;
 
-using SymeLor.Helpers;
-using SymeLor.Services;
 using SymeLor.Windows;
 
-using NerpLabels.Label;
 
 using PosManager;
 
@@ -29,7 +26,6 @@ using System.Windows;
 using VisualApplicationFramework;
 
 using static CashRt.Ingenico.Core.HS350ClientComm;
-using Devices.Arduino;
 using AutomaticCashManager;
 
 

@@ -1,22 +1,14 @@
 using AutomaticCashManager;
 using Common;
-using Common.CasheModule;
-using Common.Db.Models;
-using Common.Db.Queries;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
-using Common.Java;
 using Common.MessageDictionary;
 using Common.Model;
 using SymeLor.Db;
-using SymeLor.Db.Queries;
-using SymeLor.Db.Queries.Session;
 using CynerenLabels._Labels;
 using SerialReader2D;
 using StandardHelper;
-using StandardHelper.Converts;
-using StandardHelper.Db;
 using StandardHelper.Enum;
 using StandardHelper.Models;
 using System;
@@ -34,8 +26,6 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using static PosManager.PosCommunication;
 
 namespace SymeLor.Windows
