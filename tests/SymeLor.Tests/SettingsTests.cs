@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
@@ -53,6 +54,25 @@ namespace SymeLor.Tests
             Assert.Equal("COM3", cash.GetSetting<string>(CashSetting.CRt));
             Assert.Equal(19200, cash.GetSetting<int>(CashSetting.BaudRateRt));
             Assert.Equal("19200", Queries.GetSettings()[CashSetting.BaudRateRt]);
+        }
+
+        [Fact]
+        public void NumbersAreReadAsTheSettingsScreenWritesThem()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+                Queries.SetSetting(CashSetting.TicketRestaurantPerc, 12.5.ToString());
+                Queries.SetSetting(CashSetting.MachineCode, "4000000000");
+
+                Assert.Equal(12.5, GlobalPropertyCash.Instance().GetSetting<double>(CashSetting.TicketRestaurantPerc));
+                Assert.Equal(4000000000L, GlobalPropertyCash.Instance().GetSetting<long>(CashSetting.MachineCode));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
