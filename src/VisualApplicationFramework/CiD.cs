@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Common.Helper;
 using Common.Model.Internal;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
@@ -49,22 +50,22 @@ namespace VisualApplicationFramework
             ButtonDictionary buttonDictionary = ButtonDictionary.Default, ImageDictionary imageDictionary = ImageDictionary.Default,
             LabelDictionary labelDictionary = LabelDictionary.Default)
         {
-            return addButton(parent, text, ToImageSource(image), buttonDictionary, imageDictionary, labelDictionary);
+            return addButton(parent, text, ImageHelper.ToBitmapImage(image), buttonDictionary, imageDictionary, labelDictionary);
         }
 
         public static ButtonCust AddButton(this FrameworkElement parent, byte[] image, ButtonDictionary buttonDictionary, ImageDictionary imageDictionary)
         {
-            return addButton(parent, null, ToImageSource(image), buttonDictionary, imageDictionary, LabelDictionary.Default);
+            return addButton(parent, null, ImageHelper.ToBitmapImage(image), buttonDictionary, imageDictionary, LabelDictionary.Default);
         }
 
         public static ButtonCust AddButton(this FrameworkElement parent, System.Drawing.Bitmap image, LabelDictionary labelDictionary, ButtonDictionary buttonDictionary)
         {
-            return addButton(parent, null, ToImageSource(image), buttonDictionary, ImageDictionary.Default, labelDictionary);
+            return addButton(parent, null, ImageHelper.ToBitmapImage(image), buttonDictionary, ImageDictionary.Default, labelDictionary);
         }
 
         public static Image AddImage(this FrameworkElement parent, byte[] image, ImageDictionary imageDictionary = ImageDictionary.Default)
         {
-            return add(parent, new Image { Source = ToImageSource(image), Style = GetStyle(imageDictionary) });
+            return add(parent, new Image { Source = ImageHelper.ToBitmapImage(image), Style = GetStyle(imageDictionary) });
         }
 
         public static Label AddLabel(this FrameworkElement parent, string content, LabelDictionary labelDictionary = LabelDictionary.Default)
@@ -198,35 +199,6 @@ namespace VisualApplicationFramework
         public static void AddSourceEnum(this Selector selector, Type enumType)
         {
             selector.AddSource(GetSourceEnum(enumType), nameof(KeyValue.Value), nameof(KeyValue.Display));
-        }
-
-        /// <summary>The picture in the bytes, or null when there are none.</summary>
-        internal static BitmapImage ToImageSource(byte[] image)
-        {
-            if (image == null || image.Length == 0)
-            {
-                return null;
-            }
-            var bitmap = new BitmapImage();
-            bitmap.BeginInit();
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.StreamSource = new MemoryStream(image);
-            bitmap.EndInit();
-            bitmap.Freeze();
-            return bitmap;
-        }
-
-        internal static BitmapImage ToImageSource(System.Drawing.Bitmap image)
-        {
-            if (image == null)
-            {
-                return null;
-            }
-            using (var stream = new MemoryStream())
-            {
-                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                return ToImageSource(stream.ToArray());
-            }
         }
 
         /// <summary>A button showing the image, if any, and after it the text, if any.</summary>

@@ -1,3 +1,5 @@
+using Common.GlobalProperties;
+using Common.Helper;
 using System;
 using System.IO;
 using System.Linq;
@@ -30,7 +32,7 @@ namespace VisualApplicationFramework
             byte[] logo = ceDiLogo(ceDiType);
             if (logo != null)
             {
-                panel.Children.Add(new Image { Source = ImageSources.FromBytes(logo), Height = 80, Margin = new Thickness(0, 0, 0, 15) });
+                panel.Children.Add(new Image { Source = ImageHelper.ToBitmapImage(logo), Height = 80, Margin = new Thickness(0, 0, 0, 15) });
             }
 
             panel.Children.Add(new Label { Content = "Utente" });
@@ -58,8 +60,11 @@ namespace VisualApplicationFramework
 
             // The last user is proposed, so usually only the password is left to type.
             Username.Text = lastUsers.FirstOrDefault() ?? "";
+            // While the login shows, no operator works at the till: the daily closing may run.
+            Closed += (s, e) => GlobalPropertyCash.Instance().IsOnLogin = false;
             Loaded += (s, e) =>
             {
+                GlobalPropertyCash.Instance().IsOnLogin = true;
                 if (Username.Text == "")
                 {
                     Username.Focus();

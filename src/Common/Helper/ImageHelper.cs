@@ -6,9 +6,16 @@ namespace Common.Helper
 {
     public static class ImageHelper
     {
-        /// <summary>The image in the bytes (PNG, JPEG, ...), frozen so any thread can show it.</summary>
+        /// <summary>
+        /// The image in the bytes (PNG, JPEG, ...), frozen so any thread can show it; null when
+        /// there are no bytes.
+        /// </summary>
         public static BitmapImage ToBitmapImage(this byte[] image)
         {
+            if (image == null || image.Length == 0)
+            {
+                return null;
+            }
             var res = new BitmapImage();
             using (var stream = new MemoryStream(image))
             {
@@ -23,6 +30,10 @@ namespace Common.Helper
 
         public static BitmapImage ToBitmapImage(System.Drawing.Bitmap image)
         {
+            if (image == null)
+            {
+                return null;
+            }
             using (var stream = new MemoryStream())
             {
                 image.Save(stream, ImageFormat.Png);

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Common.Helper;
 
 namespace VisualApplicationFramework.Controls.CustomControl
 {
@@ -18,7 +19,7 @@ namespace VisualApplicationFramework.Controls.CustomControl
         {
             if (Image != null)
             {
-                Image.Source = CiD.ToImageSource(image);
+                Image.Source = ImageHelper.ToBitmapImage(image);
             }
         }
     }
