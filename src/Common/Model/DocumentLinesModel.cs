@@ -20,7 +20,7 @@ namespace Common.Model
         public long? ItemId { get; set; }
         public string ItemCode { get; set; }
         public string Description { get; set; }
-        public UMs UM { get; set; }
+        public UMs? UM { get; set; }
         public SellType _sellType { get; set; }
         public double Quantity { get; set; }
         public double UnitPrice { get; set; }
