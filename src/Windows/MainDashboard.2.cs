@@ -182,7 +182,7 @@ namespace SymeLor.Windows
                 }
                 // Voiding needs the Sell privilege. A supervisor may authorize it in place of the
                 // current user.
-                if (UtilityModules.CashPermissionAuth(priviledge: CashPriviledge.Sell, authSupervisor: true, perm19: true, perm21: UserLevel.Admin))
+                if (UtilityModules.CashPermissionAuth(CashPriviledge.Sell, true, true, UserLevel.Admin))
                 {
                     PopUp pop = new PopUp(TypePopUp.YN, NerpLabels._Labels.Labels.ConfirmCancelTicket, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect);
                     pop.ShowEx();
