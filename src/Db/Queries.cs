@@ -135,11 +135,11 @@ namespace SymeLor.Db
         /// and the promotions active today. Returns null when nothing sellable is found or on any
         /// error.
         /// </summary>
-        public static ItemCashModel GetItemForSell(string barcode, long? itemId, string itemCode, long defaultPriceGroup, long? custPriceGroup, DocumentsModel currDoc,
-            long? _specificPriceGroupID)
+        public static ItemCashModel GetItemForSell(string barcode, long? itemId, string itemCode, long? defaultPriceGroup, long? custPriceGroup, DocumentsModel currDoc,
+            long? specificPriceGroupsID)
         {
             Logger.DebugInfo("GetItemForSell barcode:" + barcode + " itemId:" + itemId + " itemCode:" + itemCode
-                + " defaultPriceGroup:" + defaultPriceGroup + " custPriceGroup:" + custPriceGroup + " specificPriceGroupID:" + _specificPriceGroupID);
+                + " defaultPriceGroup:" + defaultPriceGroup + " custPriceGroup:" + custPriceGroup + " specificPriceGroupID:" + specificPriceGroupsID);
             using (var db = new SymeLorEntities())
             {
                 try
@@ -151,7 +151,7 @@ namespace SymeLor.Db
                     // Keeps only rows that are sellable. An open-price item may have a zero price,
                     // while any other item needs DefaultPrice above 0. The first such row in the
                     // procedure's result order wins.
-                    var item = db.GetItemForSell(tickNow, barcode, itemId, itemCode, defaultPriceGroup, _specificPriceGroupID, custPriceGroup).FirstOrDefault(w =>
+                    var item = db.GetItemForSell(tickNow, barcode, itemId, itemCode, defaultPriceGroup, specificPriceGroupsID, custPriceGroup).FirstOrDefault(w =>
                         w.SellType == (int)SellType.Open
                         || w.DefaultPrice > 0);
 
@@ -983,6 +983,48 @@ namespace SymeLor.Db
                     ValueForTicket = pg.ValueForTicket
                 }
                 ).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// The sellable items of a till category for its showcase, by description, with the price
+        /// and the promotion price GetItemForSell gives them (the customer's price group before
+        /// the default one) and their image from the Image folder.
+        /// </summary>
+        public static ItemCashModel[] GetItemFromCashCategory(long cashCategoryId, long priceGroupId, long? custPriceGroupId)
+        {
+            var tickNow = DateTime.Now.Date.Ticks;
+
+            using (var db = new SymeLorEntities())
+            {
+                var items = db.Items.AsNoTracking().Where(w => w.CashCategory == cashCategoryId).OrderBy(o => o.Description)
+                    .Select(s => new { s.ID, s.ImagePath }).ToArray();
+
+                return items.Select(i => new
+                {
+                    Sell = db.GetItemForSell(tickNow, null, i.ID, null, priceGroupId, null, custPriceGroupId)
+                        .FirstOrDefault(w => w.SellType == (int)SellType.Open || w.DefaultPrice > 0),
+                    i.ImagePath
+                })
+                    .Where(w => w.Sell != null)
+                    .Select(s =>
+                    {
+                        var path = s.ImagePath.IsNullOrEmpties() ? null : System.IO.Path.Combine(AppContext.BaseDirectory, "Image", s.ImagePath);
+                        var item = new ItemCashModel
+                        {
+                            ID = s.Sell.ID,
+                            ItemCode = s.Sell.ItemCode,
+                            Description = s.Sell.Description,
+                            SellType = (SellType)s.Sell.SellType,
+                            DefaultPrice = s.Sell.DefaultPrice,
+                            PriceGroupID = s.Sell.PriceGroupID,
+                            PricePromo = s.Sell.PricePromo,
+                            ImagePath = s.ImagePath
+                        };
+                        if (path != null && System.IO.File.Exists(path))
+                            item.Image = System.IO.File.ReadAllBytes(path).ToBitmapImage();
+                        return item;
+                    }).ToArray();
             }
         }
 

@@ -22,6 +22,7 @@ namespace DbCashManager
         public int SellType { get; set; }
         public long? Variant1 { get; set; }
         public long? Variant2 { get; set; }
+        public string ImagePath { get; set; }
 
         public virtual ICollection<Barcodes> Barcodes { get; set; }
         public virtual VAT VAT { get; set; }

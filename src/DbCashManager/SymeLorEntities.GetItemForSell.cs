@@ -13,7 +13,7 @@ namespace DbCashManager
         /// active at <paramref name="ticks"/> (the one that started last), if any.
         /// </summary>
         public virtual IEnumerable<GetItemForSell_Result> GetItemForSell(long ticks, string barcode, long? itemId, string itemCode,
-            long defaultPriceGroup, long? specificPriceGroupId, long? custPriceGroup)
+            long? defaultPriceGroup, long? specificPriceGroupId, long? custPriceGroup)
         {
             var groups = new[] { specificPriceGroupId, custPriceGroup, defaultPriceGroup }
                 .Where(g => g.HasValue).Select(g => g.Value).Distinct().ToList();

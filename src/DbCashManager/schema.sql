@@ -156,7 +156,8 @@ CREATE TABLE Items (
     Type int NOT NULL,
     SellType int NOT NULL,
     Variant1 integer,
-    Variant2 integer
+    Variant2 integer,
+    ImagePath nvarchar
 );
 
 CREATE TABLE Barcodes (

@@ -97,6 +97,24 @@ namespace SymeLor.Tests
         }
 
         [Fact]
+        public void ShowcaseOfACategoryListsItsSellableItemsByDescription()
+        {
+            TestDatabase.Add(
+                new CashCategories { ID = 5, Name = "Bevande" },
+                new Items { ID = 11, ItemCode = "B11", Description = "Birra", VatID = 1, CashCategory = 5 },
+                new PriceTable { ID = 11, ItemID = 11, PriceGroupID = DefaultGroup, Price = 1.2 },
+                new Items { ID = 12, ItemCode = "V12", Description = "Vino", VatID = 1, CashCategory = 5 },
+                new Items { ID = 13, ItemCode = "A13", Description = "Aranciata", VatID = 1, CashCategory = 5 },
+                new PriceTable { ID = 13, ItemID = 13, PriceGroupID = DefaultGroup, Price = 1.5 },
+                new PriceTable { ID = 14, ItemID = 13, PriceGroupID = CustomerGroup, Price = 1.3 });
+
+            var showcase = Queries.GetItemFromCashCategory(5, DefaultGroup, CustomerGroup);
+
+            Assert.Equal(new[] { "A13", "B11" }, showcase.Select(i => i.ItemCode));
+            Assert.Equal(new[] { 1.3, 1.2 }, showcase.Select(i => i.DefaultPrice));
+        }
+
+        [Fact]
         public void TriggersOfAGroupCarryTheGroupItems()
         {
             TestDatabase.Add(
