@@ -70,6 +70,27 @@ namespace DbCashManager
         public virtual DbSet<CouponsToSend> CouponsToSend { get; set; }
         public virtual DbSet<ImageBuffer> ImageBuffer { get; set; }
 
+        /// <summary>Statements that write rows together, such as a return document and its line.</summary>
+        public ActionStatements ActionStatements_
+        {
+            get { return new ActionStatements(this); }
+        }
+
+        /// <summary>The drawer totals (row 0), made when missing.</summary>
+        public CashContent GetOrCreateCashContent()
+        {
+            return SymeLor.Db.Queries.GetOrCreateCashContent(this);
+        }
+
+        /// <summary>
+        /// Rebuilds the indexes of every table, for the nightly maintenance. The statement is
+        /// the database's own (here SQLite's, which stands in for the server).
+        /// </summary>
+        public void RiorganizeRebuildIndex()
+        {
+            Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, "REINDEX");
+        }
+
         /// <summary>
         /// Runs <paramref name="body"/> in one transaction: what it writes is kept only when it
         /// ends without an exception.
