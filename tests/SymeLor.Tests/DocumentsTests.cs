@@ -38,6 +38,36 @@ namespace SymeLor.Tests
         }
 
         [Fact]
+        public void ClosingASaleRecordsItsReceiptAndPutsItInTheDrawer()
+        {
+            // The open bill and its line, as the till keeps them while selling.
+            var open = new Documents { Date = DateTime.Today.Ticks, OpenBill = 1, Type = (int)DocumentType.OpenBill };
+            TestDatabase.Add(open);
+            TestDatabase.Add(new DocumentLines { DocumentId = open.ID, Description = "Pane", Quantity = 1, TotalLine = 12.5 });
+            var bill = new DocumentsModel { ID = open.ID, Total = 12.5, PaymentCash = 20, Rest = 7.5 };
+
+            using (var db = new SymeLorEntities(true, 60))
+            {
+                db.ExecuteTransaction(() =>
+                {
+                    db.UpdateCashContent(false, 0, "mario", 20, 0, 12.5);
+                    db.UpdateDocuments(bill, "0001-0042", false, false, new double[0], "42", DateTime.Now, "mario", null, null);
+                });
+            }
+
+            Assert.Equal("0001-0042", Queries.GetTicketsFromDatetime(DateTime.Today).Single().Display);
+            Assert.Equal(12.5, Queries.GetCashContent().Cash);
+            using (var db = new SymeLorEntities())
+            {
+                var document = db.Documents.Single();
+                Assert.True(document.Closed);
+                Assert.Equal((int)DocumentType.Fiscal, document.Type);
+                Assert.Equal("0001-0042", db.DocumentLines.Single().TicketNo);
+                Assert.Equal((int)StandardHelper.Enum.CashOperationType.Sell, db.CashOperations.Single().OperationType);
+            }
+        }
+
+        [Fact]
         public void MarksOnlyTheGivenDocumentPaidInTheGivenWay()
         {
             TestDatabase.Add(document(1, DateTime.Today), document(2, DateTime.Today));
