@@ -122,7 +122,7 @@ namespace SymeLor
                                 } );
                                 GlobalPropertyCash.Instance().DailyClosingProgress = true;
 
-                                var _cashRt = new CashFactory(this.Dispatcher).CreateCashRt(Queries.DoDailyClosing);
+                                var _cashRt = new CashFactory(this.Dispatcher).CreateCashRt();
                                 if (_cashRt != null)
                                 {
                                     Queries.UpdateDailyClosing();
@@ -267,27 +267,17 @@ namespace SymeLor
 
         private void startListner()
         {
-            Task.Run(() =>
+            try
             {
-                try
-                {
-                    int port = GlobalPropertyCash.Instance().GetSetting<int>(CashSetting.ListenHttpPort);
-                    TcpListener server = new TcpListener(IPAddress.Any, port);
-                    server.Start();
-                    GlobalPropertyCash.Instance().ListnerHttp = server;
-                    while (true)
-                    {
-                        //recive a whichever
-                        TcpClient client = server.AcceptTcpClient();
-                        var stream = client.GetStream();
-                        client.Close();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex);
-                }
-            } );
+                int port = GlobalPropertyCash.Instance().GetSetting<int>(CashSetting.ListenHttpPort);
+                var listner = new SymeLor.Listners.ListnerHttp(new[] { $"http://localhost:{port}/" });
+                listner.Start();
+                GlobalPropertyCash.Instance().ListnerHttp = listner;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
         }
     }
 }

@@ -253,6 +253,7 @@ namespace SymeLor.Windows
             _btnItemDiscovery = CiD.AddButton(dockTop, "", Labels.Search_Img, ButtonDictionary.Circular, ImageDictionary.Button_Circular, LabelDictionary.Home);
             ResizedView.AddElementFont(_btnItemDiscovery, StandardHelper.Enum.FontSize._400);
             DockPanel.SetDock(_btnItemDiscovery, Dock.Right);
+            _btnItemDiscovery.Click += btnItems_Click;
 
             _txtItemFilter = new TextBox()
             {
@@ -339,13 +340,13 @@ namespace SymeLor.Windows
                         // sale so that price, bill and specific price groups are current at the
                         // moment of the click.
                         ItemCashModel item = Queries.GetItemForSell(
-                            itemDescription: null,
-                            itemID: row.ID,
-                            barCode: null,
-                            priceGroupID: _currentPriceGroup.ID,
-                            custPriceGroupID: custPriceGroupIdForPrices,
-                            currBill: _currBill,
-                            specificPriceGroupsID: _specificPriceGroupsID);
+                            itemCode: null,
+                            itemId: row.ID,
+                            barcode: null,
+                            defaultPriceGroup: _currentPriceGroup.ID,
+                            custPriceGroup: custPriceGroupIdForPrices,
+                            currDoc: _currBill,
+                            _specificPriceGroupID: _specificPriceGroupsID);
 
                         // Se l'item è specifico da DB OPEN VALUE devo chiedere il valore
                         if (item != null && row.SellType == SellType.OPENVALUE)

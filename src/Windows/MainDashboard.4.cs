@@ -209,7 +209,7 @@ namespace SymeLor.Windows
                 subTotal();
         }
 
-        private void roundOperation(double? currDigit)
+        private void roundOperation(double? currDigit = null)
         {
             double? total;
             double currPay;

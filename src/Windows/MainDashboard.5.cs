@@ -112,32 +112,33 @@ namespace SymeLor.Windows
                         roundOperation();                                               
                         break;
                     case StandardHelper.Enum.CashPaymentType.Credito:
-                        _currBill.PaymentPos = _currBill.PaymentPos + _currBill.TotalToPaid;
+                        _currBill.PaymentPos = (_currBill.PaymentPos ?? 0) + _currBill.TotalToPaid;
                         _btnElectronic.Content = _currBill.PaymentPos.GetValueOrDefault().ToString("0.00" + " €");                       
                         break;
                     case StandardHelper.Enum.CashPaymentType.Coupon:
-                        _currBill.PaymentCoupon = _currBill.PaymentCoupon + _currBill.TotalToPaid;
+                        _currBill.PaymentCoupon = (_currBill.PaymentCoupon ?? 0) + _currBill.TotalToPaid;
                         _btnCoupon.Content = _currBill.PaymentCoupon.GetValueOrDefault().ToString("0.00" + " €");
                         updateOtherPaymentsButton();
                         break;
                     case StandardHelper.Enum.CashPaymentType.Fidelity:
-                        _currBill.PaymentFidelity = _currBill.PaymentFidelity + _currBill.TotalToPaid;
+                        _currBill.PaymentFidelity = (_currBill.PaymentFidelity ?? 0) + _currBill.TotalToPaid;
                         _btnFidelity.Content = _currBill.PaymentFidelity.GetValueOrDefault().ToString("0.00" + " €");
                         updateOtherPaymentsButton();
 
                         break;
                     case StandardHelper.Enum.CashPaymentType.Ticket:
-                        _currBill.PaymentTicket = _currBill.PaymentTicket + _currBill.TotalToPaid;
+                        _currBill.PaymentTicket = (_currBill.PaymentTicket ?? 0) + _currBill.TotalToPaid;
                         _btnTicket.Content = _currBill.PaymentTicket.GetValueOrDefault().ToString("0.00" + " €");                       
                         break;
                     case StandardHelper.Enum.CashPaymentType.Credits:
-                        _currBill.Credits = _currBill.Credits + _currBill.TotalToPaid;
+                        _currBill.Credits = (_currBill.Credits ?? 0) + _currBill.TotalToPaid;
                         _btnCredits.Content = _currBill.Credits.GetValueOrDefault().ToString("0.00" + " €");
                         updateOtherPaymentsButton();
                         break;
                     default:
                         break;
                 }
+                updateSunkenAndRest();
             }
         }
 
@@ -146,7 +147,7 @@ namespace SymeLor.Windows
         #region "Close document"
         private async void closeDocument(string ticketNo, bool forInvoice,
             bool resetPayment, StandardHelper.Models.Payments payments,
-            bool preBill,bool isVoid, GetDefaultNumerationDefaultResponse takeNumerationResponse)
+            bool preBill,bool isVoid, GetDefaultNumerationDefaultResponse takeNumerationResponse = null)
         {
             try
             {
@@ -166,8 +167,8 @@ namespace SymeLor.Windows
                     {
                         //update gettoniere
                         cashContent =
-                            db.UpdateCashContent(isVoid, _cashRt.GetRefundCounter(), user,
-                                payments.TotalCollected, _cashRt.GetHopperCounter(),
+                            db.UpdateCashContent(isVoid, _cashRt?.GetRefundCounter(), user,
+                                payments.TotalCollected, _cashRt?.GetHopperCounter(),
                                 payments.TotalCalc);
 
                         db.UpdateDocuments(_currBill, ticketNo, forInvoice, preBill, payments.Tickets,
@@ -225,6 +226,9 @@ namespace SymeLor.Windows
                                     string fidelityPassword = gp.GetSetting<string>(StandardHelper.Enum.CashSetting.Fidelity_Password);
                                     string fidelitySocietyCode = gp.GetSetting<string>(StandardHelper.Enum.CashSetting.Fidelity_SocietyCode);
                                     string cediCode = gp.GetSetting<string>(StandardHelper.Enum.CashSetting.LuxuryStores_CediID);
+                                    // Read now, because setTicketAsync below replaces _currBill
+                                    // before the task runs.
+                                    string fidelityCode = _currBill.FidelityCode, documentCode = _currBill.DocumentCode;
                                     // This task is started and not awaited, so closing continues
                                     // while points are assigned. Its errors are only logged.
                                     System.Threading.Tasks.Task t = System.Threading.Tasks.Task.Run(async () =>
@@ -233,14 +237,14 @@ namespace SymeLor.Windows
                                         {
                                             string resultStr = "";
                                             await IDSquareManager.AssignTheLoyaltyPointsIdSquare(fidelityEndPoint, out resultStr, fidelitySocietyCode,
-                                                _currBill.FidelityCode, fidelityPassword, 1,
-                                                _currBill.DocumentCode, (decimal)payments.TotalToPay, cediCode);
+                                                fidelityCode, fidelityPassword, 1,
+                                                documentCode, (decimal)payments.TotalToPay, cediCode);
                                             Logger.Log(resultStr, (int)LogCodes.OK);
                                             // The info text and keyboard state are reset on the UI
                                             // thread, because this code runs on a pool thread.
-                                            txtInfo.Dispatcher.Invoke(new Action(() =>
+                                            _txtNumDigit.Dispatcher.Invoke(new Action(() =>
                                             {
-                                                txtInfo.Text = "";
+                                                _txtNumDigit.Text = "";
                                                 KeyboardRawInput.Instance.ResetState();
                                             }));
                                         }
@@ -668,22 +672,6 @@ namespace SymeLor.Windows
                     "registerConsumedCoupon", "E:\\Cyneren\\SymeLor\\Windows\\MainDashboardTicket.cs", 4136);
             }
         }
-        private class WithdrawalDepositModel
-        {
-            public double CashFound { get; set; }
-            public bool CashContentPermission { get; set; }
-            public StandardHelper.Models.CashContentModel CashContent { get; set; }
-
-            public string Title { get; set; }
-            public String Info { get; set; }
-            public TypePopUp TypePopUp { get; set; }
-            public Boolean OperationDone { get; set; }
-            public double? DefaultValue { get; set; }
-            public double? CashValue { get; set; }
-            public bool AlignAutomaticDrawner { get; set; }
-            public PopUp MainPopUp { get; set; }
-        }
-
         #endregion
     }
 }

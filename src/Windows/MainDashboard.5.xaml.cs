@@ -238,6 +238,14 @@ namespace SymeLor.Windows
                     sendLottery.Click += btnSendLottery_Click;
                 }
 
+                // The lottery code typed here is printed on the receipt closed next.
+                var setLottery = CiD.AddButton(wrap, NerpLabels._Labels.Labels.LotteryCode, Labels.SendLottery_Img
+                   , buttonDictionary: ButtonDictionary.BigWidthAvailableButtonBase
+                   , imageDictionary: ImageDictionary.Base,
+                   labelDictionary: LabelDictionary.ButtonBase);
+
+                setLottery.Click += btnSetLottery_Click;
+
 
                 // Both pre-bill buttons share the one PRE_BILL_PRINT privilege.
                 if (Utility.UtilityModules.CashPermissionAuth(CashPriviledge.PRE_BILL_PRINT, false, false))

@@ -136,6 +136,23 @@ public partial class MainDashboard : PageCashAncestral
 		return result;
 	}
 
+	/// <summary>
+	/// Runs after initAutomaticDrawer on the start-up thread. An active drawer that could not be
+	/// made is logged and shown, as initRT does for the fiscal printer.
+	/// </summary>
+	private void postinitAutomaticDrawer()
+	{
+		if (_iAutoCash == null && GlobalPropertyCash.Instance().GetSetting<bool>(CashSetting.DrawerIsActive))
+		{
+			Logger.Error("Automatic drawer not initializable.");
+			base.Dispatcher?.Invoke(delegate
+			{
+				_waitPopUp?.Close();
+				new PopUp(TypePopUp.ErrorPopUp, CynerenLabels._Labels.Labels.CashOperationError, null, TextBlockDictionary.TextBlock, LabelDictionary.WaitPopup, WindowsDictionary.PopUp).ShowEx();
+			});
+		}
+	}
+
 	private void deInitAutomaticDrawer()
 	{
 	}

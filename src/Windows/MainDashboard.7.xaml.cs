@@ -61,7 +61,7 @@ namespace SymeLor.Windows
         /// callers cannot await it or see its failures; every exception is reported through the
         /// catch at the end.
         /// </summary>
-        private async void setTicketAsync(long? oldTicketID = null, int account = 0, bool old = false, bool? next = null, bool resetPayment = false)
+        private async void setTicketAsync(bool old = false, int account = 0, bool? next = null, bool resetPayment = false, long? oldTicketID = null)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace SymeLor.Windows
                             // entirely.
                             query = query.Where(w => w.ID == oldTicketID).OrderByDescending(o => o.ID);
                         }
-                        else if (this.stopEditTicket(resetPayment: false, resetBill: false))
+                        else if (this.stopEditTicket())
                         {
                             // Navigation relies on _currOldTicketId having a value. A null next
                             // means jump to the newest receipt.
@@ -267,13 +267,14 @@ namespace SymeLor.Windows
                         ItemDepartmentId = docLine.DepartmentId,
                         Returned = docLine.Returned ?? false,
                         Coupons = docLine.Coupons,
+                        ReturnedOfLineID = docLine.ReturnedOfLineID,
                         Variant1 = docLine.Variant1,
                         Variant2 = docLine.Variant2,
                     });
                 }
 
                 // Loaded lines are shown read-only. Editing starts from separate actions.
-                showBillLines(editable: false);
+                showBillLines(false);
 
                 // Customer, points, gift card and info labels are cleared first, so nothing from
                 // the previous bill stays visible when the new bill has no such data.
@@ -331,7 +332,7 @@ namespace SymeLor.Windows
                                 // The Nerp engine resolves the code as a gift card. A null
                                 // response is passed on to setFidelityNerp as is.
                                 var giftCardResponse = this._client.EncryptedClient.Post(new GetGiftCardForCashRequest(this._currBill.FidelityCode));
-                                this.setFidelityNerp(giftCardResponse?.GiftCardsModel);
+                                this.setFidelityCyneren(giftCardResponse?.GiftCardsModel);
                             }
                             break;
 

@@ -38,7 +38,7 @@ namespace SymeLor.Windows
         class WithdrawalDepositModel
         {
             public bool CashContentPermission { get; internal set; }
-            public CashContent CashContent { get; internal set; }
+            public StandardHelper.Models.CashContentModel CashContent { get; internal set; }
             public string Title { get; internal set; }
             public string Info { get; internal set; }
             public double CashFound { get; internal set; }

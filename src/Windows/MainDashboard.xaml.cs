@@ -45,30 +45,6 @@ namespace SymeLor.Windows
     public partial class MainDashboard : VisualApplicationFramework.PageCashAncestral
     {
         /// <summary>
-        /// Compares by object identity only. Hashing uses RuntimeHelpers.GetHashCode, so an entry
-        /// stays findable after its fields change.
-        /// </summary>
-        private class SameInstanceComparer : IEqualityComparer<object>
-        {
-            public static SameInstanceComparer Instance = new SameInstanceComparer();
-
-            /// <summary>
-            /// "new" hides object.Equals(object) so this two-argument overload is the one that
-            /// implements IEqualityComparer&lt;object&gt;.
-            /// </summary>
-            public new bool Equals(object x, object y)
-            {
-                return ReferenceEquals(x, y);
-            }
-
-            public int GetHashCode(object obj)
-            {
-                // Identity hash, unaffected by any GetHashCode override on the stored type, so it
-                // stays consistent with ReferenceEquals.
-                return RuntimeHelpers.GetHashCode(obj);
-            }
-        }
-        /// <summary>
         /// Setting this always refreshes the bill button, even when the value is unchanged.
         /// _btnBill must exist before the first set.
         /// </summary>
@@ -110,9 +86,8 @@ namespace SymeLor.Windows
         private ItemCashModel[] _itemsNoFilter;
         private PriceGroupsModel _currentPriceGroup;
         private double _currentCashForPoint;
-        private PriceGroupsModel _custPriceGroup;
         private int _currentOpenBillIndex;
-        private List<(ArdWalletCoupon, double)> _usedCoupon;
+        private List<(ArdWalletCoupon coupon, double value)> _usedCoupon;
         PopUp _selectAccPopUp;
         PopUp _operationalPopUp;
         PopUp _cashOperationalPopUp;

@@ -72,7 +72,7 @@ namespace SymeLor.Windows
         /// <param name="rows"></param>
         /// <param name="info"></param>
         /// <param name="withName"></param>
-        private void addInfoRow(List<string> rows, string info, bool withName)
+        private void addInfoRow(List<string> rows, string info, bool withName = false)
         {
             addOperatorRow(rows, withName);
             addCashRow(rows);

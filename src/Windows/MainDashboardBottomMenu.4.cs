@@ -269,9 +269,9 @@ namespace SymeLor.Windows
 			grid.RowDefinitions.Add(new RowDefinition());
 			grid.RowDefinitions.Add(new RowDefinition());
 			grid.RowDefinitions.Add(new RowDefinition());
-			// The sixth row is kept in LastRow for later use and gets no buttons here.
-			LastRow = new RowDefinition();
-			grid.RowDefinitions.Add(LastRow);
+			// The sixth row gets no buttons here. It stays out of LastRow, which sizes the
+			// dashboard keypad's last row.
+			grid.RowDefinitions.Add(new RowDefinition());
 			dp1.Children.Add(grid);
 			int riga = 0;
 			var b7 = createButtonNumTabPopUp(grid, "7", riga, 0);

@@ -41,6 +41,22 @@ namespace SymeLor.Windows
 {
     public partial class MainDashboard
     {
+        /// <summary>True while the card terminal is charging.</summary>
+        private bool _popupPayment;
+
+        /// <summary>
+        /// Queued on the dispatcher by automaticPaymentCard: shows the wait popup unless the
+        /// payment has already ended.
+        /// </summary>
+        private void ShowPopupWaitPosPayment()
+        {
+            if (_popupPayment)
+            {
+                _waitPopUp = new PopUp(TypePopUp.WaitCustum, _Labels.Labels.PaymentOnProgress, this);
+                _waitPopUp.ShowEx();
+            }
+        }
+
         /// <summary>
         /// Runs the card part of a payment on the configured terminal. Returns true when there is
         /// nothing to charge, when no terminal applies or when the charge succeeds. It also returns

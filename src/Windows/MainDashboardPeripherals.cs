@@ -573,9 +573,9 @@ namespace SymeLor.Windows
 
                 CashFactory cashFactory = new CashFactory(Dispatcher);
 
-                // The factory gets the daily-closing query, which the register uses to decide when
-                // a fiscal close is due.
-                _cashRt = cashFactory.CreateCashRt(Db.Queries.DoDailyClosing);
+                // The factory attaches the daily-closing query, which the register uses to decide
+                // when a fiscal close is due.
+                _cashRt = cashFactory.CreateCashRt();
 
                 if (_cashRt != null)
                 {

@@ -30,25 +30,12 @@ namespace SymeLor.Windows
 {
     public partial class MainDashboard : PageCashAncestral
     {
-        private Label _lblDisplayLeft;
-        private Label _lblDisplayRowMain;
-        private Label _lblDisplayRowSub;
-        private Label _lblDisplayRight;
-        private DocumentsModel _currBill;
-        private PriceGroupsModel _currentPriceGroup;
         /// <summary>
         /// Listino del cliente associato al documento (null se nessun cliente).
         /// Usato per applicare uno sconto cascata sullo scontrino in base alla percentuale
         /// configurata su PriceGroups.CardDiscountPercent.
         /// </summary>
         private PriceGroupsModel _custPriceGroup;
-        private Label _dateBill;
-        private bool _funcReadCode;
-        private System.Windows.Media.MediaPlayer _soundPlayer;
-        private bool _onPlay;
-        private long? _specificPriceGroupsID;
-        private ICashRt _cashRt;
-        private ClientManagerService _client;
 
         private bool isSimilarRow(DocumentLinesModel currLine, out DocumentLinesModel similarRow)
         {
@@ -177,7 +164,7 @@ namespace SymeLor.Windows
             _funcReadCode = false;
         }
 
-        private DocumentLinesModel updateRowTotal(DocumentLinesModel dl, double? pluTotal)
+        private DocumentLinesModel updateRowTotal(DocumentLinesModel dl, double? pluTotal = null)
         {
             // Payments and receipt discount are reset first, because they were worked out on the
             // old line totals.
@@ -443,7 +430,8 @@ namespace SymeLor.Windows
                 Variant1 = dl.Variant1,
                 Variant2 = dl.Variant2,
                 ReturnedOfLineID = dl.ReturnedOfLineID,
-                ReturnedQuantity = dl.ReturnedQuantity
+                ReturnedQuantity = dl.ReturnedQuantity,
+                Coupons = dl.Coupons
             };
         }
 
@@ -560,7 +548,7 @@ namespace SymeLor.Windows
                 }
             }
 
-            drawFidelityCyneren(giftCardsModel);
+            drawFidelityNerp(giftCardsModel);
 
             using (var db = new SymeLorEntities(true, 60))
             {

@@ -293,7 +293,7 @@ namespace SymeLor.Windows
             updateTotal(true, true);
         }
 
-        private void changeItemPrice(DocumentLinesModel line, bool updTotal)
+        private void changeItemPrice(DocumentLinesModel line, bool updTotal = false)
         {
             if(line.ReturnedOfLineID != null)
             {
@@ -417,7 +417,7 @@ namespace SymeLor.Windows
         /// Rebuilds every header total from the lines. Any exception is logged and swallowed, so
         /// the header may keep values from before the call.
         /// </summary>
-        private void updateTotal(bool resetPayment, bool updatePaymentDisplay, bool resetDiscount = true)
+        private void updateTotal(bool resetPayment = false, bool updatePaymentDisplay = true, bool resetDiscount = true)
         {
             try
             {
@@ -680,6 +680,8 @@ namespace SymeLor.Windows
                             TicketsTypeID = _currBill.TicketsTypeID
                             ,
                             Info = _currBill.Info
+                            ,
+                            Coupons = _currBill.Coupons
                         });
             }
         }

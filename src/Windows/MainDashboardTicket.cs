@@ -38,6 +38,11 @@ namespace SymeLor.Windows
     /// </summary>
     public partial class MainDashboard : PageCashAncestral
     {
+		/// <summary>
+		/// Other items whose units count toward the take-X-pay-Y packs of the item being added.
+		/// </summary>
+		private readonly List<long?> _promHasBag = new List<long?>();
+
 		private List<DocumentLinesModel> addItemBase(double quantity, ItemCashModel itemCashModel,
 		                                             ItemVariantSelectedModel selectedVariant, string code, double? pricePlu,
 		                                             double? quantityPlu, bool isBag, bool islast, bool isExternalWeight,

@@ -35,17 +35,6 @@ namespace SymeLor.Windows
     /// </summary>
     public partial class MainDashboard : PageCashAncestral
     {
-        private System.Windows.Controls.TextBox _txtNumDigit;
-        private DocumentsModel _currBill;
-
-        private bool _funcReadCode;
-
-        private bool _withDecimalWithComma = false;
-
-        private bool _returnFunction = false;
-
-        private double? _ticketUnitVal = null;
-
         #region Common
 
         /// <summary>
@@ -91,7 +80,7 @@ namespace SymeLor.Windows
                     btn.Click += (sender, e) =>
                     {
                         using var dialog = new FolderBrowserDialog();
-                        if (dialog.ShowDialog() == DialogResult.OK)
+                        if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             txt.Text = dialog.SelectedPath;
                     };
 
@@ -113,7 +102,7 @@ namespace SymeLor.Windows
                         dialog.FilterIndex = 1;
                         dialog.RestoreDirectory = false;
                         dialog.Multiselect = true;
-                        if (dialog.ShowDialog() == DialogResult.OK)
+                        if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             txt.Text = string.Join(",", dialog.FileNames);
                     };
 
@@ -498,20 +487,20 @@ namespace SymeLor.Windows
             bool error = false;
             bool checkTrigger = true;
 
-            // For items other than bags with a quantity above 1, units are added one at a time so
+            // For items other than bags with a whole quantity above 1, units are added one at a time so
             // that triggers are checked for each unit. Once a trigger check returns false, the
             // rest goes in as a single line. Example: with quantity 5 and a stop after the second
             // unit, the last line holds 3.
-            if (!isBag && quantity > 1) //metodico per tutti gli articoli, quando superiore di 1
+            if (!isBag && quantity > 1 && quantity % 1 == 0) //metodico per tutti gli articoli, quando superiore di 1
             {
                 // Only the final pass of the loop is flagged as the last line.
                 for (int i = 1; i <= quantity; i++)
                 {
                     addItemBase2(1, itemCashModel, selectedVariant, code, pricePlu, quantityPlu, isBag, isExternalWeight, i == quantity, null, ref checkTrigger, ref error, reternedLineId);
-                    if (!checkTrigger)
+                    if (!checkTrigger && i < quantity)
                     {
                         var rest = quantity - i;
-                        addItemBase2(rest, itemCashModel, selectedVariant, code, pricePlu, quantityPlu, isBag, isExternalWeight, i == quantity, null, ref checkTrigger, ref error, reternedLineId);
+                        addItemBase2(rest, itemCashModel, selectedVariant, code, pricePlu, quantityPlu, isBag, isExternalWeight, true, null, ref checkTrigger, ref error, reternedLineId);
                         break;
                     }
                 }

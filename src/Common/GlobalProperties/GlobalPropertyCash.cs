@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Net.Sockets;
 using System.Windows;
 using Common.Model;
 using StandardHelper.Enum;
@@ -43,8 +42,8 @@ namespace Common.GlobalProperties
         /// <summary>The operator logged in.</summary>
         public UserModel CashUser { get; set; }
 
-        /// <summary>The TCP listener started after the login.</summary>
-        public TcpListener ListnerHttp { get; set; }
+        /// <summary>The HTTP listener started after the login.</summary>
+        public SymeLor.Listners.ListnerHttp ListnerHttp { get; set; }
 
         /// <summary>Number of this till (setting MachineId), printed on its documents.</summary>
         public int CashCode { get; set; }
