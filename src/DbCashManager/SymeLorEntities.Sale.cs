@@ -14,8 +14,8 @@ namespace DbCashManager
         /// movement is logged as a Sell operation of <paramref name="user"/>, with the fiscal
         /// printer's refund and hopper counters in its info. Returns the updated totals.
         /// </summary>
-        public CashContent UpdateCashContent(bool isVoid, double refundCounter, string user, double totalCollected,
-            double hopperCounter, double totalCalc)
+        public CashContent UpdateCashContent(bool isVoid, double? refundCounter, string user, double totalCollected,
+            double? hopperCounter, double totalCalc)
         {
             var now = DateTime.Now;
             var variation = isVoid ? -totalCalc : totalCalc;

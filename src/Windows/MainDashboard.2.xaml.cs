@@ -346,7 +346,7 @@ namespace SymeLor.Windows
                             defaultPriceGroup: _currentPriceGroup.ID,
                             custPriceGroup: custPriceGroupIdForPrices,
                             currDoc: _currBill,
-                            _specificPriceGroupID: _specificPriceGroupsID);
+                            specificPriceGroupsID: _specificPriceGroupsID);
 
                         // Se l'item è specifico da DB OPEN VALUE devo chiedere il valore
                         if (item != null && row.SellType == SellType.OPENVALUE)

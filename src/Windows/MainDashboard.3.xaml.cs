@@ -40,8 +40,6 @@ using DbCashManager.Download.DBCashManagerTableDefs;
 using System.Windows.Threading;
 using E_Payments.Json.General;
 using E_Payments.Json.Results;
-using Common.Devices.Stampanti.StampanteFiscale;
-using Common.Devices.Stampanti.StampanteFiscale.Dtr;
 using TextAlignment = System.Windows.TextAlignment;
 using System.Xaml.Schema;
 using static VisualApplicationFramework.WindowsToolbars;

@@ -29,13 +29,11 @@ using VisualApplicationFramework;
 using E_Payments.Model;
 using Common.ExternalFidelity;
 using Common.Service.ServiceModel.ExternalPayment;
-using PosManager.Service.ServiceModel.Fidelity.ArdFidelity;
 using Common.Service.ServiceModel.PriceZones;
 using Common.Service.ServiceModel.FidelityConvention;
 using FidelityEngineManager.FidelityManager;
 using E_Payments.Model.Other;
 using E_Payments.Manager;
-using PosManager.PosManager;
 using System.Data.Entity;
 using FidelityEngineManager;
 using static Common.Service.ServiceModel.Discounts.DiscountModels;
@@ -45,7 +43,6 @@ using Common.Service.ServiceModel.ReservationList;
 using static System.Collections.Specialized.BitVector32;
 using System.Windows.Markup;
 using Common.Service.ServiceModel.Reservation;
-using SerialReader2D.Manager;
 using Common.Service.ServiceModel.GeneralSettings;
 
 namespace SymeLor.Windows

@@ -36,7 +36,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using VisualApplicationFramework;
 using AC = AutomaticCashManager;
-using CASHRT_API = CashRt.api;
 using CE = Common.Enum;
 using MF = FidelityEngineManager;
 

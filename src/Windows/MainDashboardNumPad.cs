@@ -503,7 +503,7 @@ namespace SymeLor.Windows
                         if (itemId != null)
                         {
                             //Recupero l'articolo tramite quel codice di barre
-                            ItemCashModel item = Queries.GetItemForSell(null, itemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupID: _specificPriceGroupsID);
+                            ItemCashModel item = Queries.GetItemForSell(null, itemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, specificPriceGroupsID: _specificPriceGroupsID);
                             //Se non ho l'articolo su db, errore
                             if (item == null)
                             {
@@ -579,7 +579,7 @@ namespace SymeLor.Windows
                                                 //Se diverso da null cerco l'articolo
                                                 ItemCashModel itemFromPlu = itemIdFromPlu > 0
                                                     ? Queries.GetItemForSell(null, itemIdFromPlu, null,
-                                                        _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupID: _specificPriceGroupsID)
+                                                        _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, specificPriceGroupsID: _specificPriceGroupsID)
                                                     : null;
 
                                                 //Se non null ho un prezzo, quindi aggiungo il prodotto
@@ -652,7 +652,7 @@ namespace SymeLor.Windows
                                                                                             //Recupero itemId della tabella pluTable
                                                                                             .Select(s => s.ItemID).FirstOrDefault();
                                     //Se diverso da null cerco l'articolo
-                                    ItemCashModel itemDaPlu = Queries.GetItemForSell(null, itemIdDaPlu, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupID: _specificPriceGroupsID);
+                                    ItemCashModel itemDaPlu = Queries.GetItemForSell(null, itemIdDaPlu, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, specificPriceGroupsID: _specificPriceGroupsID);
                                     if (itemDaPlu != null)
                                     {
                                         if (_funcReadCode)
@@ -683,7 +683,7 @@ namespace SymeLor.Windows
                                     if (promo != null)
                                     {
                                         //Se esiste cerco item
-                                        item = Queries.GetItemForSell(null, promo.ID_Item, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupID: _specificPriceGroupsID);
+                                        item = Queries.GetItemForSell(null, promo.ID_Item, null, _currentPriceGroup?.ID, custPriceGroupIdForPrices, _currBill, specificPriceGroupsID: _specificPriceGroupsID);
                                         if (item != null)
                                         {
                                             //Se il prezzo promo attuale è nullo oppure è maggiore di quello salvato dalla promo setto quello in promo
@@ -699,7 +699,7 @@ namespace SymeLor.Windows
                             // or barcode lookup.
                             if (item == null)
                             {
-                                item = Queries.GetItemForSell(code, null, code, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupID: _specificPriceGroupsID);
+                                item = Queries.GetItemForSell(code, null, code, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, specificPriceGroupsID: _specificPriceGroupsID);
                             }
                             //Recupero eventuali varianti
                             ItemVariantSelectedModel itemVariants = UtilityModules.GetItemVariants(item);

@@ -18,7 +18,6 @@ using CR_ClientManagerService;
 using CynerenLabels._Labels;
 using StandardHelper.Models;
 using ServiceStack.Text;
-using AutomaticCashManager.GlobalProperties;
 using static Common.GlobalProperties.GlobalPropertyCash;
 using Common.Service.ServiceModel.Customers;
 using ServiceStack;

@@ -4,7 +4,6 @@ using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;
-using Common.PosManager;
 using Common.Printers;
 using Common.Service.ServiceModel.Documents;
 using FidelityEngineManager;

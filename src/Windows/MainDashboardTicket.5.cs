@@ -16,7 +16,6 @@ using SymeLor.Classes;
 using Common.GlobalProperties;
 using NerpLabels._Labels;
 using _Labels = NerpLabels._Labels;
-using Printer;
 using AutomaticCashManager;
 using System.Timers;
 using Common.ExternalFidelity;

@@ -1,7 +1,4 @@
 using CashRt;
-using CashRt.Bema.Qr;
-using CashRt.Ingenico.Common;
-using CashRt.Input;
 using Common.Model;
 using DbCashManager;
 using DbManager;
@@ -25,7 +22,6 @@ using System.Windows;
 
 using VisualApplicationFramework;
 
-using static CashRt.Ingenico.Core.HS350ClientComm;
 using AutomaticCashManager;
 
 

@@ -7,7 +7,6 @@ using Common.MessageDictionary;
 using Common.Model;
 using SymeLor.Db;
 using CynerenLabels._Labels;
-using SerialReader2D;
 using StandardHelper;
 using StandardHelper.Enum;
 using StandardHelper.Models;
@@ -26,7 +25,6 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
-using static PosManager.PosCommunication;
 
 namespace SymeLor.Windows
 {

@@ -89,15 +89,6 @@ namespace Common.Model
             }
         }
 
-        /// <summary>A return: a bill whose lines are all returned items.</summary>
-        public bool IsReso
-        {
-            get
-            {
-                return DocLinesModel.Any() && DocLinesModel.All(a => a.DocLineType == DocumentLineType.ReturnItem);
-            }
-        }
-
         public void DataChanged()
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));

@@ -50,6 +50,7 @@ namespace CynerenLabels._Labels
         public static string Cell => "Cellulare";
         public static string Check => "Verifica cassa";
         public static byte[] CheckMoney_Img => _blankImg;
+        public static string City => "Città";
         public static string Close => "Chiudi";
         public static byte[] Close_Img => _blankImg;
         public static byte[] CloseWindows_Img => _blankImg;
@@ -60,6 +61,7 @@ namespace CynerenLabels._Labels
         public static string ContentAutoCash => "Contenuto cassa automatica";
         public static byte[] ContentAutoCash_Img => _blankImg;
         public static string Counter => "Conteggio contanti";
+        public static string Country => "Nazione";
         public static string Coupon => "Coupon";
         public static byte[] Coupon_Img => _blankImg;
         public static string Credits => "Crediti";
@@ -88,6 +90,7 @@ namespace CynerenLabels._Labels
         public static string DoYouWantResetCashContent => "Allineare il contenuto della cassa ai contanti contati?";
         public static string DoYouWantReturnItems => "Rendere l'articolo?";
         public static byte[] Edit_Img => _blankImg;
+        public static string Email => "Email";
         public static string Error => "Errore";
         public static string Fidelity => "Fidelity";
         public static byte[] Fidelity_Img => _blankImg;
@@ -149,11 +152,13 @@ namespace CynerenLabels._Labels
         public static string Pos1AndPos2HaveTheSameIp => "POS 1 e POS 2 hanno lo stesso indirizzo IP";
         public static string PosOnError => "POS in errore";
         public static string PosPaymentOnError => "Errore nel pagamento POS";
+        public static string PostalCode => "CAP";
         public static string PreBill => "Preconto";
         public static string PreBillDelivery => "Preconto consegna";
         public static byte[] PreBillDelivery_Img => _blankImg;
         public static byte[] Previus_Img => _blankImg;
         public static string PrinterError => "Errore della stampante";
+        public static string Province => "Provincia";
         public static string QuantityNotValid => "Quantità non valida";
         public static string ReadFidelityCard => "Leggi carta fidelity";
         public static byte[] ReadFidelityCard_Img => _blankImg;
@@ -172,6 +177,7 @@ namespace CynerenLabels._Labels
         public static string RtNearEndPaper => "Carta quasi esaurita";
         public static string SaveFailed => "Salvataggio non riuscito";
         public static string SaveSuccess => "Salvataggio eseguito";
+        public static string SdiCode => "Codice SDI";
         public static byte[] Search_Img => _blankImg;
         public static string SendLottery => "Invia lotteria";
         public static byte[] SendLottery_Img => _blankImg;
@@ -184,6 +190,7 @@ namespace CynerenLabels._Labels
         public static string SpecificTicketUnitValue => "Valore del singolo ticket";
         public static string SubTotal => "Subtotale";
         public static string SystemStartup => "Avvio del sistema in corso...";
+        public static string Tel => "Telefono";
         public static string Ticket => "Ticket";
         public static string TicketNegative => "Il totale dello scontrino deve essere maggiore di zero";
         public static byte[] TicketsDiscovery_Img => _blankImg;
@@ -205,6 +212,7 @@ namespace CynerenLabels._Labels
         public static string UsernameMissing => "Inserire il nome utente";
         public static string UsernameOrPasswordNotCorrect => "Nome utente o password non corretti";
         public static string ValueMissingForItemValue => "Digitare il prezzo dell'articolo";
+        public static string VatNumber => "Partita IVA";
         public static string WaitSystemBusy => "Sistema occupato, attendere";
         public static byte[] WarehouseAdj_Img => _blankImg;
         public static string WarehouseMovement => "Movimento di magazzino";
