@@ -1,0 +1,8 @@
+using ServiceStack;
+
+namespace Common.Service.ServiceModel.ServerConfig
+{
+    public class GetDefaultWarehouseRequest : IReturn<GetDefaultWarehouseResponse>
+    {
+    }
+}
