@@ -6,8 +6,6 @@ using Common.Helper;
 using Common.Model;
 using Common.Printers;
 using DbCashManager;
-using DbManager.Interfaces;
-using DbManager.Repository;
 using E_Payments;
 using FidelityEngineManager;
 using SymeLor.Properties;

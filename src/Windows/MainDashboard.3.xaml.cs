@@ -38,8 +38,6 @@ using Common.Helper;
 using Common.Helper.Extention;
 using DbCashManager.Download.DBCashManagerTableDefs;
 using System.Windows.Threading;
-using E_Payments.Json.General;
-using E_Payments.Json.Results;
 using TextAlignment = System.Windows.TextAlignment;
 using System.Xaml.Schema;
 using static VisualApplicationFramework.WindowsToolbars;

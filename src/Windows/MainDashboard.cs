@@ -11,9 +11,6 @@ using System.Windows.Threading;
 using AutomaticCashManager;
 using Common.GlobalProperties;
 using Common.Helper;
-using DbManager.Models;
-using FidelityEngineManager.ModelsReport;
-using FidelityEngineManager.Services.ClientFidelity;
 using SymeLor.Db;
 using CynerenLabels;
 using StandardHelper.Enum;
@@ -22,7 +19,6 @@ using VisualApplicationFramework;
 using Xceed.Wpf.Toolkit;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ToolTip;
 using System.Security.Policy;
-using static FidelityEngineManager.Enums.Enums;
 
 namespace SymeLor.Windows
 {

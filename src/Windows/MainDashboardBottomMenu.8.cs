@@ -2,7 +2,6 @@ using Common.GlobalProperties;
 using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
-using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Documents.Request;
 using Common.Service.ServiceModel.Documents.Response;
 using Common.Service.ServiceModel.Numerations.Request;

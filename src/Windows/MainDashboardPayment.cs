@@ -26,14 +26,10 @@ using SymeLor.Utility;
 using DbManager;
 using StandardHelper.Enum;
 using Common.Service.ServiceModel;
-using Common.Service.ServiceModel.Export;
 using System.Data.SqlClient;
-using Common.Service.ServiceModel.Documents.GetTickets;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input.StylusPlugIns;
-using static FidelityEngineManager.FidelityEngineClient;
 using DbCashManager;
-using Common.Service.ServiceModel.Core;
 using PosManager;
 using E_Payments;
 namespace SymeLor.Windows

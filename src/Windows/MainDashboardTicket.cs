@@ -13,8 +13,6 @@ using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;
 using DbCashManager;
-using DbManager.DbHelper;
-using DbManager.DbTransactionHelpers;
 using CynerenLabels;
 using PosManager;
 using StandardHelper;

@@ -97,7 +97,7 @@ namespace Common.Model
         /// Makes this the text line that opens and closes the invoice made from a receipt: it
         /// names the receipt and carries its totals.
         /// </summary>
-        public void InitStartEndCustomerInvoice(string user, DateTime date, string cashCode, string code, double totalDiscount, double totalNoVat, double total, bool closed)
+        public void InitStartEndCustomerInvoice(string user, DateTime date, int cashCode, string code, double totalDiscount, double totalNoVat, double total, bool closed)
         {
             CreatedBy = user;
             UpdateBy = user;
