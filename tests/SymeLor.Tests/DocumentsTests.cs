@@ -1,8 +1,10 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using Common.Enum;
 using Common.Model;
 using DbCashManager;
+using DbCashManager.Download.DBCashManagerTableDefs;
 using SymeLor.Db;
 using Xunit;
 
@@ -64,6 +66,25 @@ namespace SymeLor.Tests
                 Assert.Equal((int)DocumentType.Fiscal, document.Type);
                 Assert.Equal("0001-0042", db.DocumentLines.Single().TicketNo);
                 Assert.Equal((int)StandardHelper.Enum.CashOperationType.Sell, db.CashOperations.Single().OperationType);
+            }
+        }
+
+        [Fact]
+        public void AReturnIsWrittenWithItsLineUnderTheNewDocument()
+        {
+            var document = new Documents { Code = "R1", Date = DateTime.Today.Ticks, Type = (int)DocumentType.Fiscal };
+            var line = new DocumentLines { Description = "Pane", Quantity = -1, TotalLine = -1.2 };
+
+            using (var db = new SymeLorEntities(true, 60))
+            {
+                db.ExecuteTransaction(() => db.ActionStatements_.Execute(
+                    new StatementDefinition(StatementCodes.InsertOrUpdateCashOperationDocuments).Set(document),
+                    new StatementDefinition(StatementCodes.InsertCashOperationDocumentLines).Set(line)));
+            }
+
+            using (var db = new SymeLorEntities())
+            {
+                Assert.Equal("R1", db.DocumentLines.Include(l => l.Documents).Single().Documents.Code);
             }
         }
 
