@@ -98,15 +98,6 @@ namespace CashRt
             return false;
         }
 
-        public void CashReceipt(bool invoice)
-        {
-        }
-
-        public string ScontrinoFiscale(Payments payments)
-        {
-            return "Stampante fiscale non collegata.";
-        }
-
         public void PrintManageDocument(string[] lines, string barcode = null)
         {
         }

@@ -28,8 +28,6 @@ namespace CashRt
         bool SellNoFiscal(SellRow[] rows, Payments payments, CustomerModel customer, bool option, string text = "");
         bool CancelReceipt(DocumentsModel document, SellRow[] rows, out string receipt);
         bool ReturnItemReceipt(SellRow[] rows, out string ticketNo);
-        void CashReceipt(bool invoice);
-        string ScontrinoFiscale(Payments payments);
         void PrintManageDocument(string[] lines, string barcode = null);
         bool RePrintLastTicket();
 

@@ -50,23 +50,10 @@ namespace StandardHelper.Models
             }
         }
 
-        public string[] StartStrings { get; set; }
         public string[] EndStrings { get; set; }
         /// <summary>Lines of the POS terminal's receipt.</summary>
         public string[] PosPayment { get; set; }
         public bool PrintBarcode { get; set; }
         public bool SeeUnitPrice { get; set; }
-
-        public string MerchantID { get; set; }
-        public string PosUUID { get; set; }
-        public string CashierID { get; set; }
-        public int PosPanID { get; set; }
-        public string PrinterName { get; set; }
-        public string PrinterPort { get; set; }
-        public bool PrinterType { get; set; }
-        public int PrinterWidth { get; set; }
-        public string RelativePath { get; set; }
-        public int TimeoutTotale { get; set; }
-        public int Type { get; set; }
     }
 }

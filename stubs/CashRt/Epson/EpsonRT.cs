@@ -105,15 +105,6 @@ namespace CashRt.Epson
             return false;
         }
 
-        public void CashReceipt(bool invoice)
-        {
-        }
-
-        public string ScontrinoFiscale(Payments payments)
-        {
-            return "Stampante fiscale non collegata.";
-        }
-
         public void PrintManageDocument(string[] lines, string barcode = null)
         {
         }
