@@ -218,17 +218,11 @@ namespace VisualApplicationFramework
                 return;
             }
 
-            Vector drag = ScrollStartPoint - e.GetTouchPoint(this).Position;
-            // A touch that moves a few pixels is still a tap.
-            if (!Scrolling && Math.Abs(drag.X) < SystemParameters.MinimumHorizontalDragDistance
-                && Math.Abs(drag.Y) < SystemParameters.MinimumVerticalDragDistance)
+            if (DragScroll.Follow(CurrScroll, ScrollStartOffset, ScrollStartPoint - e.GetTouchPoint(this).Position, Scrolling))
             {
-                return;
+                Scrolling = true;
+                e.Handled = true;
             }
-            Scrolling = true;
-            CurrScroll.ScrollToHorizontalOffset(ScrollStartOffset.X + drag.X);
-            CurrScroll.ScrollToVerticalOffset(ScrollStartOffset.Y + drag.Y);
-            e.Handled = true;
         }
 
         protected override void OnPreviewTouchUp(TouchEventArgs e)

@@ -85,16 +85,10 @@ namespace VisualApplicationFramework
                 return;
             }
 
-            Vector drag = ScrollStartPoint - e.GetPosition(this);
-            // A tap that moves a few pixels is still a tap.
-            if (!Scrolling && Math.Abs(drag.X) < SystemParameters.MinimumHorizontalDragDistance
-                && Math.Abs(drag.Y) < SystemParameters.MinimumVerticalDragDistance)
+            if (DragScroll.Follow(CurrScroll, ScrollStartOffset, ScrollStartPoint - e.GetPosition(this), Scrolling))
             {
-                return;
+                Scrolling = true;
             }
-            Scrolling = true;
-            CurrScroll.ScrollToHorizontalOffset(ScrollStartOffset.X + drag.X);
-            CurrScroll.ScrollToVerticalOffset(ScrollStartOffset.Y + drag.Y);
         }
 
         protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
