@@ -209,6 +209,7 @@ namespace SymeLor
                     };
                     GlobalPropertyCash.Instance().CashUser = usr;
                 }
+                Thread.CurrentThread.CurrentCulture = (System.Globalization.CultureInfo)Thread.CurrentThread.CurrentCulture.Clone();
                 Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator = "";
                 Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator = ".";
 

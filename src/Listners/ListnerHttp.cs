@@ -78,6 +78,7 @@ namespace SymeLor.Listners
                     // it.
                     context.Response.ContentLength64 = content.Length;
                     context.Response.OutputStream.Write(content, 0, content.Length);
+                    context.Response.Close();
                 }
                 catch (Exception ex)
                 {

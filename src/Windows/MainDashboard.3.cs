@@ -133,7 +133,7 @@ namespace SymeLor.Windows
         /// <summary>
         /// Rebalances rewards that depend on the bill total. When decreaseTotal is true, it removes
         /// excess discounted units; otherwise it converts full-price units into rewards. Returns
-        /// true only if a line was rebuilt.
+        /// true only if a rebuilt line's discount changed.
         /// </summary>
         private bool valueTriggerToCheck(bool decreaseTotal)
         {
@@ -180,6 +180,7 @@ namespace SymeLor.Windows
                                     _currBill.DocLinesModel.Remove(line);
                                     removeDocumentLine(line);
                                     ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
+                                    bool changed = false;
                                     for (int quantity = 1; quantity <= line.Quantity; quantity++)
                                     {
                                         // The variant is taken from the removed line so that the
@@ -188,13 +189,15 @@ namespace SymeLor.Windows
                                         foreach (DocumentLinesModel newLine in addItemBase(1d, item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
+                                            changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;
                                             newLine.DataChanged();
                                         }
                                     }
-                                    // Returns after rebuilding the first item that exceeds its
-                                    // allowance. Further items are checked only by a later call,
-                                    // and the refresh below is not reached on this path.
-                                    return true;
+                                    // Returns after rebuilding the first item whose discount
+                                    // really changed. Further items are checked only by a later
+                                    // call, and the refresh below is not reached on this path.
+                                    if (changed)
+                                        return true;
                                 }
                             }
                         }
@@ -238,18 +241,21 @@ namespace SymeLor.Windows
                                     _currBill.DocLinesModel.Remove(line);
                                     removeDocumentLine(line);
                                     ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
+                                    bool changed = false;
                                     for (int quantity = 1; quantity <= line.Quantity; quantity++)
                                     {
                                         ItemVariantSelectedModel variant = new ItemVariantSelectedModel(line);
                                         foreach (DocumentLinesModel newLine in addItemBase(1d, item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
+                                            changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;
                                             newLine.DataChanged();
                                         }
                                     }
                                     // Stops after one item is converted, so at most one item
                                     // changes per call.
-                                    return true;
+                                    if (changed)
+                                        return true;
                                 }
                             }
                         }

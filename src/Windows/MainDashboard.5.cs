@@ -637,7 +637,7 @@ namespace SymeLor.Windows
         private void updateSysVar()
         {
             _currentPriceGroup = Queries.GetPricesGroup((long?)GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.Default_PriceGroup));
-            _currentCashForPoint = GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.Fidelity_CashForPoint);
+            _currentCashForPoint = GlobalPropertyCash.Instance().GetSetting<double>(StandardHelper.Enum.CashSetting.Fidelity_CashForPoint);
         }
 
         private void registerConsumedCoupon(string ticketNo)

@@ -71,9 +71,9 @@ namespace SymeLor.Windows
                 #endregion
 
                 #region Ticket
-                // Both conditions are needed: the paper-ticket flag and the TicketCard automatic
-                // type.
-                if (globalProperty.GetSetting<bool>(CashSetting.PaperTicketActivationPoint) && globalProperty.GetSetting<TicketAutomaticType>(CashSetting.TicketAutomaticType) == TicketAutomaticType.TicketCard)
+                // Both conditions are needed: the paper-ticket flag and the GdoPay automatic
+                // type, the only one whose handler takes a paper voucher.
+                if (globalProperty.GetSetting<bool>(CashSetting.PaperTicketActivationPoint) && globalProperty.GetSetting<TicketAutomaticType>(CashSetting.TicketAutomaticType) == TicketAutomaticType.GdoPay)
                 {
                     // An empty byte array means this button has no image.
                     CiD.AddButton(wrapPanelFidelity, Labels.UsePaperTicket, new byte[0], ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnUsePaperTicket_Click);

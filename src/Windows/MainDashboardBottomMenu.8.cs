@@ -396,6 +396,7 @@ namespace SymeLor.Windows
                 }
 
                 //BEGIN CONVERTIRE IN EURO
+                Thread.CurrentThread.CurrentCulture = (System.Globalization.CultureInfo)Thread.CurrentThread.CurrentCulture.Clone();
                 Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator = "";
                 Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator = ".";
                 Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator = ",";

@@ -498,9 +498,9 @@ namespace SymeLor.Windows
 
                 if (_currentCashForPoint > 0)
                 {
-                    // One point per whole block of _currentCashForPoint. Both values are
-                    // truncated: total 47.80 with 10 per point gives 4 points.
-                    point += (int)tmpTotal / (int)_currentCashForPoint;
+                    // One point per whole block of _currentCashForPoint, which may be a
+                    // fraction: total 47.80 with 10 per point gives 4 points, with 0.5 gives 95.
+                    point += (int)(tmpTotal / _currentCashForPoint);
                 }
                 _currBill.TotalDiscountReturn = tmpTotalDiscountReturn;
                 _currBill.TotalDiscountRow = tmpTotalDiscount;

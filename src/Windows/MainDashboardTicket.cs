@@ -218,6 +218,11 @@ namespace SymeLor.Windows
 					pricePlu = ((originalPricePlu != null) ? new double?(0.0 - originalPricePlu.GetValueOrDefault()) : ((double?)null));
 				}
 			}
+			else if (quantityPlu.HasValue)
+			{
+				// A scale label that carries a weight: the weight is the quantity, negative in return mode.
+				quantity = _returnFunction ? 0.0 - quantityPlu.Value : quantityPlu.Value;
+			}
 
 			// Buy/take items and weighed items are never merged into a similar row, so each row
 			// keeps its own pricing.

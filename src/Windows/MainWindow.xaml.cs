@@ -474,6 +474,10 @@ namespace SymeLor.Windows
 
         private void addItem(ItemCashModel itemCashModel, ItemVariantSelectedModel selectedVariant, string code, double? pricePlu = null, double? quantityPlu = null, bool isBag = false, bool isExternalWeight = false, long? reternedLineId = null)
         {
+            // The operator cancelled the variant choice: nothing is sold.
+            if (selectedVariant != null && !selectedVariant.Result)
+                return;
+
             // Any voucher entry in progress is cleared before an item is added.
             resetTicket();
 

@@ -10,7 +10,7 @@ namespace SymeLor.Tests
     public class ListnerHttpTests
     {
         [Fact]
-        public async Task AnswersARequestOnItsPrefix()
+        public async Task AnswersEachRequestOnOneConnection()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -20,8 +20,9 @@ namespace SymeLor.Tests
 
             listner.Start();
 
-            using (var client = new HttpClient())
+            using (var client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) })
             {
+                Assert.Equal("Message Content", await client.GetStringAsync($"http://127.0.0.1:{port}/cash"));
                 Assert.Equal("Message Content", await client.GetStringAsync($"http://127.0.0.1:{port}/cash"));
             }
             listner.Stop();
