@@ -2,12 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Common.Helper;
+using Common.Helper.Extention;
 using Common.Model.Internal;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
@@ -173,13 +175,13 @@ namespace VisualApplicationFramework
             return add(tabControl, new TabItem { Header = header });
         }
 
-        /// <summary>The members of an enum as items to choose from: the name shown, the number as value.</summary>
+        /// <summary>The values of an enum as items to choose from: each once, under its first-declared name, with its number as value.</summary>
         public static IEnumerable<KeyValue> GetSourceEnum(Type enumType)
         {
             var items = new List<KeyValue>();
-            foreach (var value in System.Enum.GetValues(enumType))
+            foreach (System.Enum value in System.Enum.GetValues(enumType).Cast<System.Enum>().Distinct())
             {
-                items.Add(new KeyValue { Display = value.ToString(), Value = Convert.ToInt32(value) });
+                items.Add(new KeyValue { Display = value.FirstName(), Value = Convert.ToInt32(value) });
             }
             return items;
         }

@@ -35,7 +35,7 @@ namespace VisualApplicationFramework
                 panel.Children.Add(new Image { Source = ImageHelper.ToBitmapImage(logo), Height = 80, Margin = new Thickness(0, 0, 0, 15) });
             }
 
-            panel.Children.Add(new Label { Content = "Utente" });
+            panel.Children.Add(new Label { Content = NerpLabels._Labels.Labels.User });
             Username = new TextBox();
             panel.Children.Add(Username);
 
@@ -53,7 +53,7 @@ namespace VisualApplicationFramework
             Password = new PasswordBox();
             panel.Children.Add(Password);
 
-            var btnLogin = new Button { Content = "Accedi", IsDefault = true, Margin = new Thickness(0, 15, 0, 0), Padding = new Thickness(10, 5, 10, 5) };
+            var btnLogin = new Button { Content = NerpLabels._Labels.Labels.Login, IsDefault = true, Margin = new Thickness(0, 15, 0, 0), Padding = new Thickness(10, 5, 10, 5) };
             btnLogin.Click += (s, e) => OnLogin?.Invoke(this, new OnLoginEventArgs());
             panel.Children.Add(btnLogin);
             Content = panel;

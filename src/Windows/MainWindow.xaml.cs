@@ -41,7 +41,7 @@ namespace SymeLor.Windows
         /// </summary>
         private System.Windows.FrameworkElement getControl(MessageDictonaryManager mdm, System.Windows.FrameworkElement content, KeyValuePair<CashSetting, string> keyValue)
         {
-            var name = mdm.GetNameFromEnumValue("CashSetting", keyValue.Key.ToString());
+            var name = mdm.GetNameFromEnumValue("CashSetting", keyValue.Key.FirstName());
             var style = LabelDictionary.CashSettingBase;
             var attr = keyValue.Key.GetAttribute<CashSettingDescriptorAttribute>();
             var settingType = attr.SettingType!;

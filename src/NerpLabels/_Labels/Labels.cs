@@ -13,6 +13,7 @@ namespace NerpLabels._Labels
         public static string AuthRequired => "Autorizzazione richiesta";
         public static string AuthToken => "Codice di autorizzazione";
         public static byte[] BarcodeRead_Img => Cyneren.Default_Img;
+        public static string Back => "Indietro";
         public static string Bill => Cyneren.Bill;
         public static string CantWithdrawalMoreThanContent => "Impossibile prelevare più del contenuto della cassa";
         public static string Cash => Cyneren.Cash;
@@ -21,6 +22,7 @@ namespace NerpLabels._Labels
         public static byte[] CashContent_Img => Cyneren.CashContent_Img;
         public static string CashOperationError => Cyneren.CashOperationError;
         public static string Check => Cyneren.Check;
+        public static string Cancel => "Annulla";
         public static string Clear => "Cancella";
         public static string Close => Cyneren.Close;
         public static byte[] Close_Img => Cyneren.Close_Img;
@@ -87,11 +89,13 @@ namespace NerpLabels._Labels
         public static string ItemCode => "Codice articolo";
         public static string ItemDiscountRowBillFormat => Cyneren.ItemDiscountRowBillFormat;
         public static byte[] Items_Img => Cyneren.Default_Img;
+        public static string Login => "Accedi";
         public static string LotteryCode => "Codice lotteria";
         public static string Manager => "Responsabile";
         public static string MovementInfo => "Informazioni sul movimento";
         public static string Nerp => Cyneren.Cyneren;
         public static byte[] NERP_Img => Cyneren.Default_Img;
+        public static string Next => "Avanti";
         public static string NotAuth => Cyneren.NotAuth;
         public static string NoteBank => "Banconote in cassetta";
         public static string NotePayable => "Banconote erogabili";
@@ -142,6 +146,7 @@ namespace NerpLabels._Labels
         public static string ResidualGiftCard => "Residuo";
         public static string Rest => Cyneren.Rest;
         public static string RtEndPaper => Cyneren.RtEndPaper;
+        public static string Save => "Salva";
         public static string SelectAccount => "Seleziona conto";
         public static string SelectTicket => "Seleziona scontrino";
         public static byte[] Settings_Img => Cyneren.Default_Img;

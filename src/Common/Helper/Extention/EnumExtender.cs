@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 
 namespace Common.Helper.Extention
@@ -9,6 +10,12 @@ namespace Common.Helper.Extention
         public static TAttr GetAttribute<TAttr>(this System.Enum value) where TAttr : Attribute
         {
             return value.GetType().GetField(value.ToString())?.GetCustomAttribute<TAttr>();
+        }
+
+        /// <summary>The member's first-declared name, where aliases give one value several names.</summary>
+        public static string FirstName(this System.Enum value)
+        {
+            return value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static).First(f => f.GetValue(null).Equals(value)).Name;
         }
 
         /// <summary>The number the member stands for (0 for a null nullable enum).</summary>
