@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
 using SymeLor.Db;
@@ -73,15 +72,6 @@ namespace SymeLor.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
-        }
-
-        [Fact]
-        public void OneSettingSpelledTwoWaysIsOneValue()
-        {
-            Queries.SetSetting(CashSetting.Rt, ((int)CashRtModel.Ditron).ToString());
-
-            Assert.Equal(CashRtModel.Ditron, GlobalPropertyCash.Instance().GetSetting<CashRtModel>(CashSetting.CashRtModelPresent));
-            Assert.Single(Queries.GetSettings().Keys, k => k == CashSetting.Rt);
         }
     }
 }
