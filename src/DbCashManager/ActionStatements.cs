@@ -14,7 +14,8 @@ namespace DbCashManager
 
         /// <summary>
         /// Writes each statement's row. A document line goes under the document written by an
-        /// earlier statement of the same call, once that document has its ID.
+        /// earlier statement of the same call, once that document has its ID, and counts
+        /// against the line it returns.
         /// </summary>
         public void Execute(params StatementDefinition[] statements)
         {
@@ -32,6 +33,8 @@ namespace DbCashManager
                         if (document != null)
                             line.DocumentId = document.ID;
                         _db.DocumentLines.SingleInsert(line);
+                        _db.MarkReturned(line);
+                        _db.SaveChanges();
                         break;
                 }
             }

@@ -382,7 +382,7 @@ namespace SymeLor.Windows
                     };
 
                     // The saved line takes ItemId and the amounts from the sold line, negated.
-                    // ReturnedOfLineID and UM from the model line are not copied into this row.
+                    // ReturnedOfLineID ties it to the sold line; UM is not copied into this row.
                     var line = new DbCashManager.DocumentLines
                     {
                         Description = returnItem.Description,
@@ -390,6 +390,8 @@ namespace SymeLor.Windows
                         LineType = (int)returnItem.DocLineType,
 
                         ItemId = dlm.ItemId,
+
+                        ReturnedOfLineID = dlm.ID,
 
                         Quantity = -dlm.Quantity,
 

@@ -5,7 +5,10 @@ using Common.Enum;
 using Common.Model;
 using DbCashManager;
 using DbCashManager.Download.DBCashManagerTableDefs;
+using Common.Model.Filter;
 using SymeLor.Db;
+using SymeLor.Windows.Discovery;
+using StandardHelper.Models;
 using Xunit;
 
 namespace SymeLor.Tests
@@ -39,53 +42,81 @@ namespace SymeLor.Tests
             Assert.Equal(new long[] { 1, 2 }, tickets.Select(t => t.Value).OrderBy(v => v).ToArray());
         }
 
-        [Fact]
-        public void ClosingASaleRecordsItsReceiptAndPutsItInTheDrawer()
+        // What closeDocument does with a bill and the payments GetPayments makes of it.
+        private static void close(DocumentsModel bill, string ticketNo, bool isVoid)
         {
-            // The open bill and its line, as the till keeps them while selling.
-            var open = new Documents { Date = DateTime.Today.Ticks, OpenBill = 1, Type = (int)DocumentType.OpenBill };
-            TestDatabase.Add(open);
-            TestDatabase.Add(new DocumentLines { DocumentId = open.ID, Description = "Pane", Quantity = 1, TotalLine = 12.5 });
-            var bill = new DocumentsModel { ID = open.ID, Total = 12.5, PaymentCash = 20, Rest = 7.5 };
-
+            var payments = new Payments { Total = bill.Total, TotalCash = bill.PaymentCash ?? 0, TotalCard = bill.PaymentPos ?? 0, Rest = bill.Rest ?? 0 };
             using (var db = new SymeLorEntities(true, 60))
             {
                 db.ExecuteTransaction(() =>
                 {
-                    db.UpdateCashContent(false, 0, "mario", 20, 0, 12.5);
-                    db.UpdateDocuments(bill, "0001-0042", false, false, new double[0], "42", DateTime.Now, "mario", null, null);
+                    db.UpdateCashContent(isVoid, 0, "mario", payments.TotalCollected, 0, payments.TotalCalc);
+                    db.UpdateDocuments(bill, ticketNo, false, false, new double[0], "42", DateTime.Now, "mario", null, null);
                 });
             }
+        }
 
-            Assert.Equal("0001-0042", Queries.GetTicketsFromDatetime(DateTime.Today).Single().Display);
-            Assert.Equal(12.5, Queries.GetCashContent().Cash);
+        [Fact]
+        public void ASalePaidInCashAndByCardGoesInEachPartOfTheDrawerAndItsVoidTakesItOut()
+        {
+            // The open bill and its line, as the till keeps them while selling.
+            var open = new Documents { Date = DateTime.Today.Ticks, OpenBill = 1, Type = (int)DocumentType.OpenBill };
+            TestDatabase.Add(open);
+            TestDatabase.Add(new DocumentLines { DocumentId = open.ID, Description = "Pane", Quantity = 1, TotalLine = 30 });
+
+            // 30 paid with 20 by card and 20 in cash, 10 given back.
+            close(new DocumentsModel { ID = open.ID, Total = 30, PaymentPos = 20, PaymentCash = 20, Rest = 10, CashOut = 10 }, "0001-0042", false);
+
+            var content = Queries.GetCashContent();
+            Assert.Equal(new[] { 10.0, 20, 30 }, new[] { content.Cash, content.Pos, content.Total });
             using (var db = new SymeLorEntities())
             {
                 var document = db.Documents.Single();
                 Assert.True(document.Closed);
                 Assert.Equal((int)DocumentType.Fiscal, document.Type);
                 Assert.Equal("0001-0042", db.DocumentLines.Single().TicketNo);
-                Assert.Equal((int)StandardHelper.Enum.CashOperationType.Sell, db.CashOperations.Single().OperationType);
+                Assert.Equal(30, db.CashOperations.Single().TotalVariation);
+            }
+
+            // The receipt as the till reads it back to void it: no Rest.
+            var receipt = new DocumentsModel { ID = open.ID, Total = 30, PaymentPos = 20, PaymentCash = 20, CashOut = 10 };
+            close(receipt, "0001-0043", true);
+
+            content = Queries.GetCashContent();
+            Assert.Equal(new[] { 0.0, 0, 0 }, new[] { content.Cash, content.Pos, content.Total });
+            using (var db = new SymeLorEntities())
+            {
+                var voided = db.Documents.Single();
+                Assert.Equal("0001-0042", voided.Code);
+                Assert.True(voided.IsVoid == true && voided.Reverted == true);
+                Assert.Contains("0001-0043", voided.Info);
             }
         }
 
         [Fact]
-        public void AReturnIsWrittenWithItsLineUnderTheNewDocument()
+        public void BothWaysOfReturningALineMarkItSoTheTicketSearchNoLongerOffersIt()
         {
-            var document = new Documents { Code = "R1", Date = DateTime.Today.Ticks, Type = (int)DocumentType.Fiscal };
-            var line = new DocumentLines { Description = "Pane", Quantity = -1, TotalLine = -1.2 };
+            TestDatabase.Add(document(1, DateTime.Today), document(2, DateTime.Today, openBill: 1));
+            TestDatabase.Add(
+                new DocumentLines { ID = 1, DocumentId = 1, Description = "Pane", Quantity = 2 },
+                new DocumentLines { ID = 2, DocumentId = 1, Description = "Latte", Quantity = 1 },
+                new DocumentLines { ID = 3, DocumentId = 2, Description = "Pane", Quantity = -2, ReturnedOfLineID = 1 });
 
+            // The return from a ticket is closed as a sale; the Remove button writes its own.
+            close(new DocumentsModel { ID = 2, Total = -2, PaymentCash = -2 }, "R1", false);
             using (var db = new SymeLorEntities(true, 60))
             {
                 db.ExecuteTransaction(() => db.ActionStatements_.Execute(
-                    new StatementDefinition(StatementCodes.InsertOrUpdateCashOperationDocuments).Set(document),
-                    new StatementDefinition(StatementCodes.InsertCashOperationDocumentLines).Set(line)));
+                    new StatementDefinition(StatementCodes.InsertOrUpdateCashOperationDocuments).Set(new Documents { Code = "R2", Type = (int)DocumentType.Fiscal }),
+                    new StatementDefinition(StatementCodes.InsertCashOperationDocumentLines).Set(new DocumentLines { Quantity = -1, ReturnedOfLineID = 2 })));
             }
 
             using (var db = new SymeLorEntities())
             {
-                Assert.Equal("R1", db.DocumentLines.Include(l => l.Documents).Single().Documents.Code);
+                Assert.True(db.DocumentLines.Where(l => l.DocumentId == 1).All(l => l.Returned == true));
+                Assert.Equal("R2", db.DocumentLines.Include(l => l.Documents).Single(l => l.ReturnedOfLineID == 2).Documents.Code);
             }
+            Assert.Equal(0, new TicketProvider(() => new DocumentLinesFilter(1)).FetchCount());
         }
 
         [Fact]

@@ -32,12 +32,15 @@ namespace StandardHelper.Models
             }
         }
 
-        /// <summary>What the payments leave in the till once the change is given back.</summary>
+        /// <summary>
+        /// The cash the till keeps once the change is given back: the total less every other kind
+        /// of payment, so it needs no Rest (a receipt read back for its void has none).
+        /// </summary>
         public double TotalCalc
         {
             get
             {
-                return Math.Round(TotalCollected - Rest, 2);
+                return Math.Round(Total - TotalCard - TotalCheck - TotalCoupon - TotalTicket - TotalFidelity - TotalCredit, 2);
             }
         }
 
