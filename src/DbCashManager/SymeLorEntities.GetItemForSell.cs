@@ -8,14 +8,15 @@ namespace DbCashManager
     {
         /// <summary>
         /// Items whose barcode, ID or code is the one given, one row for each price group that
-        /// prices the item, in the order the price wins: the specific group, then the
-        /// customer's, then the default one. Each row carries the promotion on the item that is
-        /// active at <paramref name="ticks"/> (the one that started last), if any.
+        /// prices the item, in the order the till's price wins: the customer's group when it is
+        /// not the default one, then the specific group, then the default one; an item that none
+        /// of them prices comes once at price 0. Each row carries the promotion on the item that
+        /// is active at <paramref name="ticks"/> (the one that started last), if any.
         /// </summary>
         public virtual IEnumerable<GetItemForSell_Result> GetItemForSell(long ticks, string barcode, long? itemId, string itemCode,
             long? defaultPriceGroup, long? specificPriceGroupId, long? custPriceGroup)
         {
-            var groups = new[] { specificPriceGroupId, custPriceGroup, defaultPriceGroup }
+            var groups = new[] { custPriceGroup != defaultPriceGroup ? custPriceGroup : null, specificPriceGroupId, defaultPriceGroup }
                 .Where(g => g.HasValue).Select(g => g.Value).Distinct().ToList();
 
             var items = Items.AsNoTracking()
@@ -34,9 +35,14 @@ namespace DbCashManager
                 .OrderByDescending(l => l.SellPromo.FromDateTime).ThenByDescending(l => l.ID)
                 .ToList();
 
-            return (from g in groups
-                    from i in items
-                    from p in prices.Where(p => p.ItemID == i.Item.ID && p.PriceGroupID == g)
+            var rows = (from g in groups
+                        from i in items
+                        from p in prices.Where(p => p.ItemID == i.Item.ID && p.PriceGroupID == g)
+                        select new { i, g, p.Price })
+                .Concat(from i in items where !prices.Any(p => p.ItemID == i.Item.ID) select new { i, g = defaultPriceGroup ?? 0, Price = 0.0 });
+
+            return (from r in rows
+                    let i = r.i
                     let promo = promos.FirstOrDefault(l => l.ID_Item == i.Item.ID)
                     select new GetItemForSell_Result
                     {
@@ -54,8 +60,8 @@ namespace DbCashManager
                         SellType = i.Item.SellType,
                         Variant1 = i.Item.Variant1,
                         Variant2 = i.Item.Variant2,
-                        PriceGroupID = g,
-                        DefaultPrice = p.Price,
+                        PriceGroupID = r.g,
+                        DefaultPrice = r.Price,
                         Promo = promo != null,
                         PricePromo = promo?.PricePromo,
                         Take = promo?.Take ?? 0,

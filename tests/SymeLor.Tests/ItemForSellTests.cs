@@ -50,15 +50,17 @@ namespace SymeLor.Tests
         }
 
         [Fact]
-        public void PriceComesFromTheSpecificThenTheCustomerThenTheDefaultGroup()
+        public void PriceComesFromTheCustomerThenTheSpecificThenTheDefaultGroup()
         {
             Assert.Equal(2.5, find(itemId: 10).DefaultPrice);
-            Assert.Equal(2, find(itemId: 10, custPriceGroup: CustomerGroup).DefaultPrice);
-            var specific = find(itemId: 10, custPriceGroup: CustomerGroup, specificPriceGroup: SpecificGroup);
-            Assert.Equal(1.5, specific.DefaultPrice);
-            Assert.Equal(SpecificGroup, specific.PriceGroupID);
-            // A group that has no price for the item gives way to the next one.
-            Assert.Equal(2.5, find(itemId: 10, specificPriceGroup: 99).DefaultPrice);
+            Assert.Equal(1.5, find(itemId: 10, specificPriceGroup: SpecificGroup).DefaultPrice);
+            var customer = find(itemId: 10, custPriceGroup: CustomerGroup, specificPriceGroup: SpecificGroup);
+            Assert.Equal(2, customer.DefaultPrice);
+            Assert.Equal(CustomerGroup, customer.PriceGroupID);
+            // The customer's group when it is the current one, or a group with no price for the
+            // item, gives way to the next one.
+            Assert.Equal(1.5, find(itemId: 10, custPriceGroup: DefaultGroup, specificPriceGroup: SpecificGroup).DefaultPrice);
+            Assert.Equal(2.5, find(itemId: 10, custPriceGroup: 99).DefaultPrice);
         }
 
         [Fact]
@@ -84,16 +86,18 @@ namespace SymeLor.Tests
         }
 
         [Fact]
-        public void ZeroPriceIsSoldOnlyAtOpenPrice()
+        public void ZeroOrNoPriceIsSoldOnlyAtOpenPrice()
         {
             TestDatabase.Add(
                 new Items { ID = 11, ItemCode = "B11", VatID = 1, SellType = (int)SellType.Normal },
                 new PriceTable { ID = 11, ItemID = 11, PriceGroupID = DefaultGroup, Price = 0 },
                 new Items { ID = 12, ItemCode = "C12", VatID = 1, SellType = (int)SellType.Open },
-                new PriceTable { ID = 12, ItemID = 12, PriceGroupID = DefaultGroup, Price = 0 });
+                new PriceTable { ID = 12, ItemID = 12, PriceGroupID = DefaultGroup, Price = 0 },
+                new Items { ID = 13, ItemCode = "D13", VatID = 1, SellType = (int)SellType.Open });
 
             Assert.Null(find(itemId: 11));
             Assert.Equal(SellType.Open, find(itemId: 12).SellType);
+            Assert.Equal(0, find(itemId: 13).DefaultPrice);
         }
 
         [Fact]
