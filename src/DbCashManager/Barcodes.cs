@@ -4,7 +4,7 @@ namespace DbCashManager
     public partial class Barcodes
     {
         public long ID { get; set; }
-        public long ItemId { get; set; }
+        public long? ItemId { get; set; }
         public string Barcode { get; set; }
         public int Type { get; set; }
     }

@@ -123,7 +123,7 @@ namespace DbCashManager
             modelBuilder.Entity<Settings>().HasKey(k => k.SettingKey);
             modelBuilder.Entity<Documents>().HasMany(d => d.DocumentLines).WithRequired(l => l.Documents).HasForeignKey(l => l.DocumentId);
             modelBuilder.Entity<DocumentLines>().HasOptional(l => l.Items).WithMany().HasForeignKey(l => l.ItemId);
-            modelBuilder.Entity<Items>().HasMany(i => i.Barcodes).WithRequired().HasForeignKey(b => b.ItemId);
+            modelBuilder.Entity<Items>().HasMany(i => i.Barcodes).WithOptional().HasForeignKey(b => b.ItemId);
             modelBuilder.Entity<Items>().HasRequired(i => i.VAT).WithMany().HasForeignKey(i => i.VatID);
             modelBuilder.Entity<Items>().HasOptional(i => i.CashCategories).WithMany().HasForeignKey(i => i.CashCategory);
             modelBuilder.Entity<CashCategories>().HasOptional(c => c.VAT).WithMany().HasForeignKey(c => c.VatID);

@@ -162,7 +162,7 @@ CREATE TABLE Items (
 
 CREATE TABLE Barcodes (
     ID integer PRIMARY KEY,
-    ItemId integer NOT NULL,
+    ItemId integer,
     Barcode nvarchar,
     Type int NOT NULL
 );

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using Common.Model;
 using DbCashManager;
@@ -98,6 +99,21 @@ namespace SymeLor.Tests
             Assert.Null(find(itemId: 11));
             Assert.Equal(SellType.Open, find(itemId: 12).SellType);
             Assert.Equal(0, find(itemId: 13).DefaultPrice);
+        }
+
+        [Fact]
+        public void AShopBarcodeMissIsNoItemSoTheTillTriesSixDigits()
+        {
+            TestDatabase.Add(new Barcodes { ID = 2, ItemId = 10, Barcode = "200001", Type = 4 });
+            var code = "2000012345678";
+
+            using (var db = new SymeLorEntities())
+            {
+                // As the number pad reads a shop barcode, with 7 digits and then with 6.
+                long? itemId = db.Barcodes.AsNoTracking().Where(w => (w.Type == 4 || w.Type == 5) && code.Substring(0, 7) == w.Barcode).Select(s => s.ItemId).FirstOrDefault();
+                Assert.Null(itemId);
+                Assert.Equal(10, db.Barcodes.AsNoTracking().Where(w => (w.Type == 4 || w.Type == 5) && code.Substring(0, 6) == w.Barcode).Select(s => s.ItemId).FirstOrDefault());
+            }
         }
 
         [Fact]
