@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using Common.Model;
 using DbCashManager;
@@ -50,15 +51,17 @@ namespace SymeLor.Tests
         }
 
         [Fact]
-        public void PriceComesFromTheSpecificThenTheCustomerThenTheDefaultGroup()
+        public void PriceComesFromTheCustomerThenTheSpecificThenTheDefaultGroup()
         {
             Assert.Equal(2.5, find(itemId: 10).DefaultPrice);
-            Assert.Equal(2, find(itemId: 10, custPriceGroup: CustomerGroup).DefaultPrice);
-            var specific = find(itemId: 10, custPriceGroup: CustomerGroup, specificPriceGroup: SpecificGroup);
-            Assert.Equal(1.5, specific.DefaultPrice);
-            Assert.Equal(SpecificGroup, specific.PriceGroupID);
-            // A group that has no price for the item gives way to the next one.
-            Assert.Equal(2.5, find(itemId: 10, specificPriceGroup: 99).DefaultPrice);
+            Assert.Equal(1.5, find(itemId: 10, specificPriceGroup: SpecificGroup).DefaultPrice);
+            var customer = find(itemId: 10, custPriceGroup: CustomerGroup, specificPriceGroup: SpecificGroup);
+            Assert.Equal(2, customer.DefaultPrice);
+            Assert.Equal(CustomerGroup, customer.PriceGroupID);
+            // The customer's group when it is the current one, or a group with no price for the
+            // item, gives way to the next one.
+            Assert.Equal(1.5, find(itemId: 10, custPriceGroup: DefaultGroup, specificPriceGroup: SpecificGroup).DefaultPrice);
+            Assert.Equal(2.5, find(itemId: 10, custPriceGroup: 99).DefaultPrice);
         }
 
         [Fact]
@@ -84,16 +87,33 @@ namespace SymeLor.Tests
         }
 
         [Fact]
-        public void ZeroPriceIsSoldOnlyAtOpenPrice()
+        public void ZeroOrNoPriceIsSoldOnlyAtOpenPrice()
         {
             TestDatabase.Add(
                 new Items { ID = 11, ItemCode = "B11", VatID = 1, SellType = (int)SellType.Normal },
                 new PriceTable { ID = 11, ItemID = 11, PriceGroupID = DefaultGroup, Price = 0 },
                 new Items { ID = 12, ItemCode = "C12", VatID = 1, SellType = (int)SellType.Open },
-                new PriceTable { ID = 12, ItemID = 12, PriceGroupID = DefaultGroup, Price = 0 });
+                new PriceTable { ID = 12, ItemID = 12, PriceGroupID = DefaultGroup, Price = 0 },
+                new Items { ID = 13, ItemCode = "D13", VatID = 1, SellType = (int)SellType.Open });
 
             Assert.Null(find(itemId: 11));
             Assert.Equal(SellType.Open, find(itemId: 12).SellType);
+            Assert.Equal(0, find(itemId: 13).DefaultPrice);
+        }
+
+        [Fact]
+        public void AShopBarcodeMissIsNoItemSoTheTillTriesSixDigits()
+        {
+            TestDatabase.Add(new Barcodes { ID = 2, ItemId = 10, Barcode = "200001", Type = 4 });
+            var code = "2000012345678";
+
+            using (var db = new SymeLorEntities())
+            {
+                // As the number pad reads a shop barcode, with 7 digits and then with 6.
+                long? itemId = db.Barcodes.AsNoTracking().Where(w => (w.Type == 4 || w.Type == 5) && code.Substring(0, 7) == w.Barcode).Select(s => s.ItemId).FirstOrDefault();
+                Assert.Null(itemId);
+                Assert.Equal(10, db.Barcodes.AsNoTracking().Where(w => (w.Type == 4 || w.Type == 5) && code.Substring(0, 6) == w.Barcode).Select(s => s.ItemId).FirstOrDefault());
+            }
         }
 
         [Fact]
