@@ -6,13 +6,13 @@ namespace AutomaticCashManager
 {
     public class CashOutRequest
     {
-        private readonly Dictionary<double, int> _pieces = new Dictionary<double, int>();
+        internal readonly Dictionary<double, int> Pieces = new Dictionary<double, int>();
 
         public double TotalToSet { get; set; }
 
         public void AddCashOut(double denomination, int pieces)
         {
-            _pieces[denomination] = pieces;
+            Pieces[denomination] = pieces;
         }
     }
 }

@@ -1,10 +1,11 @@
-// Stand-in for the driver of the Ditron automatic cash machine (AutomaticCashManager): no
-// machine is attached (see MissingCashMachine).
+// Stand-in for the driver of the Ditron automatic cash machine (AutomaticCashManager), chosen by
+// DrawerIsActive and AutomaticDrawerType Ditron with DrawerPath1-3: the machine is there (see
+// CashMachine).
 namespace AutomaticCashManager
 {
-    public class Ditron : MissingCashMachine
+    public class Ditron : CashMachine
     {
-        public Ditron(string path1, string path2, string path3) : base(path1)
+        public Ditron(string path1, string path2, string path3)
         {
         }
     }

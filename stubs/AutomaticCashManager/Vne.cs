@@ -1,10 +1,11 @@
-// Stand-in for the driver of the Vne (Castelli) automatic cash machine (AutomaticCashManager): no
-// machine is attached (see MissingCashMachine).
+// Stand-in for the driver of the Vne (Castelli) automatic cash machine (AutomaticCashManager),
+// chosen by DrawerIsActive and AutomaticDrawerType VneCastelli with DrawerPath1-2: the machine is
+// there (see CashMachine).
 namespace AutomaticCashManager
 {
-    public class Vne : MissingCashMachine
+    public class Vne : CashMachine
     {
-        public Vne(string path1, string path2, string user) : base(path1)
+        public Vne(string path1, string path2, string user)
         {
         }
     }

@@ -1,17 +1,13 @@
-// Stand-in for the Ditron fiscal printer driver of the CashRt library. No printer is attached:
-// the constructor fails as opening a missing serial port does, so CashFactory hands out no
-// driver and the till goes on without a fiscal printer (initRT shows its error popup, the daily
-// closing check logs it).
-using System.IO;
+// Stand-in for the Ditron fiscal printer driver of the CashRt library (setting Rt Ditron, with the
+// port CRt and BaudRateRt > 0): the printer is there on that port (see FiscalPrinter).
 using StandardHelper.Enum;
 
 namespace CashRt
 {
-    public class DitronWecStream : MissingFiscalPrinter
+    public class DitronWecStream : FiscalPrinter
     {
-        public DitronWecStream(string port, int baudRate)
+        public DitronWecStream(string port, int baudRate) : base(port)
         {
-            throw new IOException("Stampante fiscale non collegata (" + port + ").");
         }
 
         public override CashRtModel CashRtModel

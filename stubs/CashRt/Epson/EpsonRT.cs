@@ -1,13 +1,13 @@
-// Stand-in for the Epson fiscal printer driver of the CashRt library. No printer is attached:
-// Init answers false, so CashFactory hands out no driver and the till goes on without a fiscal
-// printer.
+// Stand-in for the Epson fiscal printer driver of the CashRt library (setting Rt Epson, with the
+// port CRt and BaudRateRt > 0): the printer is there on that port and Init answers true (see
+// FiscalPrinter).
 using StandardHelper.Enum;
 
 namespace CashRt.Epson
 {
-    public class EpsonRT : MissingFiscalPrinter
+    public class EpsonRT : FiscalPrinter
     {
-        public EpsonRT(string port, EpsonModel model, bool option)
+        public EpsonRT(string port, EpsonModel model, bool option) : base(port)
         {
         }
 
@@ -15,10 +15,9 @@ namespace CashRt.Epson
         {
         }
 
-        /// <summary>Answers false: there is no printer to initialise.</summary>
         public bool Init(bool withCashDrawer)
         {
-            return false;
+            return true;
         }
 
         public override CashRtModel CashRtModel
