@@ -4,7 +4,19 @@
 
 CREATE TABLE Customers (
     ID integer PRIMARY KEY,
-    DefaultPayment integer
+    DefaultPayment integer,
+    Customer nvarchar,
+    Address nvarchar,
+    City nvarchar,
+    PostalCode nvarchar,
+    Province nvarchar,
+    Country nvarchar,
+    Tel nvarchar,
+    Cell nvarchar,
+    Email nvarchar,
+    FiscalCode nvarchar,
+    VatNumber nvarchar,
+    CodeSdi nvarchar
 );
 
 CREATE TABLE CashBarrier (

@@ -1,10 +1,11 @@
 // Stand-in for the SQL Servers that the till's database and the central database live on (they
 // can't run here): an EF6 DbConfiguration, found by EF in the assembly of the contexts, that
 // hands them to System.Data.SQLite. A SQL Server connection string (SymeLorEntities.Init,
-// DatabaseEntities) is read as a file on this machine: its data source is the folder (empty,
-// "localhost", "." or "(local)" mean the program's folder) and its initial catalog the file name.
-// A missing file is made, when a context first opens it, from the schema shipped for that
-// context's database: src/DbCashManager/schema.sql, src/DbManager/schema.sql.
+// DatabaseEntities, StandInEntities) is read as a file on this machine: its data source is the
+// folder (empty, "localhost", "." or "(local)" mean the program's folder) and its initial catalog
+// the file name. A missing file is made, when a context first opens it, from the schema shipped
+// for that context's database: src/DbCashManager/schema.sql, src/DbManager/schema.sql,
+// stubs/CR_ClientManagerService/schema.sql.
 using System;
 using System.Data.Common;
 using System.Data.Entity;
@@ -56,7 +57,8 @@ namespace DbCashManager
             {
                 if (!File.Exists(file))
                 {
-                    // DbCashManager.schema.sql for SymeLorEntities, DbManager.schema.sql for DatabaseEntities.
+                    // DbCashManager.schema.sql for SymeLorEntities, DbManager.schema.sql for DatabaseEntities,
+                    // CR_ClientManagerService.schema.sql for StandInEntities.
                     create(file, interceptionContext.DbContexts.First().GetType().Namespace.Split('.')[0] + ".schema.sql");
                 }
             }

@@ -1,9 +1,12 @@
 // Stand-in for the client of the GdoPay payment service (E_Payments), as a card terminal and for
-// meal vouchers. The service is not reachable and nothing is ever paid: payments and the polling
-// of the terminal give no result, and a card payment is refused with no receipt lines.
+// meal vouchers. Its terminal is a device that is there and free: it approves the amount asked,
+// with the receipt lines. A paper meal voucher is confirmed, once, with its value when the
+// service knows it (PaperVouchers of the stand-ins' own database); a used or unknown one is
+// refused.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using CR_ClientManagerService;
 using PosManager;
 
 namespace E_Payments
@@ -17,27 +20,46 @@ namespace E_Payments
         /// <summary>Pays a meal voucher amount on the terminal.</summary>
         public Task<GdoPayResult> PayBpeAsync(float amount)
         {
-            return Task.FromResult<GdoPayResult>(null);
+            return Task.FromResult(new GdoPayResult { state = "Approved", amount = amount, printData = string.Join("\n", receipt("Buoni pasto elettronici", amount)) });
         }
 
         /// <summary>Pays and confirms the paper meal voucher with this code.</summary>
         public Task<GdoPayResult> PayAndConfirmBpAsync(string code)
         {
-            return Task.FromResult<GdoPayResult>(null);
+            return Task.Run(() =>
+            {
+                using (var db = new StandInEntities())
+                {
+                    var voucher = db.PaperVouchers.Find(code);
+                    if (voucher == null || voucher.Used)
+                    {
+                        return new GdoPayResult { state = "Refused" };
+                    }
+
+                    voucher.Used = true;
+                    db.SaveChanges();
+                    return new GdoPayResult { state = "Confirmed", amount = voucher.Value, printData = string.Join("\n", receipt("Buono pasto " + code, voucher.Value)) };
+                }
+            });
         }
 
         public Task<GdoPayPollingResponse> PollingAsync(GdoPayPollingRequest request)
         {
-            return Task.FromResult<GdoPayPollingResponse>(null);
+            return Task.FromResult(new GdoPayPollingResponse { error = "no_active_transaction" });
         }
 
         public Task<Tuple<bool, List<string>>> PaymentRequest(bool bankit, double amount, string terminalCode)
         {
-            return Task.FromResult(Tuple.Create(false, new List<string>()));
+            return Task.FromResult(Tuple.Create(true, receipt("Pagamento carta", amount)));
         }
 
         public void Dispose()
         {
+        }
+
+        private static List<string> receipt(string payment, double amount)
+        {
+            return new List<string> { "GdoPay", payment, $"Importo EUR {amount:0.00}", DateTime.Now.ToString("g"), "Approvato" };
         }
     }
 }

@@ -6,5 +6,17 @@ namespace DbManager.DbOperatons
         public long ID { get; set; }
         /// <summary>The payment type of the customer's invoices when the receipt names none.</summary>
         public long? DefaultPayment { get; set; }
+        public string Customer { get; set; }
+        public string Address { get; set; }
+        public string City { get; set; }
+        public string PostalCode { get; set; }
+        public string Province { get; set; }
+        public string Country { get; set; }
+        public string Tel { get; set; }
+        public string Cell { get; set; }
+        public string Email { get; set; }
+        public string FiscalCode { get; set; }
+        public string VatNumber { get; set; }
+        public string CodeSdi { get; set; }
     }
 }

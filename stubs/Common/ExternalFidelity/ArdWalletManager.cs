@@ -1,7 +1,11 @@
-// Stand-in for the client of the ArdWallet loyalty service (Common.ExternalFidelity). The
-// service is not reachable: every reading comes back failed, with the error set and no coupons.
-using System.Net.Http;
+// Stand-in for the client of the ArdWallet loyalty service (Common.ExternalFidelity): the
+// service's cards are the LoyaltyCards of the stand-ins' own database and their coupons its
+// ArdWalletCoupons. A known card reads with its holder, whether it is active, and its coupons;
+// an unknown one fails with the error set.
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using CR_ClientManagerService;
 using StandardHelper.Models.ArdWallet;
 
 namespace Common.ExternalFidelity
@@ -19,7 +23,16 @@ namespace Common.ExternalFidelity
 
         public Task<ArdWalletReadResponse> ReadCode(string code)
         {
-            return Task.FromResult(new ArdWalletReadResponse { Ex = new HttpRequestException("Servizio ArdWallet non raggiungibile.") });
+            return Task.Run(() =>
+            {
+                using (var db = new StandInEntities())
+                {
+                    var card = db.LoyaltyCards.Find(code);
+                    return card == null
+                        ? new ArdWalletReadResponse { Ex = new KeyNotFoundException($"Carta {code} sconosciuta.") }
+                        : new ArdWalletReadResponse { status = card.Active, name = card.Holder, coupons = new List<ArdWalletCoupon>(db.ArdWalletCoupons.Where(c => c.CardCode == code)) };
+                }
+            });
         }
     }
 }
