@@ -98,9 +98,9 @@ namespace CR_ClientManagerService
                     return null;
                 }
 
-                var cashForPoint = (int)GlobalPropertyCash.Instance().GetSetting<double>(CashSetting.CashForPoint);
+                var cashForPoint = GlobalPropertyCash.Instance().GetSetting<double>(CashSetting.CashForPoint);
                 card.Amount += amount;
-                card.Points += cashForPoint > 0 ? (int)amount / cashForPoint : 0;
+                card.Points += cashForPoint > 0 ? (int)(amount / cashForPoint) : 0;
                 db.SaveChanges();
                 return card;
             }

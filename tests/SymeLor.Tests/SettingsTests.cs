@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Common.GlobalProperties;
+using Common.Model;
+using DbCashManager;
 using Common.Helper.Extention;
 using SymeLor.Db;
 using StandardHelper.Enum;
@@ -72,6 +75,17 @@ namespace SymeLor.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void TheSettingsScreenChoosesAmongTheDepartmentsAndPriceGroups()
+        {
+            TestDatabase.Add(new Departments { ID = 1, Department = "Pane", DepartmentId = 3 }, new PriceGroups { ID = 2, PriceGroup = "Soci" });
+
+            var department = Queries.GetDepartments().Single();
+            Assert.Equal(3, department.DepartmentID);
+            Assert.False(department.EnabledTicket);
+            Assert.Equal("Soci", Queries.GetPricesGroups().Cast<PriceGroupsModel>().Single(g => g.ID == 2).PriceGroup);
         }
     }
 }
