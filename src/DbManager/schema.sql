@@ -16,7 +16,8 @@ CREATE TABLE Customers (
     Email nvarchar,
     FiscalCode nvarchar,
     VatNumber nvarchar,
-    CodeSdi nvarchar
+    CodeSdi nvarchar,
+    _PriceGroupidLocal integer
 );
 
 CREATE TABLE CashBarrier (

@@ -2,12 +2,15 @@
 // there at the paths the settings give, without a connection being opened. Its content, the pieces
 // it holds of each euro denomination, is kept over a restart in <driver>.json in the program's
 // folder. Up to Level pieces of a denomination can be paid out; what exceeds it lies in the bank
-// (the cash box). What a customer or operator would insert is taken to be exactly what the till
-// asks for: a payment is inserted in full with nothing owed back, and a deposit, which names no
-// amount, takes nothing in. A pay-out gives what is asked when the content holds it, and a collect
-// takes it all, or only what exceeds the level. What it does goes to the log.
+// (the cash box). What a customer would insert is taken to be exactly what the till asks for: a
+// payment is inserted in full with nothing owed back. A deposit, which names no amount, takes the
+// pieces an operator lists, by face value ("20 20 5"), in <driver>.cashin in the program's folder;
+// the file is used up, the pieces go in one a second, and a cancel gives them back. A pay-out
+// gives what is asked when the content holds it, and a collect takes it all, or only what exceeds
+// the level. What it does goes to the log.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -23,6 +26,8 @@ namespace AutomaticCashManager
 
         private readonly string _path;
         private readonly Dictionary<float, int> _content;
+        /// <summary>The pieces taken in by the cash-in under way; null when none is.</summary>
+        private List<float> _cashin;
 
         protected CashMachine()
         {
@@ -58,18 +63,54 @@ namespace AutomaticCashManager
         {
         }
 
+        /// <summary>
+        /// Takes in, one a second, the pieces listed in the cash-in file, and reports the running
+        /// total through UpdatePaymentEvent; a piece of no euro denomination is refused.
+        /// </summary>
         public Task<CashResult> StartCashin()
         {
+            var file = Path.ChangeExtension(_path, ".cashin");
+            var pieces = File.Exists(file) ? File.ReadAllText(file).Split((char[])null, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => float.Parse(p, CultureInfo.InvariantCulture)).Where(_content.ContainsKey).ToList() : new List<float>();
+            File.Delete(file);
+            var cashin = _cashin = new List<float>();
+            Task.Run(async () =>
+            {
+                foreach (var piece in pieces)
+                {
+                    await Task.Delay(1000);
+                    lock (_content)
+                    {
+                        if (_cashin != cashin)
+                            return;
+                        _content[piece]++;
+                        cashin.Add(piece);
+                        save("Versamento " + piece.ToString("0.00"));
+                    }
+                    var inserted = total(cashin.Select(p => new KeyValuePair<float, int>(p, 1)));
+                    UpdatePaymentEvent?.Invoke(inserted, inserted, 0, 0);
+                }
+            });
             return Task.FromResult(new CashResult { Result = true });
         }
 
         public Task StopCashin()
         {
+            lock (_content)
+                _cashin = null;
             return Task.CompletedTask;
         }
 
+        /// <summary>Gives back the pieces taken in by the cash-in under way.</summary>
         public Task CancelCashin()
         {
+            lock (_content)
+            {
+                foreach (var piece in _cashin ?? new List<float>())
+                    _content[piece]--;
+                save("Versamento annullato");
+                _cashin = null;
+            }
             return Task.CompletedTask;
         }
 

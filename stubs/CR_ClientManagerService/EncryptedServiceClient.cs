@@ -125,11 +125,16 @@ namespace CR_ClientManagerService
 
                 case GetDocumentXmlRequest r:
                     {
+                        // Read as SQL Server would, once a transaction writing the document has
+                        // committed: this one's begin waits for SQLite's write lock.
                         var xml = new StringWriter();
-                        using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+                        central.ExecuteTransaction(transaction =>
                         {
-                            new XmlSerializer(typeof(DocumentsModel)).Serialize(writer, model(central, central.Documents.Find(r.DocumentId), true));
-                        }
+                            using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+                            {
+                                new XmlSerializer(typeof(DocumentsModel)).Serialize(writer, model(central, central.Documents.Find(r.DocumentId), true));
+                            }
+                        });
                         return new GetDocumentXmlResponse { Result = true, Xml = xml.ToString() };
                     }
 
@@ -191,6 +196,7 @@ namespace CR_ClientManagerService
             model.DocumentCode = document.Code;
             model.DocumentType = (DocumentType)document.Type;
             model._warehouseId = document.WarehouseId ?? 0;
+            model.Customer = central.Customers.Find(document.CustomerId ?? 0)?.ConvertTo<CustomerModel>();
             if (withLines)
             {
                 model.DocLinesModel = central.DocumentLines.Where(l => l.DocumentId == document.ID).ToList().Select(l =>

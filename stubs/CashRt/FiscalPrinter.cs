@@ -1,11 +1,13 @@
 // Stand-in for the fiscal printer drivers of the CashRt library: a printer that is there on the
 // port the settings give, without a word sent to it. It does what it is asked and prints to the
 // log (Common.Helper.Logger). Each receipt gets its number from the printer's counters, as
-// "closing-receipt" (0003-0012); what it sold and refunded adds up until the daily closing, which
-// starts a new closing and tells of itself through OnDailyClosing and OnDailyClosed from a worker
-// thread, as a device's callback comes. Its memory (counters, last receipt) is kept over a
-// restart in <driver>.json in the program's folder. Its state never changes (paper in, cover
-// shut), so OnStatusChanged and OnCommandError are never raised; no hopper is attached to it.
+// "closing-receipt" (0003-0012); what it sold (what the payments come to, where the till gives
+// them) and refunded adds up until the daily closing, which starts a new closing and tells of
+// itself through OnDailyClosing and OnDailyClosed from a worker thread, as a device's callback
+// comes. A closing is due when the till's DoDailyClosing says so, or a day has passed. Its
+// memory (counters, last receipt) is kept over a restart in <driver>.json in the program's
+// folder. Its state never changes (paper in, cover shut), so OnStatusChanged and OnCommandError
+// are never raised; no hopper is attached to it.
 using System;
 using System.IO;
 using System.Linq;
@@ -62,10 +64,10 @@ namespace CashRt
             return true;
         }
 
-        /// <summary>True when the receipts since the last closing began on an earlier day.</summary>
+        /// <summary>True when the till's DoDailyClosing asks for it, or the receipts since the last closing began on an earlier day.</summary>
         public bool IsNecessaryFiscalClose()
         {
-            return _memory.FirstReceipt < DateTime.Today;
+            return DoDailyClosing?.Invoke() == true || _memory.FirstReceipt < DateTime.Today;
         }
 
         public void SendToDisplay(string line1, string line2, string line3, string line4)
@@ -166,7 +168,7 @@ namespace CashRt
         /// <summary>Prints a receipt under the next number of the closing and adds it to the counters.</summary>
         private string issue(string title, SellRow[] rows, Payments payments, bool refund)
         {
-            var amount = Math.Round(rows.Sum(Printer.Amount), 2);
+            var amount = Printer.Total(rows, payments);
             _memory.Receipt++;
             _memory.FirstReceipt ??= DateTime.Now;
             if (refund)

@@ -1,6 +1,6 @@
 // Stand-in for the client of the GdoPay payment service (E_Payments), as a card terminal and for
 // meal vouchers. Its terminal is a device that is there and free: it approves the amount asked,
-// with the receipt lines. A paper meal voucher is confirmed, once, with its value when the
+// in cents, with the receipt lines. A paper meal voucher is confirmed, once, with its value when the
 // service knows it (PaperVouchers of the stand-ins' own database); a used or unknown one is
 // refused.
 using System;
@@ -17,10 +17,11 @@ namespace E_Payments
         {
         }
 
-        /// <summary>Pays a meal voucher amount on the terminal.</summary>
+        /// <summary>Pays a meal voucher amount on the terminal, which answers in cents.</summary>
         public Task<GdoPayResult> PayBpeAsync(float amount)
         {
-            return Task.FromResult(new GdoPayResult { state = "Approved", amount = amount, printData = string.Join("\n", receipt("Buoni pasto elettronici", amount)) });
+            var paid = Math.Round((double)amount, 2);
+            return Task.FromResult(new GdoPayResult { state = "Approved", amount = paid, printData = string.Join("\n", receipt("Buoni pasto elettronici", paid)) });
         }
 
         /// <summary>Pays and confirms the paper meal voucher with this code.</summary>

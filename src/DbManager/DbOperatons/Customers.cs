@@ -18,5 +18,7 @@ namespace DbManager.DbOperatons
         public string FiscalCode { get; set; }
         public string VatNumber { get; set; }
         public string CodeSdi { get; set; }
+        /// <summary>The customer's price group in the till's database.</summary>
+        public long? _PriceGroupidLocal { get; set; }
     }
 }

@@ -2,20 +2,20 @@
 // TSP_POS_100iii, on the USB path PrinterPathUsb or, with PrinterConnectionType LAN, at the address
 // PrinterPathLan and port PrinterPathPort. The printer is there, without a connection being opened:
 // what it is given to print goes to the log (Common.Helper.Logger), and a ticket without a number
-// gets the next one from its counter, kept over a restart in Printer.txt in the program's folder.
+// gets the one after the till's PrinterTicketNo setting, the number of the last ticket printed.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using Common.GlobalProperties;
 using Common.Helper;
 using Common.Model;
+using StandardHelper.Enum;
 using StandardHelper.Models;
 
 namespace Common.Printers
 {
     public class Printer
     {
-        private readonly string _path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Printer.txt");
         private readonly string _name;
         private readonly List<string> _lines = new List<string>();
 
@@ -50,13 +50,12 @@ namespace Common.Printers
             _lines.Clear();
         }
 
-        /// <summary>Prints the ticket under <paramref name="ticketNo"/>, or else under the next number of its counter, and gives that number.</summary>
+        /// <summary>Prints the ticket under <paramref name="ticketNo"/>, or else under the one after PrinterTicketNo, and gives that number.</summary>
         public string PrintTicket(SellRow[] rows, Payments payments, CustomerModel customer, bool invoice, bool copy, string ticketNo, string caption)
         {
             if (string.IsNullOrEmpty(ticketNo))
             {
-                ticketNo = ((File.Exists(_path) ? int.Parse(File.ReadAllText(_path)) : 0) + 1).ToString();
-                File.WriteAllText(_path, ticketNo);
+                ticketNo = (GlobalPropertyCash.Instance().GetSetting<int>(CashSetting.PrinterTicketNo) + 1).ToString();
             }
             _lines.Add(caption);
             _lines.Add(invoice ? "FATTURA" : "RICEVUTA");
@@ -69,13 +68,17 @@ namespace Common.Printers
             return ticketNo;
         }
 
+        /// <summary>Prints the document, and a second time for the cashier when <paramref name="cashierCopy"/> is set.</summary>
         public void PrintManageDocument(string[] lines, string barcode, string title = null, bool cashierCopy = false, bool option = false)
         {
-            _lines.Add(title);
-            _lines.AddRange(lines);
-            _lines.Add(barcode);
-            CloseAndCut();
-            Print();
+            for (var copies = cashierCopy ? 2 : 1; copies > 0; copies--)
+            {
+                _lines.Add(title);
+                _lines.AddRange(lines);
+                _lines.Add(barcode);
+                CloseAndCut();
+                Print();
+            }
         }
 
         /// <summary>What a line of a receipt comes to: its price less the discount, plus the increments.</summary>
@@ -84,13 +87,27 @@ namespace Common.Printers
             return row.Price - row.Discount + row.Increments;
         }
 
-        /// <summary>The body of a receipt, as this printer and the fiscal printer print it: lines, total and payment texts.</summary>
+        /// <summary>What a receipt comes to: what was paid, where the payments are given, or else the sum of its lines.</summary>
+        internal static double Total(SellRow[] rows, Payments payments)
+        {
+            return Math.Round(payments?.Total ?? rows.Sum(Amount), 2);
+        }
+
+        /// <summary>
+        /// The body of a receipt, as this printer and the fiscal printer print it: lines, the
+        /// subtotal's discount (an increment is a negative one) and rounding, total, payment texts
+        /// and the lottery code.
+        /// </summary>
         internal static IEnumerable<string> TicketLines(SellRow[] rows, Payments payments)
         {
             return rows.Select(r => r.Description + "  " + r.Quantity + "  " + Amount(r).ToString("0.00"))
-                .Append("TOTALE " + rows.Sum(Amount).ToString("0.00"))
+                .Append(payments?.TotalDiscount is double discount && discount != 0 ? "SCONTO " + (-discount).ToString("0.00") : null)
+                .Append(payments?.Arr is double arr && arr != 0 ? "ARROTONDAMENTO " + (-arr).ToString("0.00") : null)
+                .Append("TOTALE " + Total(rows, payments).ToString("0.00"))
                 .Concat(payments?.PosPayment ?? new string[0])
-                .Concat(payments?.EndStrings ?? new string[0]);
+                .Concat(payments?.EndStrings ?? new string[0])
+                .Append(string.IsNullOrEmpty(payments?.LotteryCode) ? null : "CODICE LOTTERIA " + payments.LotteryCode)
+                .Where(line => line != null);
         }
     }
 }
