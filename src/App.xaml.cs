@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using SymeLor.Db;
 using DbCashManager;
 using StandardHelper.Enum;
@@ -112,22 +113,27 @@ namespace SymeLor
                             var chkDailyClosing = Queries.DoDailyClosing();
                             if (chkDailyClosing)
                             {
-                                Task.Run(() =>
+                                // Queued now, at the priority of the closes below, so it opens before they run.
+                                this.Dispatcher?.BeginInvoke(new Action(() =>
                                 {
-                                    this.Dispatcher?.Invoke(() =>
-                                    {
-                                        _waitPopUp = new PopUp(TypePopUp.wait, Labels.DailyClosingOnProgress);
-                                        _waitPopUp.ShowEx();
-                                    });
-                                } );
+                                    _waitPopUp = new PopUp(TypePopUp.wait, Labels.DailyClosingOnProgress);
+                                    _waitPopUp.ShowEx();
+                                }), DispatcherPriority.Normal);
                                 GlobalPropertyCash.Instance().DailyClosingProgress = true;
 
                                 var _cashRt = new CashFactory(this.Dispatcher).CreateCashRt();
                                 if (_cashRt != null)
                                 {
                                     Queries.UpdateDailyClosing();
-                                    bool res = _cashRt.DailyClosing(true);
-                                    _cashRt.Close();
+                                    bool res;
+                                    try
+                                    {
+                                        res = _cashRt.DailyClosing(true);
+                                    }
+                                    finally
+                                    {
+                                        _cashRt.Close();
+                                    }
 
                                     this.Dispatcher?.Invoke(() =>
                                     {
@@ -140,7 +146,7 @@ namespace SymeLor
                                         {
                                             new PopUp(TypePopUp.warning, Labels.DailyClosingOnError).ShowEx();
                                         }
-                                    });
+                                    }, DispatcherPriority.Normal);
                                 }
                             }
                         }
@@ -155,7 +161,7 @@ namespace SymeLor
                         this.Dispatcher?.Invoke(() =>
                         {
                             _waitPopUp?.Close();
-                        });
+                        }, DispatcherPriority.Normal);
                         Thread.Sleep(1000);
                     }
                 }

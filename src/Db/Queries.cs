@@ -314,7 +314,7 @@ namespace SymeLor.Db
                 if (itemCashModel.HasAdvancedOption)
                 {
                     //Filtro Richiede Fidelity.
-                    if (itemCashModel.CashOnlyFidelity && currDoc.FidelityCode.IsNullOrEmpties() && !customerSelected)
+                    if (itemCashModel.CashOnlyFidelity && (currDoc?.FidelityCode).IsNullOrEmpties() && !customerSelected)
                     {
                         isNoPromo = true;
                     }
@@ -693,7 +693,7 @@ namespace SymeLor.Db
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                return null;
+                throw;
             }
         }
 

@@ -32,6 +32,7 @@ namespace SymeLor.Listners
         public void Stop()
         {
             _continue = false;
+            _httpListener.Stop();
         }
 
 
@@ -46,8 +47,8 @@ namespace SymeLor.Listners
 
             Task.Run(() =>
             {
-                // The flag is read only between requests, and GetContext blocks, so Stop takes
-                // effect once the next request arrives.
+                // The flag is read between requests; Stop also stops the listener, which ends the
+                // waiting GetContext.
                 while (_continue)
                 {
                     try

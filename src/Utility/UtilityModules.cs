@@ -16,7 +16,7 @@ namespace SymeLor.Utility
 {
     public static class UtilityModules
     {
-        private static int _secrets = 99;
+        private static int _secrets => Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<int>(CashSetting.AuthTokenSecret);
 
         /// <summary>
         /// Obtenção da variante atraves do discovery

@@ -82,6 +82,7 @@ namespace SymeLor.Tests
             addPromo(1, 10, DateTime.Today, DateTime.Today.AddDays(1), onlyFidelity: 1);
 
             Assert.Null(find(itemId: 10).PricePromo);
+            Assert.Null(Queries.GetItemForSell(null, 10, null, DefaultGroup, null, null, null).PricePromo);
             Assert.Equal(1.99, find(itemId: 10, doc: new DocumentsModel { FidelityCode = "2900000000017" }).PricePromo);
             Assert.Equal(1.99, find(itemId: 10, doc: new DocumentsModel { Customer = new CustomerModel { ID = 5 } }).PricePromo);
         }

@@ -271,6 +271,8 @@ namespace StandardHelper.Enum
         LuxuryStores_CediID,
         [CashSettingDescriptor("", typeof(string), SettingContext.Fidelity)]
         PrintFidelityCardCode,
+        [CashSettingDescriptor("99", typeof(int), SettingContext.Hidden)]
+        AuthTokenSecret,
 
         // The fiscal printer model, as the start-up check reads it.
         [CashSettingDescriptor("0", typeof(CashRtModel), SettingContext.Peripherals)]
