@@ -353,7 +353,7 @@ namespace SymeLor.Windows {
 		/// <summary>
 		/// Returns false and leaves the position unchanged when no non-primary screen exists.
 		/// Otherwise the first non-primary screen is used. Its position comes from the working
-		/// area, but its size comes from the full screen bounds.
+		/// area, and so does its size.
 		/// </summary>
 		public Boolean TryPositionOnSecondaryScreen() {
 			System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.AllScreens.FirstOrDefault((System.Windows.Forms.Screen s) => !s.Primary);
@@ -365,8 +365,8 @@ namespace SymeLor.Windows {
 			this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
 			this.Left = (double)screen.WorkingArea.Left;
 			this.Top = (double)screen.WorkingArea.Top;
-			this.Width = (double)screen.Bounds.Width;
-			this.Height = (double)screen.Bounds.Height;
+			this.Width = (double)screen.WorkingArea.Width;
+			this.Height = (double)screen.WorkingArea.Height;
 			return true;
 		}
 

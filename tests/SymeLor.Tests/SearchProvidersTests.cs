@@ -16,7 +16,7 @@ namespace SymeLor.Tests
         }
 
         [Fact]
-        public void ItemSearchPagesTheMatchingItemsByDescriptionWithThePriceOfTheGroup()
+        public void ItemSearchPagesTheItemsMatchingDescriptionOrCodeWithThePriceOfTheGroup()
         {
             TestDatabase.Add(
                 new VAT { ID = 1, VatValue = 22 },
@@ -33,6 +33,11 @@ namespace SymeLor.Tests
             Assert.Equal("A2", page.Single().ItemCode);
             Assert.Equal(0.5, page.Single().DefaultPrice);
             Assert.Equal("A1", provider.FetchRange(1, 1).Single().ItemCode);
+
+            // The window searches what was typed as both the description and the code.
+            var byCode = new ItemsProvider(() => new ItemsCashFilter(true, false) { Description = "b3", ItemCode = "b3", PriceGroupID = 1 });
+            Assert.Equal(1, byCode.FetchCount());
+            Assert.Equal("Birra", byCode.FetchRange(0, 50).Single().Description);
         }
 
         [Fact]

@@ -311,9 +311,9 @@ namespace SymeLor.Windows.Discovery
         {
             try
             {
-                // Cancelling always clears the selection, so a caller that sees DialogResult false
-                // never gets a customer.
-                if(DialogResult == false)  // esco senza fare nulla
+                // Cancelling or closing without confirming clears the selection, so a caller never
+                // gets a customer that was only highlighted.
+                if(DialogResult != true)  // esco senza fare nulla
                 {
                     SelectedItem = null;
                 }

@@ -343,10 +343,10 @@ namespace SymeLor.Windows.Discovery
                     {
                         IQueryable<Items> query = context.Items;
 
-                        //Filtrar pela descrição
+                        //Filtrar pela descrição ou pelo código
                         if (!filter.Description.IsNullOrEmpties())
                         {
-                            query = query.Where(w => w.Description.ToLower().Contains(filter.Description.ToLower()));
+                            query = query.Where(w => w.Description.ToLower().Contains(filter.Description.ToLower()) || w.ItemCode.ToLower().Contains(filter.ItemCode.ToLower()));
                         }
 
                         return query.Count();
@@ -383,10 +383,10 @@ namespace SymeLor.Windows.Discovery
                     {
                         IQueryable<Items> query = context.Items;
 
-                        //Filtrar pela descrição
+                        //Filtrar pela descrição ou pelo código
                         if (!filter.Description.IsNullOrEmpties())
                         {
-                            query = query.Where(w => w.Description.ToLower().Contains(filter.Description.ToLower()));
+                            query = query.Where(w => w.Description.ToLower().Contains(filter.Description.ToLower()) || w.ItemCode.ToLower().Contains(filter.ItemCode.ToLower()));
                         }
 
                         var (start, stop) = getStartAndStopVirtualization(query.Count(), filter);

@@ -248,11 +248,12 @@ namespace SymeLor.Windows.Discovery
         {
             try
             {
-                // Cancelling or closing without confirming clears SelectedItem, so the caller
+                // Cancelling or closing without confirming clears the selection, so the caller
                 // cannot read a line that was only highlighted.
-                if (this.DialogResult == false)
+                if (this.DialogResult != true)
                 {
                     SelectedItem = null;
+                    SelectedItems = new DocumentLinesModel[0];
                 }
             }
             catch (Exception ex)
