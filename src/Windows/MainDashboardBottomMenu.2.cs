@@ -202,9 +202,9 @@ namespace SymeLor.Windows
 
                     var rows = new List<string>();
                     // Operators come from both sources, so someone with cash movements but no
-                    // closed sales still gets a section. The union matches names exactly, while
-                    // the lookups below compare case-insensitively; names differing only in case
-                    // print as separate sections holding the same data.
+                    // closed sales still gets a section. The union and the lookups below match
+                    // names exactly, so names differing only in case print as separate sections,
+                    // each with its own data.
                     string[] operators = findedDocuments.Select(s => s.UpdateBy).Distinct()
                                     .Union(findedCashOperations.Select(s => s.Operator)
                                     .Distinct()).Distinct().ToArray();
@@ -216,7 +216,7 @@ namespace SymeLor.Windows
                         // FirstOrDefault is enough because the grouping above leaves at most one
                         // aggregate per exact UpdateBy; null means no sales today for this
                         // operator.
-                        var documents = findedDocuments.Where(w => w.UpdateBy.ToLower() == op.ToLower()).FirstOrDefault();
+                        var documents = findedDocuments.Where(w => w.UpdateBy == op).FirstOrDefault();
                         rows.Add($"@Operatore: {op}");
                         // The sales summary appears only when the day's total is positive; a zero
                         // or negative total prints just the operator line.
@@ -226,7 +226,7 @@ namespace SymeLor.Windows
                             if (documents.PaymentCash > 0)
                                 rows.Add($"@{"   Contanti:".PadRight(20)}{documents.PaymentCash?.ToString("0.00").PadLeft(6)}");
                             if (documents.PaymentPos > 0)
-                                rows.Add($"@{"   Elettronico:".PadRight(20)}{documents.PaymentPos?.ToString("0.00")}");
+                                rows.Add($"@{"   Elettronico:".PadRight(20)}{documents.PaymentPos?.ToString("0.00").PadLeft(6)}");
                             if (documents.PaymentTicket > 0)
                                 rows.Add($"@{"   Buoni Pasto:".PadRight(20)}{documents.PaymentTicket?.ToString("0.00").PadLeft(6)}");
                             if (documents.PaymentCoupon > 0)
@@ -239,7 +239,7 @@ namespace SymeLor.Windows
                             rows.Add($"@{"  Totale:".PadRight(20)}{documents.Total.ToString("0.00").PadLeft(6)}");
                         }
                         
-                        var cashOperations = findedCashOperations.Where(w => w.Operator.ToLower() == op.ToLower());
+                        var cashOperations = findedCashOperations.Where(w => w.Operator == op);
 
                         if (cashOperations.Any())
                         {

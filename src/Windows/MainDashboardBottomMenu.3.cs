@@ -63,8 +63,9 @@ namespace SymeLor.Windows
                     if (cash <= cc.Cash)
                     {
                         // The machine dispenses notes only when this is not an alignment-only
-                        // operation and the drawer supports full cash handling.
-                        if (!alignAutoDrowner && _iAutoCash != null)
+                        // operation, the drawer supports full cash handling and no kind below
+                        // exceeds its content (that one stops the withdrawal with nothing paid).
+                        if (!alignAutoDrowner && _iAutoCash != null && !(pos > Math.Max(cc.Pos, 0) || ticket > Math.Max(cc.Ticket, 0) || coupon > Math.Max(cc.Coupon, 0) || credit > Math.Max(cc.Credit, 0) || fidelity > Math.Max(cc.Fidelity, 0)))
                         {
                             // Verifica con le logiche del cassetto
 
@@ -72,10 +73,10 @@ namespace SymeLor.Windows
                             {
                                 CashOutRequest request = new CashOutRequest();
 
-                                // When a denomination count is available, the request lists pieces
+                                // When the counter holds any pieces, the request lists pieces
                                 // per denomination. Keys are in cents, so 500 becomes 5.00.
                                 // Otherwise the machine is asked for the total amount.
-                                if (_lastCounter.Count > 0)
+                                if (_lastCounter.Values.Any(v => v > 0))
                                 {
                                     foreach (var item in _lastCounter)
                                     {
@@ -358,7 +359,7 @@ namespace SymeLor.Windows
                                                         _waitDeposit = false;
 
 
-                                                    });
+                                                    }).Wait();
 
 
                                                 }
@@ -424,7 +425,7 @@ namespace SymeLor.Windows
                             // returns false.
                             _expectedDeposit = cash.Value;
 
-                            cashFull.UpdatePaymentEvent += new UpdatePayment(
+                            UpdatePayment onUpdate = new UpdatePayment(
                                 (amuount, inserted, rest, notDispensed) =>
                                 {
                                     _lastUpdateDeposit = DateTime.Now;
@@ -440,6 +441,7 @@ namespace SymeLor.Windows
                                     }));
 
                                 });
+                            cashFull.UpdatePaymentEvent += onUpdate;
 
                             _waitDeposit = true;
 
@@ -477,6 +479,7 @@ namespace SymeLor.Windows
 
                             if (startCashInResult.Result == false)
                             {
+                                cashFull.UpdatePaymentEvent -= onUpdate;
                                 return false;
                             }
 
@@ -487,6 +490,7 @@ namespace SymeLor.Windows
                             {
                                 await Task.Delay(200);
                             }
+                            cashFull.UpdatePaymentEvent -= onUpdate;
 
                             if (_resultCheckerDeposit == false)
                             {

@@ -414,8 +414,12 @@ namespace SymeLor.Windows
 			return dd;
 		}
 
-		private TextBox setAdditionalInfo(PopUp popUp, string defaultValue) =>
-			popUp.ControlWrapPanel.AddTextBox(Labels.Info, TextBoxDictionary.CashMove, LabelDictionary.CashMove);
+		private TextBox setAdditionalInfo(PopUp popUp, string defaultValue)
+		{
+			var txt = popUp.ControlWrapPanel.AddTextBox(Labels.Info, TextBoxDictionary.CashMove, LabelDictionary.CashMove);
+			txt.Text = defaultValue;
+			return txt;
+		}
 
 		#region invoice
 

@@ -436,9 +436,9 @@ namespace SymeLor.Windows
                         if (Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<bool>(
                             StandardHelper.Enum.CashSetting.PromoCouponBuyOneGetOneEnabled))
                         {
-                            if (preRegisterCoupon(ticketNo, minTotalToUse, minTotalToGenerateCoupon, dateFromDt, dateToDt, out string outCode))
+                            if (preRegisterCoupon(ticketNo, value, minTotalToUse, dateFromDt, dateToDt, out string outCode))
                             {
-                                printCoupon(minTotalToUse, dateFromDt, dateToDt, outCode, minTotalToGenerateCoupon, addText);
+                                printCoupon(value, dateFromDt, dateToDt, outCode, minTotalToUse, addText);
                             }
                         }
                         else
@@ -450,9 +450,9 @@ namespace SymeLor.Windows
 
                             for (int i = 0; i < numberOfCoupon; i++)
                             {
-                                if (preRegisterCoupon(ticketNo, minTotalToUse, minTotalToGenerateCoupon, dateFromDt, dateToDt, out string outCode))
+                                if (preRegisterCoupon(ticketNo, value, minTotalToUse, dateFromDt, dateToDt, out string outCode))
                                 {
-                                    printCoupon(minTotalToUse, dateFromDt, dateToDt, outCode, minTotalToGenerateCoupon, addText);
+                                    printCoupon(value, dateFromDt, dateToDt, outCode, minTotalToUse, addText);
                                 }
                             }
                         }
