@@ -464,7 +464,7 @@ namespace SymeLor.Windows
                         ParseCodePluModel res = PluHelper.ParseBarcode(code, _balances);
 
                         //Parsing eccezioni verificando tabella Barcode
-                        if (code.StartsWith("2"))
+                        if (code.StartsWith("2") && code.Length >= 7)
                         {
                             using (var context = new SymeLorEntities())
                             {

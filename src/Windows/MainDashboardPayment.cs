@@ -73,8 +73,8 @@ namespace SymeLor.Windows
                         _globalProperty.GetSetting<bool>(CashSetting.PosReceiptEnabled))
                     {
                         // The question is asked only when both terminals are enabled. With just
-                        // one enabled, posOrNormalPayment stays false and the main terminal
-                        // settings are used, even if only the receipt terminal is switched on.
+                        // one enabled, that terminal is used: posOrNormalPayment is true only when
+                        // the receipt terminal is the one switched on.
                         if (_globalProperty.GetSetting<bool>(CashSetting.PosEnabled) &&
                             _globalProperty.GetSetting<bool>(CashSetting.PosReceiptEnabled))
                         {
@@ -82,6 +82,7 @@ namespace SymeLor.Windows
                             popup.ShowEx();
                             if ((popup.DialogResult ?? false)) posOrNormalPayment = true;
                         }
+                        else posOrNormalPayment = _globalProperty.GetSetting<bool>(CashSetting.PosReceiptEnabled);
 
                         IPos pos = null;
 
@@ -162,7 +163,7 @@ namespace SymeLor.Windows
                         // Item1 reports success and Item2 carries the terminal's response data,
                         // which is stored on payments only when the charge succeeds.
                         var request = await(pos.PaymentRequest(bankit, payments.TotalCard,
-                            _globalProperty.GetSetting<string>(CashSetting.TerminalCode)));
+                            _globalProperty.GetSetting<string>(posOrNormalPayment ? CashSetting.PosReceiptSerialNumber : CashSetting.TerminalCode)));
 
                         //Chiude popup di attesa pagamento pos.
                         _popupPayment = false;
@@ -221,6 +222,9 @@ namespace SymeLor.Windows
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                // The caller closes the wait popup; the cleared flag keeps a still-queued
+                // ShowPopupWaitPosPayment from opening it after that.
+                _popupPayment = false;
                 return false;
             }
         }

@@ -112,8 +112,8 @@ namespace SymeLor.Windows
         {
             var total = itemCashModel._price;
             // A fractional quantity (weighed goods) shows the line total instead of the unit
-            // price; 1.5 % 1 is 0.5, so the total is used.
-            if (itemCashModel.Quantity % 1 > 0)
+            // price; 1.5 % 1 is 0.5 and -1.5 % 1 is -0.5, so the total is used.
+            if (itemCashModel.Quantity % 1 != 0)
                 total = itemCashModel.TotalLineVat;
 
             // Customer display rows are padded to 20 characters, description on the left and

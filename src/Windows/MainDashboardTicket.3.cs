@@ -61,7 +61,7 @@ namespace SymeLor.Windows
                         }
 
                         // Positive when units are added, negative when removed.
-                        double diff = num.Value - line.Quantity;
+                        double diff = Math.Round(num.Value - line.Quantity, 3);
 
                         if (line.Quantity > 0)//vendita
                         {
@@ -81,9 +81,10 @@ namespace SymeLor.Windows
                             bool firstOfRows = true;
                             bool dontStockChange = false;
 
-                            // Units are added one at a time so each addition can fire promotions.
-                            // The last pass tells addItemBase2 it is the final unit (i == diff).
-                            for (int i = 1; i <= diff; i++)
+                            // Units are added one at a time so each addition can fire promotions,
+                            // a fraction of a unit (weighed goods) on the last pass. That pass
+                            // tells addItemBase2 it is the final unit (i >= diff).
+                            for (int i = 1; i < diff + 1; i++)
                             {
                                 if (!item.PairTriggerModel.Any() && !item.SellPromoTriggerModel.Any())
                                 {                                    
@@ -116,12 +117,12 @@ namespace SymeLor.Windows
                                     ,SelectedVariantLineID2 = variant2s.Where(w => w.ID == line.Variant2).FirstOrDefault()
                                 };
 
-                                addItemBase2(1, item, var, line.ItemCode, null, null, false, false, i == diff, null
+                                addItemBase2(Math.Min(1, Math.Round(diff - i + 1, 3)), item, var, line.ItemCode, null, null, false, false, i >= diff, null
                                     , ref firstOfRows, ref dontStockChange, null);
                                 // Once addItemBase2 clears firstOfRows, the units still missing
                                 // are added in one call and the loop stops. Example: diff 5,
                                 // cleared at i = 1, so rest = 4.
-                                if (!firstOfRows) 
+                                if (!firstOfRows && i < diff)
                                 {
                                     var rest = diff - i;
                                     addItemBase2(rest, item, var, line.ItemCode, null, null, false, false, true, null
@@ -233,9 +234,9 @@ namespace SymeLor.Windows
                     }
                     else
                     {
-                        // Entering 0 or the unit price clears the discount, and this needs the
-                        // ManageReturnedDoc permission.
-                        if (dgt == 0 || dgt == line.UnitPrice)
+                        // Entering 0 or the line's full list amount clears the discount, and this
+                        // needs the ManageReturnedDoc permission.
+                        if (dgt == 0 || dgt == Math.Round(line.UnitPrice * line.Quantity, 2))
                         {
                             if (SymeLor.Utility.UtilityModules.CashPermissionAuth(CashPriviledge.ManageReturnedDoc))
                             {
@@ -482,10 +483,9 @@ namespace SymeLor.Windows
                 if (_currBill.TotalDiscountHeader != 0)
                 {
                     // Average VAT rate weighted by line value, used to take the VAT out of the
-                    // header discount. It divides by _currBill.Total before that is reassigned
-                    // below, so it uses the previous total.
+                    // header discount. It divides by the sum of the lines worked out above.
                     var prc = (_currBill.DocLinesModel.Sum(s => s.TotalLineVat * s.VatValue)
-                        / _currBill.Total);
+                        / tmpTotal);
                     tmpTotalNoVat -= _currBill.TotalDiscountHeader / (1 + prc);
                     tmpTotal -= _currBill.TotalDiscountHeader;
                 }

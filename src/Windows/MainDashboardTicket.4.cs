@@ -157,6 +157,14 @@ namespace SymeLor.Windows
                     var wsPasswd = GlobalPropertyCash.Instance().GetSetting<string>(CashSetting.fidelity_engine_password);
                     var coupon = await Common.ExternalFidelity.ArdWalletManager.Instance(wsUrl, wsUser, wsPasswd).ReadCode(_currBill.FidelityCode);
 
+                    // An earlier header coupon's value leaves the header discount with its code,
+                    // so accepting it again does not take it off twice.
+                    var headerCoupon = coupon.coupons?.FirstOrDefault(o => o.type == "coupon-valore" && o.code == _currBill.Coupons);
+                    if (headerCoupon != null)
+                    {
+                        updateTotalDiscountHeader(Math.Max(0, _currBill.TotalDiscountHeader - headerCoupon.value));
+                        updateTotal(true, true, false);
+                    }
                     _currBill.Coupons = null;
                     _currBill.DocLinesModel.ForEach(o =>
                     {
@@ -586,7 +594,7 @@ namespace SymeLor.Windows
 
                         // Progress events arrive off the UI thread, so the popup text is updated
                         // through the dispatcher.
-                        iAutoCash.UpdatePaymentEvent += (double amuount, double inserted, double rest, double notDispensed) =>
+                        AutomaticCashManager.UpdatePayment onUpdatePayment = (double amuount, double inserted, double rest, double notDispensed) =>
                         {
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
@@ -596,10 +604,11 @@ namespace SymeLor.Windows
                                 }
                             }));
                         };
+                        iAutoCash.UpdatePaymentEvent += onUpdatePayment;
 
                         // Any device error cancels the payment in progress. Its own failure is
                         // only logged.
-                        iAutoCash.ErrorResultEvent += (ex) =>
+                        Action<Exception> onError = (ex) =>
                         {
                             try
                             {
@@ -611,6 +620,7 @@ namespace SymeLor.Windows
                                 Logger.Error(exe);
                             }
                         };
+                        iAutoCash.ErrorResultEvent += onError;
 
 
                         Dispatcher.BeginInvoke(new Action(() =>
@@ -635,6 +645,9 @@ namespace SymeLor.Windows
                         _lblDisplayRight.Content = (payments.TotalCash - payments.Rest).ToString("0.00 €");
 
                         var resPayment = await iAutoCash.Payment(payments.TotalCash - payments.Rest);
+                        // The handlers go with this payment, so the next one adds its own.
+                        iAutoCash.UpdatePaymentEvent -= onUpdatePayment;
+                        iAutoCash.ErrorResultEvent -= onError;
 
                         _waitPopUp?.Close();
 

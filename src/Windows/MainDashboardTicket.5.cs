@@ -44,12 +44,26 @@ namespace SymeLor.Windows
         /// the ticket, settles tenders, takes the card payment, then issues the document on the
         /// fiscal unit or the plain printer. Only a non-empty ticket number lets the sale be
         /// recorded and reset. It is async void, so errors are caught and logged here, and the
-        /// finally block always clears the busy flag.
+        /// finally block clears the busy flag when this close set it.
         /// </summary>
         private async void closeDocument(bool invoice, GetDefaultNumerationDefaultResponse takeNumerationResponse)
         {
+            bool busySet = false;
             try
             {
+                // Only one close may run at a time, and it holds the busy flag from before the
+                // payment; a close refused here leaves the flag to whoever set it.
+                if (_busy)
+                {
+                    new PopUp(TypePopUp.Information, _Labels.Labels.SystemBusy, this).ShowEx();
+                    return;
+                }
+                else
+                {
+                    setBusy(true);
+                    busySet = true;
+                }
+
                 if (!checkTicket()) return;
 
                 //Colleziona la forma di pagamento
@@ -92,21 +106,10 @@ namespace SymeLor.Windows
                     if (!await automaticPayment(payments))
                         return;
 
-                // The card payment has already been taken before the busy check below. Returning
-                // on _busy therefore leaves a charged payment with no document.
                 updateDisplayFromPayment(_Labels.Labels.Total, payments.Total.ToString("0.00 €"));
                 payments.LotteryCode = _lotteryCode;
 
                 string ticketNo = null;
-                // Only one close may run at a time. setBusy(true) is reset in finally on every
-                // exit path, including the early returns.
-                if (_busy)
-                {
-                    new PopUp(TypePopUp.Information, _Labels.Labels.SystemBusy, this).ShowEx();
-                    return;
-                }
-                else setBusy(true);
-
 
                 //Se è una fattura, o uno scontrino e è attiva l'invio all'sdi.
                 if (invoice)
@@ -265,7 +268,7 @@ namespace SymeLor.Windows
             }
             finally
             {
-                setBusy(false);
+                if (busySet) setBusy(false);
             }
 
         }

@@ -42,9 +42,9 @@ namespace SymeLor.Windows
 			(double itemPri, double? itemPriDisc, bool isDiscountPrice) = calcRowPrice(itemCashModel);
 
 
-			// Items not sold by weight need a list or discount price. On failure an empty list is
-			// returned, and no row is added.
-			if (itemCashModel.SellType != SellType.Weight && itemPri == 0.0 && (itemPriDisc == null || itemPriDisc == 0.0))
+			// Items not sold by weight need a list or discount price, or a price entered at the
+			// till. On failure an empty list is returned, and no row is added.
+			if (itemCashModel.SellType != SellType.Weight && itemPri == 0.0 && (itemPriDisc == null || itemPriDisc == 0.0) && priceForItemValue <= 0.0)
 			{
 				Logger.Error("Item price configuration not valid: " +
 				             itemCashModel.ItemCode + "-" +
@@ -277,6 +277,8 @@ namespace SymeLor.Windows
 									// Units in the packs that were not scanned now must come off
 									// the bill. In the example above that is 1 * 3 - 1 = 2.
 									int quantityToRemove = promoPacks * (trigger.TriggerQuantity + 1) - (int)quantity;
+									// Scanned units beyond the packs go on the remainder line.
+									remainderQuantity = Math.Max(0, 0 - quantityToRemove);
 									// A pack costs TriggerQuantity units at list price plus
 									// DiscountPrice. It is floored at 0.01, so a pack is never
 									// free or negative.
@@ -329,7 +331,7 @@ namespace SymeLor.Windows
 											PriceGroupID = (_custPriceGroup != null
 												? _custPriceGroup.ID
 												: _currentPriceGroup.ID),
-											                              ExtraPoint = itemCashModel.ExtraPoint * itemCashModel.Take,
+											                              ExtraPoint = itemCashModel.ExtraPoint * (trigger.TriggerQuantity + 1),
 											                              _sellType = itemCashModel.SellType,
 											                              ItemDepartmentId = itemCashModel.DepartmentId
 										                              };
@@ -370,13 +372,13 @@ namespace SymeLor.Windows
 											Quantity = remainderQuantity,
 											UM = itemCashModel.UM,
 											UnitPrice = itemPri,
-											DiscountUnitPrice = 0.0,
+											DiscountUnitPrice = itemPriDisc,
 											DocLineType = DocumentLineType.SellItem,
 											VatValue = itemCashModel.VatValue,
 											PriceGroupID = (_custPriceGroup != null
 												? _custPriceGroup.ID
 												: _currentPriceGroup.ID),
-											                              ExtraPoint = itemCashModel.ExtraPoint * itemCashModel.Take,
+											                              ExtraPoint = itemCashModel.ExtraPoint * remainderQuantity,
 											                              _sellType = itemCashModel.SellType,
 											                              ItemDepartmentId = itemCashModel.DepartmentId
 										                              };
@@ -385,10 +387,8 @@ namespace SymeLor.Windows
 											Math.Round(promoLine.Quantity * promoLine._price, 2);
 										promoLine.TotalLineNoVat = Math.Round(
 											promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
-										// This discount uses the scanned quantity rather than the
-										// remainder line's own quantity.
 										promoLine.TotalDiscount =
-											Math.Round(itemPri * quantity - (double)promoLine.TotalLineVat, 2);
+											Math.Round(itemPri * promoLine.Quantity - (double)promoLine.TotalLineVat, 2);
 										lines.Add(promoLine);
 										updateDisplayFromRow(promoLine, code);
 									}
@@ -525,7 +525,7 @@ namespace SymeLor.Windows
 							}
 						}
 					}
-					else
+					else if (missingQuantity < 0)
 					{
 						DocumentLinesModel promoLine = new DocumentLinesModel
 						{
