@@ -278,7 +278,7 @@ namespace SymeLor.Windows
 									// the bill. In the example above that is 1 * 3 - 1 = 2.
 									int quantityToRemove = promoPacks * (trigger.TriggerQuantity + 1) - (int)quantity;
 									// Scanned units beyond the packs go on the remainder line.
-									remainderQuantity = Math.Max(0, 0 - quantityToRemove);
+									remainderQuantity = Math.Max(0, -quantityToRemove);
 									// A pack costs TriggerQuantity units at list price plus
 									// DiscountPrice. It is floored at 0.01, so a pack is never
 									// free or negative.
