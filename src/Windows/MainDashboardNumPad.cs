@@ -437,6 +437,7 @@ namespace SymeLor.Windows
 
         private void readOrInputItem(string code)
         {
+            var busy = _busy;
             try
             {
                 // Reads are refused when busy or when no scale data is loaded; the input queue is
@@ -739,9 +740,10 @@ namespace SymeLor.Windows
             }
             finally
             {
-                // The input is always reset, even after a successful add, an early return or an
-                // exception, so the next read starts from a clean state.
-                resetVariable();
+                // The input is reset, even after a successful add, an early return or an
+                // exception, so the next read starts from a clean state. A read refused while
+                // busy leaves the busy flag to the operation that set it.
+                if (!busy) resetVariable();
             }
         }
 
