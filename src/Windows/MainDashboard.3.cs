@@ -37,9 +37,9 @@ namespace SymeLor.Windows
                             _currBill.DocLinesModel.Remove(line);
                             removeDocumentLine(line);
                             ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
-                            for (int quantity = 1; quantity <= line.Quantity; quantity++)
+                            for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                             {
-                                foreach (DocumentLinesModel newLine in addItemBase(1d, item, selectedVariant, item.ItemCode, null, null, false, quantity == line.Quantity, isExternalWeight, 0d, null))
+                                foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                 {
                                     _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                     newLine.DataChanged();
@@ -94,11 +94,12 @@ namespace SymeLor.Windows
                                 removeDocumentLine(line);
                                 ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
                                 // Each line is re-added one unit at a time so that pricing runs
-                                // per unit and can discount some units but not others. The eighth
-                                // argument is true only for the last unit of the line.
-                                for (int quantity = 1; quantity <= line.Quantity; quantity++)
+                                // per unit and can discount some units but not others; a fractional
+                                // rest goes in last. The eighth argument is true only for the last
+                                // piece of the line.
+                                for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                 {
-                                    foreach (DocumentLinesModel newLine in addItemBase(1d, item, selectedVariant, item.ItemCode, null, null, false, quantity == line.Quantity, isExternalWeight, 0d, null))
+                                    foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                     {
                                         _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                         newLine.DataChanged();
@@ -113,9 +114,9 @@ namespace SymeLor.Windows
                                 _currBill.DocLinesModel.Remove(line);
                                 removeDocumentLine(line);
                                 ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
-                                for (int quantity = 1; quantity <= line.Quantity; quantity++)
+                                for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                 {
-                                    foreach (DocumentLinesModel newLine in addItemBase(1d, item, selectedVariant, item.ItemCode, null, null, false, quantity == line.Quantity, isExternalWeight, 0d, null))
+                                    foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                     {
                                         _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                         newLine.DataChanged();
@@ -146,7 +147,7 @@ namespace SymeLor.Windows
                     if (decreaseTotal)
                     {
                         var discountedRows = _currBill.DocLinesModel
-                            .Where(w => w.ItemId.HasValue && w.Quantity > 0d && w.DiscountUnitPrice.HasValue)
+                            .Where(w => w.ItemId.HasValue && w.Quantity > 0d && w.DiscountUnitPrice > 0d)
                             .Select(s => new { ItemID = s.ItemId.Value, Row = s })
                             .ToArray();
                         // Only the first line per item is kept, so a single line represents its
@@ -181,12 +182,12 @@ namespace SymeLor.Windows
                                     removeDocumentLine(line);
                                     ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
                                     bool changed = false;
-                                    for (int quantity = 1; quantity <= line.Quantity; quantity++)
+                                    for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                     {
                                         // The variant is taken from the removed line so that the
                                         // re-added units keep the same variant.
                                         ItemVariantSelectedModel variant = new ItemVariantSelectedModel(line);
-                                        foreach (DocumentLinesModel newLine in addItemBase(1d, item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
+                                        foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                             changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;
@@ -242,10 +243,10 @@ namespace SymeLor.Windows
                                     removeDocumentLine(line);
                                     ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
                                     bool changed = false;
-                                    for (int quantity = 1; quantity <= line.Quantity; quantity++)
+                                    for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                     {
                                         ItemVariantSelectedModel variant = new ItemVariantSelectedModel(line);
-                                        foreach (DocumentLinesModel newLine in addItemBase(1d, item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
+                                        foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                             changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;

@@ -382,8 +382,8 @@ namespace SymeLor.Windows
                         var valUnit = Common.Helper.Extention.StringExtender.ToDoubleOrNull(_currTextBoxPopUp.Text) ?? 0;
                         // The remainder is worked out in decimal to avoid binary rounding. For
                         // example, 21.00 % 7.00 = 0, which gives 3 tickets of 7.00, while 21.00 %
-                        // 8.00 leaves 5.00 and is rejected.
-                        var val = Math.Round((decimal)_currBill.PaymentTicket % (decimal)valUnit, 2);
+                        // 8.00 leaves 5.00 and is rejected. A unit value of zero is rejected too.
+                        var val = valUnit == 0 ? -1m : Math.Round((decimal)_currBill.PaymentTicket % (decimal)valUnit, 2);
 
                         // A unit value of 1 records only the type, with no ticket count.
                         if (valUnit == 1)
@@ -396,7 +396,7 @@ namespace SymeLor.Windows
                         else if (val == (decimal)0)
                         {
                             _currBill.TicketsTypeID = ticketsType.ID;
-                            _currBill.TicketsNumber = (int)((_currBill.PaymentTicket) / ((double)valUnit));
+                            _currBill.TicketsNumber = (int)Math.Round((decimal)_currBill.PaymentTicket / (decimal)valUnit);
                             _currBill.TicketSingleValue = valUnit;
                             flag = false;
                         }

@@ -37,8 +37,8 @@ namespace SymeLor.Windows
 					_custGiftCard.Content = _Labels.Labels.GiftCard + ": ***" + giftCardsModel.CardCode.Right(3) +" - " + _Labels.Labels.ResidualGiftCard + ": " + giftCardsModel.Residual.ToString("0.00 €");
 					_custGiftCard.Visibility = Visibility.Visible;
 				}
-				// Customer is dereferenced here without a null check, unlike updatePoints.
-				if (_currBill.Customer.ID > 0)
+				// A card with no customer leaves the customer label as it was.
+				if (_currBill.Customer?.ID > 0)
 				{
 					_custBill.Content = _Labels.Labels.Customer + ": " + _currBill.Customer.Customer;
 					_custBill.Visibility = Visibility.Visible;

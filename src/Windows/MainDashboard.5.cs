@@ -281,7 +281,8 @@ namespace SymeLor.Windows
             {
                 Logger.Error(exception, (int)LogCodes.ExceptionRaised,
                     "closeDocument", "E:\\Cyneren\\SymeLor\\Windows\\MainDashboardTicket.cs",3733);
-                throw exception;
+                // An async void method cannot hand the error to its caller, so it is shown here.
+                new PopUp(TypePopUp.Information, Labels.OperationFailed, this).ShowEx();
             }
         }
 
@@ -298,8 +299,8 @@ namespace SymeLor.Windows
                 {
                     var gc = response.GiftCardsModel;
                     gc.Spent += fidelityAmount;
-                    // The card is closed only when the remaining balance is exactly zero.
-                    if ((gc.Amount - gc.Spent) == 0)
+                    // The card is closed only when the remaining balance, in cents, is zero.
+                    if (gc.Residual == 0)
                         gc.Closed = true;
                     var rUpdate = this._client.EncryptedClient.Post(new AddOrUpdateGiftCardRequest(gc, true));
                     if (!rUpdate.Result)
@@ -348,7 +349,7 @@ namespace SymeLor.Windows
                         gc.Spent += fidelityAmount;
                         // For example, with Amount 50 and Spent 30, a charge of 20 leaves 0 and
                         // marks the card closed, while a charge of 25 leaves -5 and is rejected.
-                        var reaminingAmount = (gc.Amount - gc.Spent);
+                        var reaminingAmount = gc.Residual;
                         if (reaminingAmount == 0)
                             gc.Closed = true;
                         else if (reaminingAmount < 0) throw new Exception("Gift card insufficient.");
@@ -576,8 +577,8 @@ namespace SymeLor.Windows
                             using (SymeLorEntities ctx = new SymeLorEntities(true, 60))
                             {
                                 var relatedDoc = ctx.Documents.Where(w => w.DocumentLines.Any(a => a.ID == line.ReturnedOfLineID)).FirstOrDefault();
-                                returnOfTicket = relatedDoc.Code;
-                                returnOfTicketDate = relatedDoc.Date.ToDateTime();
+                                returnOfTicket = relatedDoc?.Code;
+                                returnOfTicketDate = relatedDoc?.Date.ToDateTime();
                             }
                         }
                         returned.Add(new StandardHelper.Models.SellRow()
@@ -589,7 +590,7 @@ namespace SymeLor.Windows
                             Increments = increments < 0 ? -increments : 0,
                             Price = line.TotalLineVat + increments,
                             Quantity = mul,
-                            Return = false,
+                            Return = true,
                             ReturnedTicketNo = returnOfTicket,
                             ReturnedTicketDateTime = returnOfTicketDate,
                         });

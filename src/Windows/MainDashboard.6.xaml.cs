@@ -283,7 +283,8 @@ public partial class MainDashboard : PageCashAncestral
 				}
 				if (setting.Value is DateTimePicker dateTimePicker)
 				{
-					dictionary.Add(setting.Key, SettedValue(setting.Key, dateTimePicker.Value.Value));
+					// An empty date saves as an empty string.
+					dictionary.Add(setting.Key, SettedValue(setting.Key, dateTimePicker.Value));
 					continue;
 				}
 				if (setting.Value is CheckComboBox checkComboBox && attribute.ComboboxSource == "Departments")

@@ -107,8 +107,8 @@ namespace SymeLor.Windows
                         finally
                         {
                             // The shared model is cleared once the deposit ends, whether it
-                            // succeeded, failed or threw.
-                            _withdrawalDepositModel = null;
+                            // succeeded, failed or threw, unless a newer operation replaced it.
+                            System.Threading.Interlocked.CompareExchange(ref _withdrawalDepositModel, null, model);
                         }
                     });
 
@@ -283,7 +283,11 @@ namespace SymeLor.Windows
                             else
                             { createCashWithdrawalDeposit(CynerenLabels._Labels.Labels.Deposit, TypePopUp.DepositMoneyOperation); }
                         }
+                        else
+                        { endCashOperation(model.OperationDone); }
                     }
+                    else
+                    { endCashOperation(false); }
                 });
 
                 model.MainPopUp.ShowEx();

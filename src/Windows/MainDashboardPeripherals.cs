@@ -173,8 +173,11 @@ namespace SymeLor.Windows
                             {
                                 // The startup wait popup is closed before an error popup is shown,
                                 // so the error is not left behind the wait popup.
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                                 
 
@@ -182,8 +185,11 @@ namespace SymeLor.Windows
                             // get both popups one after the other.
                             if (!pos.CheckState())
                             {
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                         }
 
@@ -208,8 +214,11 @@ namespace SymeLor.Windows
                             // including an open transaction, shows the POS error popup.
                             if (pollingResponse == null || pollingResponse.error != "no_active_transaction")
                             {
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                         }
 
@@ -224,7 +233,10 @@ namespace SymeLor.Windows
             {
                 // Any exception during the check, including a failed GdoPay polling call, is
                 // reported as an init error rather than a state error.
-                new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                Dispatcher?.Invoke(() =>
+                {
+                    new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                });
                 Logger.Error(ex);
             }
         }
@@ -256,8 +268,11 @@ namespace SymeLor.Windows
 
                         if (pos2Enabled && ipAddress2.Trim() == pos1IpAddress)
                         {
-                            _waitPopUp?.Close();
-                            new PopUp(TypePopUp.ErrorPopUp, Labels.Pos1AndPos2HaveTheSameIp, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                            Dispatcher?.Invoke(() =>
+                            {
+                                _waitPopUp?.Close();
+                                new PopUp(TypePopUp.ErrorPopUp, Labels.Pos1AndPos2HaveTheSameIp, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                            });
                             return;
                         }
 
@@ -265,15 +280,21 @@ namespace SymeLor.Windows
                         {
                             if (!pos.Init())
                             {
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                                 
 
                             if (!pos.CheckState())
                             {
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                         }
 
@@ -294,8 +315,11 @@ namespace SymeLor.Windows
 
                             if (pollingResponse == null || pollingResponse.error != "no_active_transaction")
                             {
-                                _waitPopUp?.Close();
-                                new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                Dispatcher?.Invoke(() =>
+                                {
+                                    _waitPopUp?.Close();
+                                    new PopUp(TypePopUp.ErrorPopUp, Labels.PosOnError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                                });
                             }
                         }
 
@@ -308,7 +332,10 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                Dispatcher?.Invoke(() =>
+                {
+                    new PopUp(TypePopUp.ErrorPopUp, Labels.InitPosError, this, labels: LabelDictionary.WaitPopup, windows: WindowsDictionary.PopUp).ShowEx();
+                });
                 Logger.Error(ex);
             }
         }
@@ -653,16 +680,16 @@ namespace SymeLor.Windows
 
         /// <summary>
         /// Raised when the register finishes the daily close. The closing is recorded in the
-        /// database and busy is cleared whatever the result; res only chooses between the success
-        /// and warning popups.
+        /// database and busy is cleared whatever the result; a false res or a failed record shows
+        /// the warning popup instead of the success one.
         /// </summary>
         private void cashRt_OnDailyClosed(object sender, bool res)
         {
             try
             {
-                // If this update throws, busy stays set and the wait popup stays open, because
-                // both steps come after it in the same try.
-                Db.Queries.UpdateDailyClosing();
+                // If this update throws, the closing is reported as failed, and busy is still
+                // cleared and the wait popup closed.
+                try { Db.Queries.UpdateDailyClosing(); } catch (Exception ex) { Logger.Error(ex); res = false; }
                 _busy = false;
                 Dispatcher?.Invoke(() =>
                 {
