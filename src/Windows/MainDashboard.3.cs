@@ -27,12 +27,12 @@ namespace SymeLor.Windows
                 triggerChecked = true;
                 foreach (SellPromoTriggerModel ptm in itemCashModel.PairTriggerModel)
                 {
-                    // A trigger whose item triggers itself is handled here by re-adding every line
-                    // of that item. This lets the promotion be applied again to the whole
-                    // quantity.
+                    // A trigger whose item triggers itself is handled here by re-adding every sale
+                    // line of that item; return lines stay as they are. This lets the promotion be
+                    // applied again to the whole quantity.
                     if (ptm.ItemId == ptm.TriggerItemId)
                     {
-                        foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == ptm.ItemId).ToArray())
+                        foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == ptm.ItemId && w.Quantity > 0d).ToArray())
                         {
                             _currBill.DocLinesModel.Remove(line);
                             removeDocumentLine(line);
@@ -88,7 +88,7 @@ namespace SymeLor.Windows
                         {
                             // ToArray takes a snapshot because the loop body removes and adds
                             // lines in the same collection it queries.
-                            foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == trigger.ItemId && (w.DiscountUnitPrice == 0d || !w.DiscountUnitPrice.HasValue)).ToArray())
+                            foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == trigger.ItemId && w.Quantity > 0d && (w.DiscountUnitPrice == 0d || !w.DiscountUnitPrice.HasValue)).ToArray())
                             {
                                 _currBill.DocLinesModel.Remove(line);
                                 removeDocumentLine(line);
@@ -109,7 +109,7 @@ namespace SymeLor.Windows
                         }
                         else if (rewardsDue < discountedQuantity)
                         {
-                            foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == trigger.ItemId && w.DiscountUnitPrice > 0d).ToArray())
+                            foreach (DocumentLinesModel line in _currBill.DocLinesModel.Where(w => w.ItemId == trigger.ItemId && w.Quantity > 0d && w.DiscountUnitPrice > 0d).ToArray())
                             {
                                 _currBill.DocLinesModel.Remove(line);
                                 removeDocumentLine(line);
