@@ -282,7 +282,7 @@ namespace SymeLor.Windows
                 Logger.Error(exception, (int)LogCodes.ExceptionRaised,
                     "closeDocument", "E:\\Cyneren\\SymeLor\\Windows\\MainDashboardTicket.cs",3733);
                 // An async void method cannot hand the error to its caller, so it is shown here.
-                new PopUp(TypePopUp.Information, Labels.OperationFailed, this).ShowEx();
+                new PopUp(TypePopUp.ErrorMsg, Labels.OperationFailed, this).ShowEx();
             }
         }
 
