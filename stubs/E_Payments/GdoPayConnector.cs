@@ -20,7 +20,7 @@ namespace E_Payments
         /// <summary>Pays a meal voucher amount on the terminal, which answers in cents.</summary>
         public Task<GdoPayResult> PayBpeAsync(float amount)
         {
-            var paid = Math.Round((double)amount, 2);
+            var paid = Math.Round(amount, 2);
             return Task.FromResult(new GdoPayResult { state = "Approved", amount = paid, printData = string.Join("\n", receipt("Buoni pasto elettronici", paid)) });
         }
 
