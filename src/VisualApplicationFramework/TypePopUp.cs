@@ -45,7 +45,7 @@ namespace VisualApplicationFramework
         _OK = Information,
         Message = Information,
 
-        // Warning: NotAuth is shown as Alert (MainDashboard.4.cs) and as Warning (UtilityModules),
+        // Warning: NotAuth is shown as Alert (MainDashboard) and as Warning (UtilityModules),
         // the daily-closing error as warning (App) and as WarningPopUp (MainDashboardPeripherals);
         // Exclamation and Alarm carry the same kind of notice (amount exceeded, not enough cash).
         warning = Warning,
