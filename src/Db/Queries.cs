@@ -32,17 +32,15 @@ namespace SymeLor.Db
         {
             using (var db = new SymeLorEntities())
             {
-                foreach (var spe in typeof(CashSetting).GetEnumValues().Cast<CashSetting>())
+                foreach (var setting in typeof(CashSetting).GetEnumValues().Cast<CashSetting>())
                 {
                     // Every CashSetting member must carry CashSettingDescriptorAttribute. The
                     // default value is read from it below whenever the key is missing.
-                    var spe_descriptor = spe.GetAttribute<CashSettingDescriptorAttribute>();
+                    var descriptor = setting.GetAttribute<CashSettingDescriptorAttribute>();
 
-                    if (!db.Settings.Any(w => w.SettingKey == (int)spe))
+                    if (!db.Settings.Any(w => w.SettingKey == (int)setting))
                     {
-                        string def_val = spe_descriptor.DefaultValue;
-
-                        db.Settings.SingleInsert(new Settings() { SettingKey = (int)spe, SettingValue = def_val });
+                        db.Settings.SingleInsert(new Settings() { SettingKey = (int)setting, SettingValue = descriptor.DefaultValue });
                     }
                 }
             }
@@ -205,7 +203,7 @@ namespace SymeLor.Db
                             .Include(i => i.SellPromo)
                             .Where(v => v.SellPromo.FromDateTime <= tickNow && v.SellPromo.ToDateTime >= tickNow && v.ID_Item == res.ID);
 
-                        var st = sellpromos.Select(trigger => new SellPromoTriggerModel
+                        var triggers = sellpromos.Select(trigger => new SellPromoTriggerModel
                         {
                             ItemId = trigger.ID_Item,
                             DiscountPrice = trigger.DiscountPrice,
@@ -219,14 +217,14 @@ namespace SymeLor.Db
                         // Triggers that agree on item, trigger item, quantity, discount price and
                         // group are collapsed to the first one. If two promotions define the same
                         // trigger, only one SellPromoID survives.
-                        var gst = st.GroupBy(g => new { g.ItemId, g.TriggerItemId, g.TriggerQuantity, g.DiscountPrice, g.TriggerGroupId })
+                        var distinctTriggers = triggers.GroupBy(g => new { g.ItemId, g.TriggerItemId, g.TriggerQuantity, g.DiscountPrice, g.TriggerGroupId })
                             .Select(g => g.First()) // prendo il primo
                             .ToArray();
 
-                        var sp = new List<SellPromoTriggerModel>();
-                        var st_f = new List<SellPromoTriggerModel>();
+                        var pairTriggers = new List<SellPromoTriggerModel>();
+                        var allTriggers = new List<SellPromoTriggerModel>();
 
-                        foreach (var pt in gst)
+                        foreach (var pt in distinctTriggers)
                         {
                             // A group trigger is expanded into the item IDs of that group. The
                             // copy carries no TriggerItemId or SellPromoID, only the group
@@ -235,16 +233,16 @@ namespace SymeLor.Db
                             {
                                 // A group with no lines gives an empty GroupItemIDs array, not
                                 // null.
-                                var grouped_items = db.GroupLines.AsNoTracking().Where(w => w.GroupsID == pt.TriggerGroupId).Select(s => s.ItemID).ToArray();
+                                var groupItemIds = db.GroupLines.AsNoTracking().Where(w => w.GroupsID == pt.TriggerGroupId).Select(s => s.ItemID).ToArray();
 
-                                st_f.Add(
+                                allTriggers.Add(
                                     new SellPromoTriggerModel
                                     {
                                         ItemId = pt.ItemId,
                                         DiscountPrice = pt.DiscountPrice,
                                         TriggerQuantity = pt.TriggerQuantity,
                                         TriggerValue = pt.TriggerValue,
-                                        GroupItemIDs = grouped_items,
+                                        GroupItemIDs = groupItemIds,
                                     });
                             }
                             else
@@ -254,18 +252,18 @@ namespace SymeLor.Db
                                 // general list.
                                 if (pt.ItemId == pt.TriggerItemId)
                                 {
-                                    sp.Add(pt);
-                                    st_f.Add(pt);
+                                    pairTriggers.Add(pt);
+                                    allTriggers.Add(pt);
                                 }
                                 else
                                 {
-                                    st_f.Add(pt);
+                                    allTriggers.Add(pt);
                                 }
                             }
                         }
 
-                        res.SellPromoTriggerModel = st_f.ToArray();
-                        res.PairTriggerModel = sp.ToArray();
+                        res.SellPromoTriggerModel = allTriggers.ToArray();
+                        res.PairTriggerModel = pairTriggers.ToArray();
 
                     }
 
@@ -569,9 +567,7 @@ namespace SymeLor.Db
                                 .Select(s => new { ID_Item = s.Key, Value = s.Min(m => m.TriggerValue.Value) })
                                     .AsEnumerable();
 
-                    var resset = res.ToDictionary(a => a.ID_Item, b => b.Value);
-
-                    return resset;
+                    return res.ToDictionary(a => a.ID_Item, b => b.Value);
                 }
             }
             catch (Exception ex)
@@ -713,7 +709,7 @@ namespace SymeLor.Db
                     // changed too.
                     cashOperations.Operator = user;
 
-                    switch (((int)cashOperations.OperationType).ToEnum<CashOperationType>())
+                    switch (cashOperations.OperationType.ToEnum<CashOperationType>())
                     {
                         case CashOperationType.OpenCash:
                         case CashOperationType.Withdrawal:
@@ -762,7 +758,7 @@ namespace SymeLor.Db
                         default:
                             // Any other operation type aborts the transaction, so nothing is
                             // written.
-                            throw new InvalidOperationException(string.Format("CashOperationType {0} not managed.", ((int)cashOperations.OperationType).ToEnum<CashOperationType>()));
+                            throw new InvalidOperationException(string.Format("CashOperationType {0} not managed.", cashOperations.OperationType.ToEnum<CashOperationType>()));
                     }
 
                     // The total is always recomputed from the six parts rather than adjusted. For
@@ -791,8 +787,8 @@ namespace SymeLor.Db
         public static void ClearCashCounter()
         {
             var now = DateTime.Now;
-            var now_j = now.Ticks;
-            var now_s = now.ToString("dd/MM/yyyy HH:mm:ss");
+            var nowTicks = now.Ticks;
+            var nowText = now.ToString("dd/MM/yyyy HH:mm:ss");
 
             using (var db = new SymeLorEntities())
             {
@@ -804,10 +800,10 @@ namespace SymeLor.Db
                     Pos = 0,
                     Ticket = 0,
                     Total = u.Cash,
-                    LastReset = now_j,
-                    LastResetDate = now_s,
-                    LastOperation = now_j,
-                    LastOperationDate = now_s
+                    LastReset = nowTicks,
+                    LastResetDate = nowText,
+                    LastOperation = nowTicks,
+                    LastOperationDate = nowText
                 });
 
             }
@@ -819,8 +815,8 @@ namespace SymeLor.Db
         public static void AlignAndClearCashCounter(double cash)
         {
             var now = DateTime.Now;
-            var now_j = now.Ticks;
-            var now_s = now.ToString("dd/MM/yyyy HH:mm:ss");
+            var nowTicks = now.Ticks;
+            var nowText = now.ToString("dd/MM/yyyy HH:mm:ss");
 
             using (var db = new SymeLorEntities())
             {
@@ -833,10 +829,10 @@ namespace SymeLor.Db
                     Pos = 0,
                     Ticket = 0,
                     Total = cash,
-                    LastReset = now_j,
-                    LastResetDate = now_s,
-                    LastOperation = now_j,
-                    LastOperationDate = now_s
+                    LastReset = nowTicks,
+                    LastResetDate = nowText,
+                    LastOperation = nowTicks,
+                    LastOperationDate = nowText
                 });
             }
         }
@@ -948,15 +944,15 @@ namespace SymeLor.Db
         {
             try
             {
-                List<ItemVariantLineModel> lls = new List<ItemVariantLineModel>();
-                List<ItemVariantLineModel> lls2 = new List<ItemVariantLineModel>();
+                List<ItemVariantLineModel> lines1;
+                List<ItemVariantLineModel> lines2;
 
                 using (var db = new SymeLorEntities())
                 {
-                    lls = db.ItemVariantLine.Where(w => w.ItemVariantID == itemVariant1).Select(s => new ItemVariantLineModel { ID = s.ID, ItemVariantID = s.ItemVariantID, Description = s.Description, VariantCode = s.VariantCode }).ToList();
-                    lls2 = db.ItemVariantLine.Where(w => w.ItemVariantID == itemVariant2).Select(s => new ItemVariantLineModel { ID = s.ID, ItemVariantID = s.ItemVariantID, Description = s.Description, VariantCode = s.VariantCode }).ToList();
+                    lines1 = db.ItemVariantLine.Where(w => w.ItemVariantID == itemVariant1).Select(s => new ItemVariantLineModel { ID = s.ID, ItemVariantID = s.ItemVariantID, Description = s.Description, VariantCode = s.VariantCode }).ToList();
+                    lines2 = db.ItemVariantLine.Where(w => w.ItemVariantID == itemVariant2).Select(s => new ItemVariantLineModel { ID = s.ID, ItemVariantID = s.ItemVariantID, Description = s.Description, VariantCode = s.VariantCode }).ToList();
 
-                    return (lls, lls2);
+                    return (lines1, lines2);
 
                 }
             }
