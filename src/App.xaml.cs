@@ -121,18 +121,18 @@ namespace SymeLor
                                 }), DispatcherPriority.Normal);
                                 GlobalPropertyCash.Instance().DailyClosingProgress = true;
 
-                                var _cashRt = new CashFactory(this.Dispatcher).CreateCashRt();
-                                if (_cashRt != null)
+                                var cashRt = new CashFactory(this.Dispatcher).CreateCashRt();
+                                if (cashRt != null)
                                 {
                                     Queries.UpdateDailyClosing();
                                     bool res;
                                     try
                                     {
-                                        res = _cashRt.DailyClosing(true);
+                                        res = cashRt.DailyClosing(true);
                                     }
                                     finally
                                     {
-                                        _cashRt.Close();
+                                        cashRt.Close();
                                     }
 
                                     this.Dispatcher?.Invoke(() =>
@@ -175,13 +175,13 @@ namespace SymeLor
             var updateCheckerDir = $"{AppDomain.CurrentDomain.BaseDirectory.Trim().Substring(0, 1)}:\\Cyneren\\CynerenUpdateChecker";
             Directory.CreateDirectory(updateCheckerDir);
 
-            var fl = JsonSerializer.SerializeToString(new ServiceUpdateModel()
+            var updateConfig = JsonSerializer.SerializeToString(new ServiceUpdateModel()
             {
                 Directory = GlobalPropertyCash.Instance().CashBasePath,
                 CynerenAppType = CynerenAppType.Cash,
                 Version = GlobalPropertyCash.Instance().CashVersion
             });
-            File.WriteAllText($"{updateCheckerDir}\\{CynerenAppType.Cash}.cynerenCfg", fl);
+            File.WriteAllText($"{updateCheckerDir}\\{CynerenAppType.Cash}.cynerenCfg", updateConfig);
         }
 
         private bool tryLogin(string user, string password)

@@ -36,8 +36,8 @@ namespace CashRt
                         cash = new DitronWecStream(cashRtPort, cashRtBaudrate);
                         break;
                     case CashRtModel.Epson:
-                        var ep = new EpsonRT(cashRtPort, EpsonModel.TM_T88V, true);
-                        ep.InitConfig();
+                        var epson = new EpsonRT(cashRtPort, EpsonModel.TM_T88V, true);
+                        epson.InitConfig();
                         // With a null dispatcher the Epson init never runs, so cash stays null and
                         // null is returned. Invoke blocks until Init finishes, so cash is set
                         // before the null check below.
@@ -47,10 +47,9 @@ namespace CashRt
                             {
                                 // A false result or an exception leaves cash null; exceptions are
                                 // logged, not rethrown.
-                                var init = ep.Init(withCashDrawer);
-                                if (init)
+                                if (epson.Init(withCashDrawer))
                                 {
-                                    cash = ep;
+                                    cash = epson;
                                 }
                             }
                             catch (Exception ex)

@@ -73,7 +73,6 @@ namespace SymeLor.Listners
             {
                 try
                 {
-                    var req = context.Request;
                     byte[] content = Encoding.UTF8.GetBytes($"Message Content");
                     // The length must be set before the first write, because headers are sent with
                     // it.

@@ -38,9 +38,7 @@ namespace SymeLor.Utility
                 return result;
             }
 
-            var variantLines1 = new List<Common.Model.ItemVariantLineModel>();
-            var variantLines2 = new List<Common.Model.ItemVariantLineModel>();
-            (variantLines1, variantLines2) = Queries.GetItemVariantLines(item.Variant1.Value, item.Variant2);
+            var (variantLines1, variantLines2) = Queries.GetItemVariantLines(item.Variant1.Value, item.Variant2);
 
             var discovery1 = new DiscoveryItemVariant(variantLines1, System.Windows.Controls.SelectionMode.Single, null);
             if (discovery1.ShowEx() != true)
@@ -121,8 +119,8 @@ namespace SymeLor.Utility
             {
                 try
                 {
-                    var pp = new PopUp(TypePopUp.Warning, Labels.NotAuth, null);
-                    pp.ShowEx();
+                    var popUp = new PopUp(TypePopUp.Warning, Labels.NotAuth, null);
+                    popUp.ShowEx();
                 }
                 catch
                 {
