@@ -12,7 +12,7 @@ namespace SymeLor.Classes
     public class ButtonMenu : Button
     {
 
-        public Label Labels { get; set; }
+        public Label Label { get; set; }
         public TextBlock TextBlock { get; set; }
         public Image Image { get; set; }
 
@@ -20,25 +20,25 @@ namespace SymeLor.Classes
         private DockPanel Panel { get; set; }
 
 
-        public ButtonMenu(string labels, byte[] img)
+        public ButtonMenu(string caption, byte[] img)
         {
-            init(labels, ImageHelper.ToBitmapImage(img));
+            init(caption, ImageHelper.ToBitmapImage(img));
         }
 
-        public ButtonMenu(string labels, System.Drawing.Bitmap img)
+        public ButtonMenu(string caption, System.Drawing.Bitmap img)
         {
-            init(labels, ImageHelper.ToBitmapImage(img));
+            init(caption, ImageHelper.ToBitmapImage(img));
         }
 
         /// <summary>
         /// Both constructors funnel here after turning their image source into a BitmapImage.
         /// </summary>
-        private void init(string labels, System.Windows.Media.Imaging.BitmapImage img)
+        private void init(string caption, System.Windows.Media.Imaging.BitmapImage img)
         {
 
             TextBlock = new TextBlock
             {
-                Text = labels,
+                Text = caption,
                 Foreground = Brushes.White,
                 FontSize = 16,
                 FontWeight = FontWeights.DemiBold,
@@ -46,7 +46,7 @@ namespace SymeLor.Classes
                 TextAlignment = TextAlignment.Center,
             };
 
-            Labels = new Label()
+            Label = new Label()
             {
                 Content = TextBlock,
                 Padding = new Thickness(5, 5, 5, 5),
@@ -69,8 +69,8 @@ namespace SymeLor.Classes
             };
             // The label is docked to the bottom before the image is added, so the image, as the
             // last child, fills the remaining space.
-            Panel.Children.Add(Labels);
-            DockPanel.SetDock(Labels, Dock.Bottom);
+            Panel.Children.Add(Label);
+            DockPanel.SetDock(Label, Dock.Bottom);
             Panel.Children.Add(Image);
 
             Border = new Border() {

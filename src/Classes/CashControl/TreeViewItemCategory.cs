@@ -40,7 +40,7 @@ namespace SymeLor.Classes.CashControl
             StackPanel.Children.Add(Label);
             Header = StackPanel;
 
-            this.Style = (Style)CiD.GetStyle(TreeViewItemDictionary.TreeViewItemClasic.ToString());
+            this.Style = CiD.GetStyle(TreeViewItemDictionary.TreeViewItemClasic.ToString());
             this.Name = "_fieldKey";
             StackPanel.Style = CiD.GetStyle("StackPanelItemTreeCategory");
             Image.Style = CiD.GetStyle("ImageItemTreeCategory");

@@ -78,7 +78,7 @@ namespace Common.Model
             set
             {
                 _cashValidityPeriods = value;
-                CashValidityPeriodsInterval = getValidityPeriodsInteval(value);
+                CashValidityPeriodsInterval = getValidityPeriodsInterval(value);
             }
         }
 
@@ -102,7 +102,7 @@ namespace Common.Model
             Image = new BitmapImage();
         }
 
-        private ValidityPeriodsInterval[] getValidityPeriodsInteval(string validityPeriods)
+        private ValidityPeriodsInterval[] getValidityPeriodsInterval(string validityPeriods)
         {
             try
             {
