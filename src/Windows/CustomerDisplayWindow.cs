@@ -239,7 +239,7 @@ namespace SymeLor.Windows {
 			ResizedView.AddElementFont(lblScreensaverBrand, StandardHelper.Enum.FontSize.XS, true);
 			GlobalPropertyCash gpCash = GlobalPropertyCash.Instance();
 			this._screensaverEnabled = gpCash.GetSetting<bool>(CashSetting.CD_scrsvr_enabled);
-			int num = gpCash.GetSetting<int>(CashSetting.CD_scrsvr_inactivity_secs);
+			int inactivitySeconds = gpCash.GetSetting<int>(CashSetting.CD_scrsvr_inactivity_secs);
 			this._clockTimer = new DispatcherTimer {
 				Interval = TimeSpan.FromSeconds(1.0)
 			};
@@ -252,7 +252,7 @@ namespace SymeLor.Windows {
 			this._clockTimer.Start();
 			if(this._screensaverEnabled) {
 				this._screensaverTimer = new DispatcherTimer {
-					Interval = TimeSpan.FromSeconds((double)Math.Max(1, num))
+					Interval = TimeSpan.FromSeconds((double)Math.Max(1, inactivitySeconds))
 				};
 				this._screensaverTimer.Tick += delegate(object s, EventArgs e) {
 					this.showScreensaver();
@@ -263,10 +263,7 @@ namespace SymeLor.Windows {
 			// closed window. The screensaver timer exists only when the screensaver is enabled.
 			this.Closed += delegate(object s, EventArgs e) {
 				this._clockTimer.Stop();
-				DispatcherTimer screensaverTimer = this._screensaverTimer;
-				if(screensaverTimer != null) {
-					screensaverTimer.Stop();
-				}
+				this._screensaverTimer?.Stop();
 			};
 			// This must stay last, because it uses the item list, the total labels and, when
 			// enabled, the screensaver timer, which are all assigned above. It starts the window
@@ -314,14 +311,8 @@ namespace SymeLor.Windows {
 		/// </summary>
 		private void hideScreensaver() {
 			this._screensaverOverlay.Visibility = Visibility.Hidden;
-			DispatcherTimer screensaverTimer = this._screensaverTimer;
-			if(screensaverTimer != null) {
-				screensaverTimer.Stop();
-			}
-			DispatcherTimer screensaverTimer2 = this._screensaverTimer;
-			if(screensaverTimer2 != null) {
-				screensaverTimer2.Start();
-			}
+			this._screensaverTimer?.Stop();
+			this._screensaverTimer?.Start();
 		}
 
 		/// <summary>
@@ -363,10 +354,10 @@ namespace SymeLor.Windows {
 			// Manual startup location is needed, otherwise Left and Top would be ignored when the
 			// window is shown.
 			this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
-			this.Left = (double)screen.WorkingArea.Left;
-			this.Top = (double)screen.WorkingArea.Top;
-			this.Width = (double)screen.WorkingArea.Width;
-			this.Height = (double)screen.WorkingArea.Height;
+			this.Left = screen.WorkingArea.Left;
+			this.Top = screen.WorkingArea.Top;
+			this.Width = screen.WorkingArea.Width;
+			this.Height = screen.WorkingArea.Height;
 			return true;
 		}
 
