@@ -21,6 +21,7 @@ using Common.Helper.Extention;
 using Common.Enum;
 using System.Windows.Documents;
 using ServiceStack;
+using StandardHelper.ExceptionH;
 
 namespace SymeLor.Windows.Discovery
 {
@@ -81,7 +82,7 @@ namespace SymeLor.Windows.Discovery
             _btnAddNewClient = CiD.AddButton(_filterPanel, _Labels.Labels.Add_Img.ToBitmap(), LabelDictionary.ADD_ARTICLE, ButtonDictionary.ADD_CLIENT);
             _btnAddNewClient.Click += BtnAddNewClient_Click;
 
-            Closing += discoveryItem_Closing;
+            Closing += discoveryCustomer_Closing;
             Loaded += onLoaded;
 
             Button_Cancel.FontSize = ResizedView.FontM;
@@ -107,13 +108,13 @@ namespace SymeLor.Windows.Discovery
             // on the grid's scroll viewer.
             Scrolling = false;
 
-            ScrollViewer st = GetScrollViewer(_virtualNavigator.DataGrid);
-            if (st == null)
+            ScrollViewer scrollViewer = GetScrollViewer(_virtualNavigator.DataGrid);
+            if (scrollViewer == null)
                 return;
 
-            if (st.IsMouseOver)
+            if (scrollViewer.IsMouseOver)
             {
-                CurrScroll = st;
+                CurrScroll = scrollViewer;
             }
             else
                 CurrScroll = null;
@@ -307,7 +308,7 @@ namespace SymeLor.Windows.Discovery
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void discoveryItem_Closing(object sender, CancelEventArgs e)
+        void discoveryCustomer_Closing(object sender, CancelEventArgs e)
         {
             try
             {
@@ -320,7 +321,7 @@ namespace SymeLor.Windows.Discovery
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
                 DialogResult = false;
             }
         }
@@ -410,7 +411,7 @@ namespace SymeLor.Windows.Discovery
             catch (Exception ex)
             {
                 // On a database error the list shows as empty instead of the dialog failing.
-                Logger.DebugError(ex, 1000);
+                Logger.DebugError(ex, (int)LogCodes.ExceptionRaised);
                 return 0;
             }
         }
@@ -474,22 +475,16 @@ namespace SymeLor.Windows.Discovery
                         }
                         // get virtual start and stop
                         var (start, stop) = getStartAndStopVirtualization(query.Count(), localFilter);
-                        int startLocal = start;
-                        int countLocal = stop - startLocal;
                         // Ordering by name has to come before Skip and Take, otherwise the pages
                         // would not follow one another in a stable order.
-                        var res = query.OrderBy(o => o.Customer).Skip(startLocal).Take(countLocal).ToList();
-
-
-
-                        return res.ToList();
+                        return query.OrderBy(o => o.Customer).Skip(start).Take(stop - start).ToList();
                     }
                 }
                 return new List<CustomerModel>();
             }
             catch (Exception ex)
             {
-                Logger.DebugError(ex, 1000);
+                Logger.DebugError(ex, (int)LogCodes.ExceptionRaised);
                 return new List<CustomerModel>();
             }
         }
@@ -509,7 +504,7 @@ namespace SymeLor.Windows.Discovery
             stop = start + filter.ItemsPerPage;
 
             // Clamping stop to the total keeps Take from asking for more rows than exist; if start
-            // is already past the total, countLocal turns negative.
+            // is already past the total, the Take count turns negative.
             if (stop > count)
                 stop = count;
 

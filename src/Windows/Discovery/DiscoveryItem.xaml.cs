@@ -177,22 +177,22 @@ namespace SymeLor.Windows.Discovery
         //Função para obter o Filtro (filtro esse que está na Caixa de texto, vinculada a proriedade filter)
         private GenericFilter? _getFilter()
         {
-            string? s = null;
+            string? searchText = null;
             Dispatcher.Invoke(() =>
             {
                 //Filtro da pesquisa para procurar os artigos
                 if (Filter != null && !Filter.Text.IsNullOrEmpties())
                 {
-                    s = Filter.Text.ToLower();
+                    searchText = Filter.Text.ToLower();
                 }
             });
 
             var filter = new ItemsCashFilter(true, false)
             {
                 //Obter apenas os artigos com "tal" descrição
-                Description = s,
+                Description = searchText,
                 //Código do Artigo
-                ItemCode = s,
+                ItemCode = searchText,
                 //ID da PriceGroup
                 PriceGroupID = _pricegroupId,
             };

@@ -76,7 +76,7 @@ namespace SymeLor.Windows.Discovery
             Filter.PreviewKeyDown += filterPreviewKeyDown;
 
             //Fechar a janela
-            Closing += DiscoveryItem_Closing;
+            Closing += DiscoveryItemVariant_Closing;
 
             Button_Cancel.FontSize = ResizedView.FontM;
             Button_Select.FontSize = ResizedView.FontM;
@@ -154,7 +154,7 @@ namespace SymeLor.Windows.Discovery
             }
         }
 
-        private void DiscoveryItem_Closing(object sender, CancelEventArgs e)
+        private void DiscoveryItemVariant_Closing(object sender, CancelEventArgs e)
         {
             try
             {

@@ -19,6 +19,7 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using Common.Model.Filter;
 using System.Windows.Controls.Primitives;
+using StandardHelper.ExceptionH;
 
 
 namespace SymeLor.Windows.Discovery
@@ -55,7 +56,7 @@ namespace SymeLor.Windows.Discovery
             Filter.KeyUp += filter_KeyUp;
             Button_Search.Click += button_Search_Click;
             Button_Search.Visibility = Visibility.Collapsed;
-            this.Closing += discoveryItem_Closing;
+            this.Closing += discoveryTicket_Closing;
             this.Loaded += onLoaded;
             Button_Cancel.FontSize = ResizedView.FontM;
             Button_Select.FontSize = ResizedView.FontM;
@@ -189,14 +190,14 @@ namespace SymeLor.Windows.Discovery
         private void virtualNavigator_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             this.SelectedItem = null;
-            DataGrid g = sender as DataGrid;
+            DataGrid dataGrid = sender as DataGrid;
 
-            if (g != null)
+            if (dataGrid != null)
             {
-                DocumentLinesModel o = g.SelectedItem as DocumentLinesModel;
-                if (o != null)
+                DocumentLinesModel line = dataGrid.SelectedItem as DocumentLinesModel;
+                if (line != null)
                 {
-                    this.SelectedItem = o;
+                    this.SelectedItem = line;
                     this.DialogResult = true;
                     this.Close();
                 }
@@ -205,14 +206,14 @@ namespace SymeLor.Windows.Discovery
         private void virtualNavigator_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             this.SelectedItem = null;
-            DataGrid g = sender as DataGrid;
+            DataGrid dataGrid = sender as DataGrid;
 
-            if (g != null)
+            if (dataGrid != null)
             {
-                DocumentLinesModel o = g.SelectedItem as DocumentLinesModel;
-                if (o != null)
+                DocumentLinesModel line = dataGrid.SelectedItem as DocumentLinesModel;
+                if (line != null)
                 {
-                    this.SelectedItem = o;
+                    this.SelectedItem = line;
                 }
             }
         }
@@ -244,7 +245,7 @@ namespace SymeLor.Windows.Discovery
                 e.Handled = true;
             }
         }
-        private void discoveryItem_Closing(object sender, CancelEventArgs e)
+        private void discoveryTicket_Closing(object sender, CancelEventArgs e)
         {
             try
             {
@@ -258,7 +259,7 @@ namespace SymeLor.Windows.Discovery
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
                 this.DialogResult = false;
             }
         }
@@ -323,7 +324,7 @@ namespace SymeLor.Windows.Discovery
             }
             catch (Exception ex)
             {
-                Logger.DebugError(ex, 1000);
+                Logger.DebugError(ex, (int)LogCodes.ExceptionRaised);
                 return 0;
             }
         }
@@ -368,7 +369,7 @@ namespace SymeLor.Windows.Discovery
             }
             catch (Exception ex)
             {
-                Logger.DebugError(ex, 1000);
+                Logger.DebugError(ex, (int)LogCodes.ExceptionRaised);
                 return new List<DocumentLinesModel>();
             }
         }
