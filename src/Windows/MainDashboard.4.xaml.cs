@@ -277,9 +277,9 @@ namespace SymeLor.Windows
 
 			_lblTotal = createRowTotal(grid, row++);
 			_lblTotalDiscount = createRowDiscount(grid, row++);
-			_lblSunken = createRowTotal2(grid, row++);
-			_lblRest = createRowTotal3(grid, row++);
-			createRowCloseTicket2(grid, row++);
+			_lblSunken = createRowSunken(grid, row++);
+			_lblRest = createRowRest(grid, row++);
+			createRowClearAndBill(grid, row++);
 		}
 
 		/// <summary>

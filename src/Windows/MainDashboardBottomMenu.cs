@@ -30,7 +30,7 @@ namespace SymeLor.Windows
         /// value label. The caller sets that label's Content, which is shown with the currency
         /// string format.
         /// </summary>
-        private Label createRowTotal2(Grid grid, int row)
+        private Label createRowSunken(Grid grid, int row)
         {
             // The border spans all 6 columns and is added before the labels, so it sits beneath
             // them as the row background.
@@ -84,10 +84,10 @@ namespace SymeLor.Windows
         }
 
         /// <summary>
-        /// Same layout as createRowTotal2, but the caption reads "Rest". The returned label is the
+        /// Same layout as createRowSunken, but the caption reads "Rest". The returned label is the
         /// one the caller fills with the amount.
         /// </summary>
-        private Label createRowTotal3(Grid grid, int row)
+        private Label createRowRest(Grid grid, int row)
         {
             Border border = new Border()
             {
@@ -138,7 +138,7 @@ namespace SymeLor.Windows
         /// Splits the row in half: Clear takes columns 0 to 2 and Bill takes columns 3 to 5, on the
         /// same dark background.
         /// </summary>
-        private void createRowCloseTicket2(Grid grid, int row)
+        private void createRowClearAndBill(Grid grid, int row)
         {
             Border border = new Border()
             {
