@@ -363,7 +363,7 @@ namespace SymeLor.Windows
         {
             try
             {
-                var messageDictionay = MessageDictonaryManager.Instance(); //carico i message dictionary
+                MessageDictonaryManager.Instance(); //carico i message dictionary
                 using (var mngNerp = new SymeLorEntities(true, 60))
                 {
                      

@@ -484,8 +484,7 @@ namespace SymeLor.Windows
                 code = Common.Helper.EanHelper.EanNum(code);
                 using (DbCashManager.SymeLorEntities nerp = new DbCashManager.SymeLorEntities(true, 60))
                 {
-                    var t = nerp.CouponsToSend;
-                    t.SingleInsert(new DbCashManager.CouponsToSend()
+                    nerp.CouponsToSend.SingleInsert(new DbCashManager.CouponsToSend()
                     {
                         Code = code,
                         CreationDate = DateTime.Now.Ticks,

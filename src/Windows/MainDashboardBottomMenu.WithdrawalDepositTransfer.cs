@@ -69,7 +69,7 @@ namespace SymeLor.Windows
                         {
                             // Verifica con le logiche del cassetto
 
-                            if (_iAutoCash as IAutomaticCashFull is IAutomaticCashFull cashFull)
+                            if (_iAutoCash is IAutomaticCashFull cashFull)
                             {
                                 CashOutRequest request = new CashOutRequest();
 
@@ -293,7 +293,7 @@ namespace SymeLor.Windows
                     try
                     {
 
-                        if (_iAutoCash as IAutomaticCashFull is IAutomaticCashFull cashFull)
+                        if (_iAutoCash is IAutomaticCashFull cashFull)
                         {
                             // Polls every 400 ms until the deposit is confirmed, cancelled or
                             // aborted from the popup.
@@ -417,9 +417,7 @@ namespace SymeLor.Windows
                 {
                     if (_iAutoCash != null)
                     {
-                        IAutomaticCash iAc = _iAutoCash;
-
-                        if (iAc as IAutomaticCashFull is IAutomaticCashFull cashFull)
+                        if (_iAutoCash is IAutomaticCashFull cashFull)
                         {
                             // Throws if cash is null. The outer catch then logs the error and
                             // returns false.

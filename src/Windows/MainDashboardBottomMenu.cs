@@ -416,14 +416,14 @@ namespace SymeLor.Windows
             try
             {
                 _selectAccPopUp = new PopUp(TypePopUp.Operator, Labels.SelectAccount, this, TextBlockDictionary.PopUpAsk, LabelDictionary.PopUp, WindowsDictionary.CashMain);
-                ((PopUpAncestral)_selectAccPopUp).MainBorder.Style = CiD.GetStyle(BorderDictionary.CashPopUpAccount.ToString());
+                _selectAccPopUp.MainBorder.Style = CiD.GetStyle(BorderDictionary.CashPopUpAccount.ToString());
 
-                ((PopUpAncestral)_selectAccPopUp).ControlWrapPanel.Orientation = System.Windows.Controls.Orientation.Vertical;
-                ((PopUpAncestral)_selectAccPopUp).ControlWrapPanel.Margin = new Thickness(50);
+                _selectAccPopUp.ControlWrapPanel.Orientation = System.Windows.Controls.Orientation.Vertical;
+                _selectAccPopUp.ControlWrapPanel.Margin = new Thickness(50);
                 ResizedView.UpdatePopUp(_selectAccPopUp);
 
-                var stack = CiD.AddStackPanel(((PopUpAncestral)_selectAccPopUp).ControlWrapPanel, StackPanelDictionary.CashRowButtons);
-                var stack2 = CiD.AddStackPanel(((PopUpAncestral)_selectAccPopUp).ControlWrapPanel, StackPanelDictionary.CashRowButtons);
+                var stack = CiD.AddStackPanel(_selectAccPopUp.ControlWrapPanel, StackPanelDictionary.CashRowButtons);
+                var stack2 = CiD.AddStackPanel(_selectAccPopUp.ControlWrapPanel, StackPanelDictionary.CashRowButtons);
 
 
                 byte[] imageBitmap = null;
