@@ -9,6 +9,7 @@ using Common.Helper;
 using Common.ExternalFidelity;
 using Common.Helper.Extention;
 using Common.Service.ServiceModel.GiftCard;
+using StandardHelper.ExceptionH;
 
 namespace SymeLor.Windows
 {
@@ -90,7 +91,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -217,7 +218,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -238,7 +239,7 @@ namespace SymeLor.Windows
             }
             catch(Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
                 this.alert(Labels.Error, true);
             }
         }
@@ -414,7 +415,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -462,7 +463,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using VisualApplicationFramework;
 using StandardHelper.Models;
 using Common.Helper.Extention;
+using StandardHelper.ExceptionH;
 
 namespace SymeLor.Windows
 {
@@ -210,7 +211,7 @@ namespace SymeLor.Windows
                             catch (Exception ex)
                             {
                                 new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceConfirmError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
-                                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                             }
 
 
@@ -237,7 +238,7 @@ namespace SymeLor.Windows
                                     {
                                         new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceXMLGenerationError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
                                     });
-                                    Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                                    Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                                 }
                             });
                         }
@@ -247,7 +248,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceGenerationError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
             }
         }
@@ -298,7 +299,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 return null;
             }
         }
@@ -329,7 +330,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
@@ -462,7 +463,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
@@ -501,7 +502,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 return false;
             }
         }
@@ -569,7 +570,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
