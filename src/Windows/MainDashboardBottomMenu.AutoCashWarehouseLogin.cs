@@ -43,9 +43,9 @@ namespace SymeLor.Windows
                 {
                     if (_iAutoCash is AutomaticCashManager.IAutomaticCashFull auto)
                     {
-                        var Popup = new PopUp(TypePopUp.Info, NerpLabels._Labels.Labels.CollectOnlyExcedeed, this);
-                        Popup.ShowEx();
-                        var collectOnlyExceeded = !Popup.DialogResult.GetValueOrDefault();
+                        var collectModePopUp = new PopUp(TypePopUp.Info, NerpLabels._Labels.Labels.CollectOnlyExcedeed, this);
+                        collectModePopUp.ShowEx();
+                        var collectOnlyExceeded = !collectModePopUp.DialogResult.GetValueOrDefault();
 
                         var result = await auto.Collect(collectOnlyExceeded);
                         if (result.Result)
@@ -155,7 +155,7 @@ namespace SymeLor.Windows
                 Common.Helper.Logger.Error(ex);
             }
         }
-        private void closeWareouseMovement(Common.Model.NumerationsModel numerationsModel)
+        private void closeWarehouseMovement(Common.Model.NumerationsModel numerationsModel)
         {
             // FAI UN DOCUMENTO DI MOVIMENTAZIONE 
 
@@ -175,7 +175,7 @@ namespace SymeLor.Windows
                 // crea la stampa scontrino
                 var selRow = GetSellRow(_currBill);
                 var payments = GetPayments(_currBill);
-                var info2 = new List<string>()
+                var movementInfo = new List<string>()
                 {
                     "--",
                     "Variazione di magazzino:",
@@ -184,11 +184,11 @@ namespace SymeLor.Windows
                     "["+info+"] Operatore: " + user + " ",
                     "--",
                 };
-                payments.EndStrings = payments.EndStrings.Concat((info2)).ToArray();
+                payments.EndStrings = payments.EndStrings.Concat((movementInfo)).ToArray();
 
                 var fromDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
 
-                var req = _client.EncryptedClient.Post(new GetDocumentsRequest(new DocumentsFilter(true, Common.Enum.DocumentType.Storage, false, false)
+                var documentsResponse = _client.EncryptedClient.Post(new GetDocumentsRequest(new DocumentsFilter(true, Common.Enum.DocumentType.Storage, false, false)
                 {
                     FromDate = fromDate,
                     ToDate = fromDate.AddMonths(1),
@@ -198,17 +198,17 @@ namespace SymeLor.Windows
                     WithLine = true
                 }));
                 Common.Model.DocumentsModel newdoc;
-                if (req.Result && req.DocumentsModels.Any())
+                if (documentsResponse.Result && documentsResponse.DocumentsModels.Any())
                 {
-                    newdoc = req.DocumentsModels.First();
+                    newdoc = documentsResponse.DocumentsModels.First();
                     newdoc.UpdateBy = user;
                     newdoc.UpdateDate = date;
                 }
                 else
                 {
                     var numReg = _client.EncryptedClient.Post(new TakeNumerationRequest(numerationsModel, true));
-                    var warhouseReq = _client.EncryptedClient.Post(new GetDefaultWarehouseRequest());
-                    if (!numReg.Result || !warhouseReq.Result || warhouseReq.WarehouseID == null)
+                    var warehouseResponse = _client.EncryptedClient.Post(new GetDefaultWarehouseRequest());
+                    if (!numReg.Result || !warehouseResponse.Result || warehouseResponse.WarehouseID == null)
                     {
                         new PopUp(TypePopUp.InfoChiudi, NerpLabels._Labels.Labels.OperationFailed, this).ShowEx();
                         return;
@@ -218,7 +218,7 @@ namespace SymeLor.Windows
                         DocumentCode = numReg.NumerationsModel.GetNumerationCode(),
                         NumerationID = numReg.NumerationsModel.ID,
                         Date = DateTime.Now.Date,
-                        _warehouseId = (long)warhouseReq.WarehouseID,
+                        _warehouseId = (long)warehouseResponse.WarehouseID,
                         CreatedBy = user,
                         CreationDate = date,
                         UpdateBy = user,

@@ -175,8 +175,8 @@ namespace SymeLor.Windows
                         // the sum of MinTotal of the coupons already applied. For example, a bill
                         // of 30 with coupons of MinTotal 20 and 15 already applied gives 35, so a
                         // new coupon with MinTotal 32 is accepted.
-                        double totalT = _currBill.CouponsList.Select(s => s.MinTotal).Sum();
-                        total = total > totalT ? total : totalT;
+                        double appliedCouponsMinTotal = _currBill.CouponsList.Select(s => s.MinTotal).Sum();
+                        total = total > appliedCouponsMinTotal ? total : appliedCouponsMinTotal;
                         if (total < aCoupon.MinTotal)
                         {
                             var  pu = new PopUp(    TypePopUp.Information,
@@ -189,18 +189,18 @@ namespace SymeLor.Windows
                         }
                         // This setting decides whether the coupon lowers the bill as a header
                         // discount or counts as a coupon payment against the unchanged total.
-                        var be = GlobalPropertyCash.Instance().GetSetting<bool>(CashSetting.BeDiscount);
+                        var beDiscount = GlobalPropertyCash.Instance().GetSetting<bool>(CashSetting.BeDiscount);
                         // The discount is capped at what is still to pay. With TotalToPaid 12 and
                         // ValueRemaining 20 it gives 12, and with TotalToPaid 25 it gives 20. A
                         // null TotalToPaid makes the comparison false and yields 0.
-                        var d = _currBill.TotalToPaid > aCoupon.ValueRemaining ? aCoupon.ValueRemaining : _currBill.TotalToPaid ?? 0;
-                        if (!be)
+                        var couponAmount = _currBill.TotalToPaid > aCoupon.ValueRemaining ? aCoupon.ValueRemaining : _currBill.TotalToPaid ?? 0;
+                        if (!beDiscount)
                         {
-                            _currBill.PaymentCoupon = (_currBill.PaymentCoupon ?? 0) + d;
+                            _currBill.PaymentCoupon = (_currBill.PaymentCoupon ?? 0) + couponAmount;
                         }
                         else
                         {
-                            updateTotalDiscountHeader(_currBill.TotalDiscountHeader + d);
+                            updateTotalDiscountHeader(_currBill.TotalDiscountHeader + couponAmount);
                             updateTotal(false, true, true);
                         }
                         // The POS payment is cleared so that setPayment and updateSunkenAndRest
@@ -375,12 +375,12 @@ namespace SymeLor.Windows
                     // example, "  D:\Cash" gives "D", so the updater path becomes
                     // D:\Nerp\NerpUpdateConsole\UpdateConsole.exe. An empty path would throw
                     // inside the task.
-                    String cdrom = GlobalPropertyCash.Instance().CashBasePath.Trim().Substring(0, 1);
+                    String driveLetter = GlobalPropertyCash.Instance().CashBasePath.Trim().Substring(0, 1);
                     Process p = new Process
                     {
                         StartInfo =
                         {
-                            FileName = cdrom + @":\Nerp\NerpUpdateConsole\UpdateConsole.exe",
+                            FileName = driveLetter + @":\Nerp\NerpUpdateConsole\UpdateConsole.exe",
                             UseShellExecute = true,
                             Verb = "runas"
                         }
@@ -445,7 +445,7 @@ namespace SymeLor.Windows
                         Button b = CiD.AddButton(_warehouseMovementPopUp.ControlWrapPanel, num.Name, new byte[] {}, ButtonDictionary.Default, ImageDictionary.Default, LabelDictionary.Button);
                         b.Click +=((s, ee) =>
                         {
-                            closeWareouseMovement(num);
+                            closeWarehouseMovement(num);
                         });
                     }
                     Button bClose = CiD.AddButton(_warehouseMovementPopUp.ControlWrapPanel, _Labels.Labels.Close, _Labels.Labels.Close_Img, ButtonDictionary.Default, ImageDictionary.Default, LabelDictionary.Button);
@@ -488,9 +488,9 @@ namespace SymeLor.Windows
 
                 // The type pattern already fails on null, so the null test is redundant but
                 // harmless.
-                if (_iAutoCash != null && _iAutoCash is AC.IAutomaticCashFull okSync)
+                if (_iAutoCash != null && _iAutoCash is AC.IAutomaticCashFull cashFull)
                 {
-                    var result = await okSync.Reset();
+                    var result = await cashFull.Reset();
                     if (result.Result)
                     {
                         new PopUp(  TypePopUp.Message,
@@ -536,12 +536,12 @@ namespace SymeLor.Windows
                 _operationalPopUp?.Close();
 
 
-                if (_iAutoCash != null && _iAutoCash is AC.IAutomaticCashFull ok)
+                if (_iAutoCash != null && _iAutoCash is AC.IAutomaticCashFull cashFull)
                 {
-                    var aResponse = await ok.GetTotalContentAsync();
+                    var aResponse = await cashFull.GetTotalContentAsync();
                     if (aResponse.Result)
                     {
-                        PopUp result = new PopUp(TypePopUp.Message,
+                        PopUp contentPopUp = new PopUp(TypePopUp.Message,
                                                 _Labels.Labels.ContentAutoCash,
                                                 this,
                                                 TextBlockDictionary.TitleLeft);
@@ -562,10 +562,10 @@ namespace SymeLor.Windows
                         sb.AppendLine(_Labels.Labels.TotalPayable + ": " + aResponse.TotalPayable.ToString("0.00 €"));
                         sb.AppendLine(_Labels.Labels.TotalBank + ": " + aResponse.TotalBank.ToString("0.00 €"));
                         sb.AppendLine(_Labels.Labels.Total + ": " + aResponse.TotalContent.ToString("0.00 €"));
-                        result.Message.Text = sb.ToString();
+                        contentPopUp.Message.Text = sb.ToString();
                         // The content is shown first. The print question comes only after this
                         // popup is closed.
-                        result.ShowEx();
+                        contentPopUp.ShowEx();
 
                         PopUp popUp = new PopUp(TypePopUp.Question,
                                                 _Labels.Labels.DoYouWantPrintContentAutoCash,

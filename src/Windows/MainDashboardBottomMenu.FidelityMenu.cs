@@ -50,11 +50,11 @@ namespace SymeLor.Windows
                             CiD.AddButton(wrapPanelFidelity, Labels.UseGiftCard, Labels.GiftCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnUseGiftCard_Click);
                             break;
                         case FidelityEngine.PromoShops:
-                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_ClickAsync);
+                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_Click);
                             CiD.AddButton(wrapPanelFidelity, Labels.ReadFidelityCard, Labels.ReadFidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnReadFidelityCard_ClickAsync);
                             break;
                         case FidelityEngine.ArdWallet:
-                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_ClickAsync);
+                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_Click);
                             CiD.AddButton(wrapPanelFidelity, Labels.ReadFidelityCard, Labels.ReadFidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnReadFidelityCard_ClickAsync);
                             break;
                         default:
@@ -384,7 +384,7 @@ namespace SymeLor.Windows
             }
         }
 
-        private void btnSetFidelityCard_ClickAsync(object sender, RoutedEventArgs e)
+        private void btnSetFidelityCard_Click(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -265,33 +265,33 @@ namespace SymeLor.Windows
             {
                 if (cashDoc.PaymentCash != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCashId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCashId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentPos != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentPosId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentPosId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentFidelity != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentFidelityId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentFidelityId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.Credits != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCreditsId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCreditsId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentTicket != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentTicketId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentTicketId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentCoupon != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCouponId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCouponId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 // Reached when every amount is zero or the matching setting is unset. On any
                 // exception the method returns null.
@@ -476,12 +476,12 @@ namespace SymeLor.Windows
             code = string.Empty;
             try
             {
-                long d2 = nextCouponNumber();
+                long couponNumber = nextCouponNumber();
                 // The code is only checked against the previous code drawn, so this guards only
                 // against repeating that one value.
-                if (d2 == _lastCoupon) d2++;
-                code = d2.ToString();
-                _lastCoupon = d2;
+                if (couponNumber == _lastCoupon) couponNumber++;
+                code = couponNumber.ToString();
+                _lastCoupon = couponNumber;
                 code = Common.Helper.EanHelper.EanNum(code);
                 using (DbCashManager.SymeLorEntities nerp = new DbCashManager.SymeLorEntities(true, 60))
                 {

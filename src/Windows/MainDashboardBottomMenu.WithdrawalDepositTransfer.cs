@@ -424,7 +424,7 @@ namespace SymeLor.Windows
                             _expectedDeposit = cash.Value;
 
                             UpdatePayment onUpdate = new UpdatePayment(
-                                (amuount, inserted, rest, notDispensed) =>
+                                (amount, inserted, rest, notDispensed) =>
                                 {
                                     _lastUpdateDeposit = DateTime.Now;
                                     // The amount reported by the machine is rounded to cents so
