@@ -30,7 +30,7 @@ namespace SymeLor.Windows
         /// value label. The caller sets that label's Content, which is shown with the currency
         /// string format.
         /// </summary>
-        private Label createRowTotal2(Grid grid, int row)
+        private Label createRowSunken(Grid grid, int row)
         {
             // The border spans all 6 columns and is added before the labels, so it sits beneath
             // them as the row background.
@@ -84,10 +84,10 @@ namespace SymeLor.Windows
         }
 
         /// <summary>
-        /// Same layout as createRowTotal2, but the caption reads "Rest". The returned label is the
+        /// Same layout as createRowSunken, but the caption reads "Rest". The returned label is the
         /// one the caller fills with the amount.
         /// </summary>
-        private Label createRowTotal3(Grid grid, int row)
+        private Label createRowRest(Grid grid, int row)
         {
             Border border = new Border()
             {
@@ -138,7 +138,7 @@ namespace SymeLor.Windows
         /// Splits the row in half: Clear takes columns 0 to 2 and Bill takes columns 3 to 5, on the
         /// same dark background.
         /// </summary>
-        private void createRowCloseTicket2(Grid grid, int row)
+        private void createRowClearAndBill(Grid grid, int row)
         {
             Border border = new Border()
             {
@@ -416,14 +416,14 @@ namespace SymeLor.Windows
             try
             {
                 _selectAccPopUp = new PopUp(TypePopUp.Operator, Labels.SelectAccount, this, TextBlockDictionary.PopUpAsk, LabelDictionary.PopUp, WindowsDictionary.CashMain);
-                ((PopUpAncestral)_selectAccPopUp).MainBorder.Style = CiD.GetStyle(BorderDictionary.CashPopUpAccount.ToString());
+                _selectAccPopUp.MainBorder.Style = CiD.GetStyle(BorderDictionary.CashPopUpAccount.ToString());
 
-                ((PopUpAncestral)_selectAccPopUp).ControlWrapPanel.Orientation = System.Windows.Controls.Orientation.Vertical;
-                ((PopUpAncestral)_selectAccPopUp).ControlWrapPanel.Margin = new Thickness(50);
+                _selectAccPopUp.ControlWrapPanel.Orientation = System.Windows.Controls.Orientation.Vertical;
+                _selectAccPopUp.ControlWrapPanel.Margin = new Thickness(50);
                 ResizedView.UpdatePopUp(_selectAccPopUp);
 
-                var stack = CiD.AddStackPanel(((PopUpAncestral)_selectAccPopUp).ControlWrapPanel, StackPanelDictionary.CashRowButtons);
-                var stack2 = CiD.AddStackPanel(((PopUpAncestral)_selectAccPopUp).ControlWrapPanel, StackPanelDictionary.CashRowButtons);
+                var stack = CiD.AddStackPanel(_selectAccPopUp.ControlWrapPanel, StackPanelDictionary.CashRowButtons);
+                var stack2 = CiD.AddStackPanel(_selectAccPopUp.ControlWrapPanel, StackPanelDictionary.CashRowButtons);
 
 
                 byte[] imageBitmap = null;

@@ -9,6 +9,7 @@ using Common.Helper;
 using Common.ExternalFidelity;
 using Common.Helper.Extention;
 using Common.Service.ServiceModel.GiftCard;
+using StandardHelper.ExceptionH;
 
 namespace SymeLor.Windows
 {
@@ -49,11 +50,11 @@ namespace SymeLor.Windows
                             CiD.AddButton(wrapPanelFidelity, Labels.UseGiftCard, Labels.GiftCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnUseGiftCard_Click);
                             break;
                         case FidelityEngine.PromoShops:
-                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_ClickAsync);
+                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_Click);
                             CiD.AddButton(wrapPanelFidelity, Labels.ReadFidelityCard, Labels.ReadFidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnReadFidelityCard_ClickAsync);
                             break;
                         case FidelityEngine.ArdWallet:
-                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_ClickAsync);
+                            CiD.AddButton(wrapPanelFidelity, Labels.SetFidelityCard, Labels.FidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnSetFidelityCard_Click);
                             CiD.AddButton(wrapPanelFidelity, Labels.ReadFidelityCard, Labels.ReadFidelityCard_Img, ButtonDictionary.Cyneren1, ImageDictionary.CashButton, LabelDictionary.CashButton).Click += new RoutedEventHandler(this.btnReadFidelityCard_ClickAsync);
                             break;
                         default:
@@ -90,7 +91,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -217,7 +218,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -238,7 +239,7 @@ namespace SymeLor.Windows
             }
             catch(Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
                 this.alert(Labels.Error, true);
             }
         }
@@ -383,7 +384,7 @@ namespace SymeLor.Windows
             }
         }
 
-        private void btnSetFidelityCard_ClickAsync(object sender, RoutedEventArgs e)
+        private void btnSetFidelityCard_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -414,7 +415,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {
@@ -462,7 +463,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             finally
             {

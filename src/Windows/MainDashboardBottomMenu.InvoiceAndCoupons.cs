@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using VisualApplicationFramework;
 using StandardHelper.Models;
 using Common.Helper.Extention;
+using StandardHelper.ExceptionH;
 
 namespace SymeLor.Windows
 {
@@ -210,7 +211,7 @@ namespace SymeLor.Windows
                             catch (Exception ex)
                             {
                                 new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceConfirmError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
-                                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                             }
 
 
@@ -237,7 +238,7 @@ namespace SymeLor.Windows
                                     {
                                         new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceXMLGenerationError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
                                     });
-                                    Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                                    Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                                 }
                             });
                         }
@@ -247,7 +248,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 new PopUp(VisualApplicationFramework.TypePopUp.FAIL, NerpLabels._Labels.Labels.InvoiceGenerationError, windowsDictionary: VisualApplicationFramework.WindowsDictionary.ERROR, labelDictionary: LabelDictionary.Nerp).ShowEx();
             }
         }
@@ -264,33 +265,33 @@ namespace SymeLor.Windows
             {
                 if (cashDoc.PaymentCash != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCashId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCashId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentPos != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentPosId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentPosId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentFidelity != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentFidelityId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentFidelityId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.Credits != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCreditsId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCreditsId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentTicket != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentTicketId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentTicketId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 else if (cashDoc.PaymentCoupon != 0)
                 {
-                    var pcs = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCouponId);
-                    if (pcs > 0) return pcs;
+                    var paymentTypeId = Common.GlobalProperties.GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.GenerateInvoicePaymentCouponId);
+                    if (paymentTypeId > 0) return paymentTypeId;
                 }
                 // Reached when every amount is zero or the matching setting is unset. On any
                 // exception the method returns null.
@@ -298,7 +299,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 return null;
             }
         }
@@ -329,7 +330,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
@@ -462,7 +463,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
@@ -475,17 +476,16 @@ namespace SymeLor.Windows
             code = string.Empty;
             try
             {
-                long d2 = nextCouponNumber();
+                long couponNumber = nextCouponNumber();
                 // The code is only checked against the previous code drawn, so this guards only
                 // against repeating that one value.
-                if (d2 == _lastCoupon) d2++;
-                code = d2.ToString();
-                _lastCoupon = d2;
+                if (couponNumber == _lastCoupon) couponNumber++;
+                code = couponNumber.ToString();
+                _lastCoupon = couponNumber;
                 code = Common.Helper.EanHelper.EanNum(code);
                 using (DbCashManager.SymeLorEntities nerp = new DbCashManager.SymeLorEntities(true, 60))
                 {
-                    var t = nerp.CouponsToSend;
-                    t.SingleInsert(new DbCashManager.CouponsToSend()
+                    nerp.CouponsToSend.SingleInsert(new DbCashManager.CouponsToSend()
                     {
                         Code = code,
                         CreationDate = DateTime.Now.Ticks,
@@ -502,7 +502,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
                 return false;
             }
         }
@@ -570,7 +570,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Common.Helper.Logger.Error(ex, CodeError: 1_000);
+                Common.Helper.Logger.Error(ex, CodeError: (int)LogCodes.ExceptionRaised);
             }
         }
 
