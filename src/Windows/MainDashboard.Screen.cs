@@ -52,11 +52,11 @@ namespace SymeLor.Windows
         {
             get
             {
-                return _nonSetHaveSubTotal;
+                return _hasSubTotal;
             }
             set
             {
-                _nonSetHaveSubTotal = value;
+                _hasSubTotal = value;
                 updateBtnSubTotalOrTotal();
             }
         }
@@ -125,7 +125,7 @@ namespace SymeLor.Windows
         DateTime? _downEventStart;
 
         bool _byPassAutomaticPayment;
-        bool _nonSetHaveSubTotal;
+        bool _hasSubTotal;
         DateTime? _lastUpdateDeposit;
         bool _cancelDeposit;
         bool _waitDeposit;
@@ -326,7 +326,7 @@ namespace SymeLor.Windows
         {
             var imag = new Image()
             {
-                Source = (ImageSource)ImageHelper.ToBitmapImage(image),
+                Source = ImageHelper.ToBitmapImage(image),
                 Height = 30
             };
             // Transparent and borderless so only the icon shows on the bar. Image is set as well
@@ -353,7 +353,7 @@ namespace SymeLor.Windows
             DockPanel.SetDock(WinPanels, Dock.Top);
             Image imagCyneren = new Image()
             {
-                Source = (ImageSource)ImageHelper.ToBitmapImage(CynerenLabels._Labels.Labels.CYNEREN_Img),
+                Source = ImageHelper.ToBitmapImage(CynerenLabels._Labels.Labels.CYNEREN_Img),
                 Margin = new Thickness(5)
             };
             ResizedView.AddElementFont(imagCyneren, StandardHelper.Enum.FontSize.ExtraLarge);

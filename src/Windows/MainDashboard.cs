@@ -69,9 +69,9 @@ namespace SymeLor.Windows
                 if (model.CashContent.Cash < model.CashFound)
                 { cash.Value = Math.Round((model.CashFound - model.CashContent.Cash), 2); }
                 if (model.DefaultValue != null)
-                { cash.Value = (double)model.DefaultValue; }
+                { cash.Value = model.DefaultValue; }
                 if (model.CashValue != null)
-                { cash.Value = (double)model.CashValue; }
+                { cash.Value = model.CashValue; }
 
                 model.MainPopUp.OnConfirm += new PopUp.OnClickEvent(async (senderOnConfirm, eOnConfirm) =>
                 {
@@ -137,9 +137,9 @@ namespace SymeLor.Windows
                 if (model.CashContent.Cash > model.CashFound)
                 { cash.Value = Math.Round((model.CashContent.Cash - model.CashFound), 2); }
                 if (model.DefaultValue != null)
-                { cash.Value = (double)model.DefaultValue; }
+                { cash.Value = model.DefaultValue; }
                 if (model.CashValue != null)
-                { cash.Value = (double)model.CashValue; }
+                { cash.Value = model.CashValue; }
                 setCounterDetail(cash.Parent as StackPanel, _withdrawalDepositModel);
                 DoubleUpDown pos = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.PaymentElettronic, model.CashContentPermission ? model.CashContent?.Pos : null);
                 DoubleUpDown ticket = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Ticket, model.CashContentPermission ? model.CashContent?.Ticket : null);
@@ -180,7 +180,7 @@ namespace SymeLor.Windows
                 DoubleUpDown cash = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Cash, model.CashContentPermission ? model.CashContent?.Cash : null, true);
                 setCounterDetail(cash.Parent as StackPanel, _withdrawalDepositModel);
                 if (model.CashValue != null)
-                { cash.Value = (double)model.CashValue; }
+                { cash.Value = model.CashValue; }
                 DoubleUpDown pos = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.PaymentElettronic, model.CashContentPermission ? model.CashContent?.Pos : null, true);
                 DoubleUpDown ticket = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Ticket, model.CashContentPermission ? model.CashContent?.Ticket : null, true);
                 DoubleUpDown coupon = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Coupon, model.CashContentPermission ? model.CashContent?.Coupon : null, true);
@@ -227,7 +227,7 @@ namespace SymeLor.Windows
                 setCounterDetail(cash.Parent as StackPanel, _withdrawalDepositModel);
 
                 if (model.CashValue != null)
-                { cash.Value = (double)model.CashValue; }
+                { cash.Value = model.CashValue; }
                 DoubleUpDown pos = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.PaymentElettronic, model.CashContentPermission ? model.CashContent?.Pos : null, false, true);
                 DoubleUpDown ticket = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Ticket, model.CashContentPermission ? model.CashContent?.Ticket : null, false, true);
                 DoubleUpDown coupon = setCashWithdrawalDeposit(model.MainPopUp, CynerenLabels._Labels.Labels.Coupon, model.CashContentPermission ? model.CashContent?.Coupon : null, false, true);
