@@ -9,6 +9,7 @@ using SymeLor.Db;
 using SymeLor.Utility;
 using CynerenLabels._Labels;
 using StandardHelper.Enum;
+using StandardHelper.ExceptionH;
 using StandardHelper.Models;
 using System;
 using System.Linq;
@@ -72,7 +73,7 @@ namespace SymeLor.Windows
                         img = row.Image.ToBitmapImage();
                     }
                     catch(Exception ex)
-                    { Logger.Error(ex, 1000); }
+                    { Logger.Error(ex, (int)LogCodes.ExceptionRaised); }
                 }
                 // The category item is created with the tree as its parent; the font registration
                 // below makes the label and image follow screen resizing.
@@ -381,7 +382,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
                 alert(Labels.Error, true);
             }
         }

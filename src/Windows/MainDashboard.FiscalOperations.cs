@@ -14,6 +14,7 @@ using NerpLabels._Labels;
 using ServiceStack.Text;
 using StandardHelper;
 using StandardHelper.Enum;
+using StandardHelper.ExceptionH;
 using StandardHelper.Models;
 using System;
 using System.Data.Entity;
@@ -57,7 +58,7 @@ namespace SymeLor.Windows
             {
                 // Any exception from the printer or the popups is logged and reported as a
                 // failure. It never reaches the WPF dispatcher.
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -83,7 +84,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -106,7 +107,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx(); 
             }
         }
@@ -127,7 +128,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -150,7 +151,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -161,10 +162,10 @@ namespace SymeLor.Windows
         /// </summary>
         void increasePrinterTicketNo()
         {
-            int myVariable = GlobalPropertyCash.Instance().GetSetting<Int32>(CashSetting.PrinterTicketNo);
-            myVariable++;
+            int ticketNo = GlobalPropertyCash.Instance().GetSetting<Int32>(CashSetting.PrinterTicketNo);
+            ticketNo++;
 
-            Db.Queries.SetSetting(CashSetting.PrinterTicketNo, myVariable.ToString());
+            Db.Queries.SetSetting(CashSetting.PrinterTicketNo, ticketNo.ToString());
         }
 
         private void btnCancelTicket_Click(object sender, RoutedEventArgs e)
@@ -233,7 +234,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -275,7 +276,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -305,10 +306,10 @@ namespace SymeLor.Windows
                 else
                 {
                     var printerModel = GlobalPropertyCash.Instance().GetSetting<PrinterModel>(CashSetting.PrinterModel);
-                    bool PrintLayout = GlobalPropertyCash.Instance().GetSetting<Boolean>(CashSetting.PrinterPrintLayout);
+                    bool printLayout = GlobalPropertyCash.Instance().GetSetting<Boolean>(CashSetting.PrinterPrintLayout);
                     // The layout ticket is used only when layout printing is on and the model is
                     // not RT. Every other case falls through to the RT non-fiscal sale.
-                    if (PrintLayout && printerModel != PrinterModel.RT)
+                    if (printLayout && printerModel != PrinterModel.RT)
                     {
                         var printerTicket = _printer.PrintTicket(sell, pym, _currBill.Customer, false, false, null, cname);
                         // The counter is advanced after a successful print call. The document is
@@ -334,7 +335,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
                 new PopUp(TypePopUp.ERROR, NerpLabels._Labels.Labels.OperationFailed, this, labelDictionary: LabelDictionary._LabelDisplay, windowsDictionary: WindowsDictionary._DateSelect).ShowEx();
             }
         }
@@ -348,47 +349,47 @@ namespace SymeLor.Windows
         {
             // Set by the first positive total found. Any later positive total then returns false
             // right away, so only one type can pass.
-            bool flag = false;
+            bool paymentTypeFound = false;
 
             if (payments.TotalCash > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             if (payments.TotalCheck > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             if (payments.TotalCoupon > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             if (payments.TotalCredit > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             if (payments.TotalTicket > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             if (payments.TotalCard > 0)
             {
-                if (flag)
+                if (paymentTypeFound)
                     return false;
-                flag = true;
+                paymentTypeFound = true;
             }
             // No payment type had a positive total, so a document with nothing paid is rejected
             // too.
-            if (!flag)
+            if (!paymentTypeFound)
                 return false;
             return true;
         }
@@ -418,7 +419,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -452,7 +453,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, MethodBase.GetCurrentMethod().Name);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, MethodBase.GetCurrentMethod().Name);
             }
             finally
             {

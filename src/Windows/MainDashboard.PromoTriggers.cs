@@ -2,6 +2,7 @@ using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;
 using SymeLor.Db;
+using StandardHelper.ExceptionH;
 using StandardHelper.Models;
 using System;
 using System.Collections.Generic;
@@ -272,7 +273,7 @@ namespace SymeLor.Windows
             {
                 // Any failure is logged and swallowed, and the method then reports that no change
                 // was made.
-                Logger.Error(ex, 1000);
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised);
             }
             return false;
         }
