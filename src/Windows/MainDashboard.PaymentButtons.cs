@@ -60,7 +60,7 @@ namespace SymeLor.Windows
             updateDocumentHeader();
         }
 
-        private void resetVariable(bool all = true, bool resetDispaly = false)
+        private void resetVariable(bool all = true, bool resetDisplay = false)
         {
             HasSubTotal = false;
             _usedCoupon.Clear();
@@ -76,7 +76,7 @@ namespace SymeLor.Windows
             _currCaretIndex = 0;
             if (_txtNumDigit != null) _txtNumDigit.Text = string.Empty;
 
-            if (_funcReadCode || resetDispaly)
+            if (_funcReadCode || resetDisplay)
             {
                 if (_txtItemFilter != null) _txtItemFilter.Text = string.Empty;
                 blankDisplay();
@@ -143,7 +143,7 @@ namespace SymeLor.Windows
             // In percent mode the typed value becomes an amount on the total before discounts. For
             // example, Total 90 with TotalDiscount 10 and 10 typed gives (90 + 10) * 10 / 100 =
             // 10.00.
-            if (_funcPerc) currDigit = (double)Math.Round((_currBill.Total + _currBill.TotalDiscount) * (currDigit ?? 0) / 100, 2);
+            if (_funcPerc) currDigit = Math.Round((_currBill.Total + _currBill.TotalDiscount) * (currDigit ?? 0) / 100, 2);
 
             // With no per-operator limit, any percentage passes the limit check.
             double maxDiscount = GlobalPropertyCash.Instance().CashUser.MaxDiscountOperator ?? double.MaxValue;
@@ -212,7 +212,6 @@ namespace SymeLor.Windows
         private void roundOperation(double? currDigit = null)
         {
             double? total;
-            double currPay;
             if (!currDigit.HasValue)
             {
                 roundTotal();
@@ -232,9 +231,7 @@ namespace SymeLor.Windows
 
             setPayment();
 
-            total = _currBill.PaymentCash;
-            currPay = total == null ? 0 : (double)total;
-            _btnCash.Content = currPay.ToString("0.00 €");
+            _btnCash.Content = (_currBill.PaymentCash ?? 0).ToString("0.00 €");
 
             updateSunkenAndRest();
         }
@@ -272,9 +269,7 @@ namespace SymeLor.Windows
                     _currBill.PaymentPos = Math.Round(currPay, 2);
             }
 
-            double currPayPos;
-            currPayPos = _currBill.PaymentPos == null ? 0 : (double)_currBill.PaymentPos;
-            _btnElectronic.Content = currPayPos.ToString("0.00 €");
+            _btnElectronic.Content = (_currBill.PaymentPos ?? 0).ToString("0.00 €");
 
             updateSunkenAndRest();
             if (hasSubTotal)
@@ -291,7 +286,7 @@ namespace SymeLor.Windows
             }
             // The typed value is read against the total that tickets may cover.
             double? currDigit = getValueDigitTicket(getTotalForTicket());
-            var temp = 0.00;
+            var ticketAmount = 0.00;
             if (_currBill.TotalToPaid == 0 && currDigit != 0)
             {
                 _txtNumDigit.Text = null;
@@ -301,15 +296,15 @@ namespace SymeLor.Windows
             {
                 // Ticket payment is capped at the amount still due, then added on top of the
                 // tickets already collected.
-                if (currDigit <= _currBill.TotalToPaid) temp = (Double)currDigit;
-                else temp = _currBill.TotalToPaid ?? 0;
+                if (currDigit <= _currBill.TotalToPaid) ticketAmount = (Double)currDigit;
+                else ticketAmount = _currBill.TotalToPaid ?? 0;
             }
             else
             {
-                temp = 0;
+                ticketAmount = 0;
             }
 
-            _currBill.PaymentTicket = (_currBill.PaymentTicketCollected ?? 0) + temp;
+            _currBill.PaymentTicket = (_currBill.PaymentTicketCollected ?? 0) + ticketAmount;
 
             _btnTicket.Content = (_currBill.PaymentTicket ?? 0).ToString("0.00 €");
 
@@ -368,22 +363,22 @@ namespace SymeLor.Windows
                 _specificTypeTicketPopUp.DialogResult = true;
                 _specificTypeTicketPopUp?.Close();
 
-                Boolean flag = true;
+                Boolean askUnitValue = true;
                 // Asks again for the unit value until it divides the ticket amount exactly, or
                 // until the numpad is cancelled.
-                while (flag)
+                while (askUnitValue)
                 {
-                    Window diRif = setNumpadPopUp(Labels.SpecificTicketUnitValue, ticketsType.ValueForTicket ?? _ticketUnitVal);
+                    Window numpadWindow = setNumpadPopUp(Labels.SpecificTicketUnitValue, ticketsType.ValueForTicket ?? _ticketUnitVal);
 
-                    diRif.ShowDialog();
+                    numpadWindow.ShowDialog();
 
-                    if (diRif.DialogResult ?? false)
+                    if (numpadWindow.DialogResult ?? false)
                     {
                         var valUnit = Common.Helper.Extention.StringExtender.ToDoubleOrNull(_currTextBoxPopUp.Text) ?? 0;
                         // The remainder is worked out in decimal to avoid binary rounding. For
                         // example, 21.00 % 7.00 = 0, which gives 3 tickets of 7.00, while 21.00 %
                         // 8.00 leaves 5.00 and is rejected. A unit value of zero is rejected too.
-                        var val = valUnit == 0 ? -1m : Math.Round((decimal)_currBill.PaymentTicket % (decimal)valUnit, 2);
+                        var remainder = valUnit == 0 ? -1m : Math.Round((decimal)_currBill.PaymentTicket % (decimal)valUnit, 2);
 
                         // A unit value of 1 records only the type, with no ticket count.
                         if (valUnit == 1)
@@ -391,14 +386,14 @@ namespace SymeLor.Windows
                             _currBill.TicketsTypeID = ticketsType.ID;
                             _currBill.TicketsNumber = null;
                             _currBill.TicketSingleValue = null;
-                            flag = false;
+                            askUnitValue = false;
                         }
-                        else if (val == (decimal)0)
+                        else if (remainder == 0)
                         {
                             _currBill.TicketsTypeID = ticketsType.ID;
                             _currBill.TicketsNumber = (int)Math.Round((decimal)_currBill.PaymentTicket / (decimal)valUnit);
                             _currBill.TicketSingleValue = valUnit;
-                            flag = false;
+                            askUnitValue = false;
                         }
                         else
                         {
@@ -407,7 +402,7 @@ namespace SymeLor.Windows
                     }
                     else
                     {
-                        flag = false;
+                        askUnitValue = false;
 
                         // Cancelling the unit value drops the whole ticket payment.
                         _currBill.PaymentTicket = 0;
@@ -536,7 +531,7 @@ namespace SymeLor.Windows
 
                 // A typed amount is used only if it fits the residual, and it is then capped at
                 // the amount still due. A larger amount falls back to automatic filling.
-                if (currDigit.HasValue && (double)currDigit <= _currBill.GiftCard?.Residual)
+                if (currDigit.HasValue && currDigit <= _currBill.GiftCard?.Residual)
                 {
                     if (currDigit <= _currBill.TotalToPaid) _currBill.PaymentFidelity = currDigit;
                     else _currBill.PaymentFidelity = _currBill.TotalToPaid;
