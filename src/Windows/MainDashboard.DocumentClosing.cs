@@ -79,10 +79,10 @@ namespace SymeLor.Windows
 
             r.AppendLine("");
             string label = Labels.Insert + ":";
-            string valor = inserted.ToString("0.00" + " €");
+            string amount = inserted.ToString("0.00" + " €");
             // Right-aligns the amount in a 26-character line. For example, "12.50 €" is 7
             // characters, so the label is padded to 19.
-            r.AppendLine(label.PadRight(26 - valor.Length, ' ') + valor);
+            r.AppendLine(label.PadRight(26 - amount.Length, ' ') + amount);
             return r.ToString();
         }
 
@@ -206,12 +206,12 @@ namespace SymeLor.Windows
                                     // a non-numeric prefix gives 0.
                                     int storeId = _currBill.DocumentCode.Split('-').FirstOrDefault().ToIntOrNull().GetValueOrDefault();
                                     var amount = _currBill.Total;
-                                    Common.Service.ServiceModel.FidelityPromoShop.FidelityETXPromoShopResponse rerAssignPoints =
+                                    Common.Service.ServiceModel.FidelityPromoShop.FidelityETXPromoShopResponse assignPointsResponse =
                                         await PromoShopManager.AssignPoint(fidelityEndPoint, fidelitySocietyCode, _currBill.FidelityCode,
                                         fidelityPassword, 1, storeId, amount);
                                     // A failed points assignment only shows a warning. The sale
                                     // stays closed and invoice and coupon steps still run.
-                                    if (rerAssignPoints.esito != "OK")
+                                    if (assignPointsResponse.esito != "OK")
                                     {
                                         new PopUp(TypePopUp.Warning, Labels.FidelityCardNotValid).ShowEx();
                                         break;
@@ -231,7 +231,7 @@ namespace SymeLor.Windows
                                     string fidelityCode = _currBill.FidelityCode, documentCode = _currBill.DocumentCode;
                                     // This task is started and not awaited, so closing continues
                                     // while points are assigned. Its errors are only logged.
-                                    System.Threading.Tasks.Task t = System.Threading.Tasks.Task.Run(async () =>
+                                    _ = System.Threading.Tasks.Task.Run(async () =>
                                     {
                                         try
                                         {
@@ -349,10 +349,10 @@ namespace SymeLor.Windows
                         gc.Spent += fidelityAmount;
                         // For example, with Amount 50 and Spent 30, a charge of 20 leaves 0 and
                         // marks the card closed, while a charge of 25 leaves -5 and is rejected.
-                        var reaminingAmount = gc.Residual;
-                        if (reaminingAmount == 0)
+                        var remainingAmount = gc.Residual;
+                        if (remainingAmount == 0)
                             gc.Closed = true;
-                        else if (reaminingAmount < 0) throw new Exception("Gift card insufficient.");
+                        else if (remainingAmount < 0) throw new Exception("Gift card insufficient.");
                     }
                     else
                         throw new Exception("Gift card not fond.");
@@ -416,11 +416,11 @@ namespace SymeLor.Windows
 
             if (!UtilityModules.CashPermissionAuth(StandardHelper.Enum.CashPriviledge.Edit_Disabled, true))
                 return;
-            PopUp pp = new PopUp(TypePopUp.YesNo, Labels.ConfirmClear, this);
-            pp.ShowEx();
+            PopUp confirmPopUp = new PopUp(TypePopUp.YesNo, Labels.ConfirmClear, this);
+            confirmPopUp.ShowEx();
 
             // Only an explicit "No" cancels. Any other dialog result clears the ticket.
-            if (pp.DialogResult == false)
+            if (confirmPopUp.DialogResult == false)
                 return;
             clearTicket();
 
@@ -637,7 +637,7 @@ namespace SymeLor.Windows
         #region "Securities"
         private void updateSysVar()
         {
-            _currentPriceGroup = Queries.GetPricesGroup((long?)GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.Default_PriceGroup));
+            _currentPriceGroup = Queries.GetPricesGroup(GlobalPropertyCash.Instance().GetSetting<long>(StandardHelper.Enum.CashSetting.Default_PriceGroup));
             _currentCashForPoint = GlobalPropertyCash.Instance().GetSetting<double>(StandardHelper.Enum.CashSetting.Fidelity_CashForPoint);
         }
 
