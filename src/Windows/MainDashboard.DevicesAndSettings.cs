@@ -18,6 +18,7 @@ using Common.Model;
 using Common.Model.Internal;
 using SymeLor.Classes;
 using StandardHelper.Enum;
+using StandardHelper.ExceptionH;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
@@ -32,7 +33,7 @@ public partial class MainDashboard : PageCashAncestral
 		// thread waits on Invoke until the UI work ends.
 		Task.Run(delegate
 		{
-			base.Dispatcher?.Invoke((Action)delegate
+			base.Dispatcher?.Invoke(delegate
 			{
 				// Checks run in this order and the first matching flag wins, so only one message
 				// shows even when several flags are set.
@@ -84,7 +85,7 @@ public partial class MainDashboard : PageCashAncestral
 	{
 		Task.Run(delegate
 		{
-			base.Dispatcher?.Invoke((Action)delegate
+			base.Dispatcher?.Invoke(delegate
 			{
 				// Shown through the dispatcher because the error may be raised on a non-UI thread.
 				new PopUp(TypePopUp.Error, "Cash error message: " + error, this, TextBlockDictionary.Default, LabelDictionary.PopUpBig, WindowsDictionary.CwmUr1).ShowEx();
@@ -106,25 +107,25 @@ public partial class MainDashboard : PageCashAncestral
 		{
 		case AutomaticDrownerType.VneCastelli:
 		{
-			string setting = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
-			string setting2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
-			result = new Vne(setting, setting2, GlobalPropertyCash.Instance().CashUser.Username);
+			string drawerPath1 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
+			string drawerPath2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
+			result = new Vne(drawerPath1, drawerPath2, GlobalPropertyCash.Instance().CashUser.Username);
 			break;
 		}
 		case AutomaticDrownerType.Ditron:
 		{
-			string setting = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
-			string setting2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
-			string setting3 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath3);
-			result = new Ditron(setting, setting2, setting3);
+			string drawerPath1 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
+			string drawerPath2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
+			string drawerPath3 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath3);
+			result = new Ditron(drawerPath1, drawerPath2, drawerPath3);
 			break;
 		}
 		case AutomaticDrownerType.Cashmatic:
 		{
-			string setting = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
-			string setting2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
-			string setting3 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath3);
-			result = new Cashmatic(setting, setting2, setting3);
+			string drawerPath1 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath1);
+			string drawerPath2 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath2);
+			string drawerPath3 = globalPropertyCash.GetSetting<string>(CashSetting.DrawerPath3);
+			result = new Cashmatic(drawerPath1, drawerPath2, drawerPath3);
 			// Cashmatic is the only drawer that gets Init called here.
 			result.Init();
 			break;
@@ -216,7 +217,7 @@ public partial class MainDashboard : PageCashAncestral
 		}
 		catch (Exception e)
 		{
-			Logger.Error(e, 1000);
+			Logger.Error(e, (int)LogCodes.ExceptionRaised);
 		}
 	}
 
@@ -258,13 +259,13 @@ public partial class MainDashboard : PageCashAncestral
 					}
 					// int is tried before long, so only values outside the int range are stored
 					// through the long branch.
-					if (int.TryParse(comboBox.SelectedValue.ToString(), out var result))
+					if (int.TryParse(comboBox.SelectedValue.ToString(), out var intValue))
 					{
-						dictionary.Add(setting.Key, SettedValue(setting.Key, result));
+						dictionary.Add(setting.Key, SettedValue(setting.Key, intValue));
 					}
-					else if (long.TryParse(comboBox.SelectedValue.ToString(), out var result2))
+					else if (long.TryParse(comboBox.SelectedValue.ToString(), out var longValue))
 					{
-						dictionary.Add(setting.Key, SettedValue(setting.Key, result2));
+						dictionary.Add(setting.Key, SettedValue(setting.Key, longValue));
 					}
 					continue;
 				}
@@ -297,7 +298,7 @@ public partial class MainDashboard : PageCashAncestral
 		}
 		catch (Exception e)
 		{
-			Logger.Error(e, 1000);
+			Logger.Error(e, (int)LogCodes.ExceptionRaised);
 			new PopUp(TypePopUp.Error, CynerenLabels._Labels.Labels.SaveFailed, null, TextBlockDictionary.pupWrapPn, LabelDictionary.PopUpBig, WindowsDictionary.CwmUr1).ShowEx();
 			// Return here so the success message shows only when nothing threw.
 			return;
@@ -315,7 +316,7 @@ public partial class MainDashboard : PageCashAncestral
 		{
 			// The context with value 100 gets no tab, so its settings get no control and are never
 			// saved from here.
-			if (item.Value == 100)
+			if (item.Value == (int)SettingContext.Hidden)
 			{
 				continue;
 			}
@@ -329,9 +330,8 @@ public partial class MainDashboard : PageCashAncestral
 				// them.
 				if (attribute != null)
 				{
-					int value = item.Value;
 					// Each setting lands only in the tab that matches its context.
-					if (value == (int)attribute.SettingContext)
+					if (item.Value == (int)attribute.SettingContext)
 					{
 						_settings.Add(setting.Key, getControl(instance, panel, setting));
 					}
