@@ -22,13 +22,13 @@ namespace SymeLor.Windows
         {
             // The validation predicate always accepts, so the wizard never blocks on its own
             // checks and every rule left to enforce is the service's.
-            var addOrUpdate = new PageWizard(this, ancestralStepWizard, Labels.Customer, logo, (t) => true, false) { IsCash = true, WindowStartupLocation = WindowStartupLocation.CenterScreen };
+            var wizard = new PageWizard(this, ancestralStepWizard, Labels.Customer, logo, (t) => true, false) { IsCash = true, WindowStartupLocation = WindowStartupLocation.CenterScreen };
             // ShowDialog returns a nullable bool; .Value would throw if it came back null, but the
             // exception is not caught here, so callers see it.
-            if (addOrUpdate.ShowDialog().Value)
+            if (wizard.ShowDialog().Value)
             {
                 Common.Model.CustomerModel customerModel;
-                if (addOrUpdate.TryGetModel(out customerModel))
+                if (wizard.TryGetModel(out customerModel))
                 {
                     // A null result is the only failure signal taken from the service; the local
                     // database is updated only after the service has accepted the customer.
@@ -154,12 +154,12 @@ namespace SymeLor.Windows
                 // growing past the screen.
                 wrap.MaxHeight = 500;
 
-                var RePrintTicket = CiD.AddButton(wrap, Labels.RePrintTicket, Labels.RePrintTicket_Img
+                var rePrintTicket = CiD.AddButton(wrap, Labels.RePrintTicket, Labels.RePrintTicket_Img
                    , buttonDictionary: ButtonDictionary.BigWidthAvailableButtonBase
                    , imageDictionary: ImageDictionary.Base,
                    labelDictionary: LabelDictionary.ButtonBase);
 
-                RePrintTicket.Click += btnRePrintTicket_Click;
+                rePrintTicket.Click += btnRePrintTicket_Click;
 
 
 
@@ -284,12 +284,12 @@ namespace SymeLor.Windows
 
                 if (Utility.UtilityModules.CashPermissionAuth(CashPriviledge.PERMISSION_UPDATE_BILL, false, false))
                 {
-                    var cashOperationBtn = CiD.AddButton(wrap, Labels.Update, Labels.Update_Img
+                    var updateBtn = CiD.AddButton(wrap, Labels.Update, Labels.Update_Img
                     , buttonDictionary: ButtonDictionary.BigWidthAvailableButtonBase
                     , imageDictionary: ImageDictionary.Base,
                     labelDictionary: LabelDictionary.ButtonBase);
 
-                    cashOperationBtn.Click += btnUpdate_Click;
+                    updateBtn.Click += btnUpdate_Click;
                 }
 
 

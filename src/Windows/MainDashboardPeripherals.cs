@@ -264,7 +264,7 @@ namespace SymeLor.Windows
                         var param2_2 = config.GetSetting<string>(CashSetting.POSTel2IpParam2);
 
                         var param1_2 = config.GetSetting<string>(CashSetting.POSTel2IpParam1);
-                        var param2_3 = config.GetSetting<int>(CashSetting.POSTel2IpParam3);
+                        var param3_2 = config.GetSetting<int>(CashSetting.POSTel2IpParam3);
 
                         if (pos2Enabled && ipAddress2.Trim() == pos1IpAddress)
                         {
@@ -276,7 +276,7 @@ namespace SymeLor.Windows
                             return;
                         }
 
-                        using (var pos = new PosManager.Protocollo17(ipAddress2, port2, param1_2, param2_2, param2_3))
+                        using (var pos = new PosManager.Protocollo17(ipAddress2, port2, param1_2, param2_2, param3_2))
                         {
                             if (!pos.Init())
                             {
@@ -354,9 +354,9 @@ namespace SymeLor.Windows
             {
                 try
                 {
-                    bool iRes = await _client.Connect();
+                    bool connected = await _client.Connect();
 
-                    if (iRes)
+                    if (connected)
                     {
                         _client.Login();
 
