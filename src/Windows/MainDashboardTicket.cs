@@ -17,6 +17,7 @@ using CynerenLabels;
 using PosManager;
 using StandardHelper;
 using StandardHelper.Enum;
+using StandardHelper.ExceptionH;
 using StandardHelper.Helper.Extention;
 using StandardHelper.Models;
 using VisualApplicationFramework;
@@ -31,7 +32,7 @@ namespace SymeLor.Windows
 		/// <summary>
 		/// Other items whose units count toward the take-X-pay-Y packs of the item being added.
 		/// </summary>
-		private readonly List<long?> _promHasBag = new List<long?>();
+		private readonly List<long?> _takePackSharingItemIds = new List<long?>();
 
 		private List<DocumentLinesModel> addItemBase(double quantity, ItemCashModel itemCashModel,
 		                                             ItemVariantSelectedModel selectedVariant, string code, double? pricePlu,
@@ -48,7 +49,7 @@ namespace SymeLor.Windows
 			{
 				Logger.Error("Item price configuration not valid: " +
 				             itemCashModel.ItemCode + "-" +
-				             itemCashModel.Description, 1000);
+				             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 				return new List<DocumentLinesModel>();
 			}
 
@@ -79,7 +80,7 @@ namespace SymeLor.Windows
 			{
 				Logger.Error("Item configuration not valid: " +
 				             itemCashModel.ItemCode + "-" +
-				             itemCashModel.Description, 1000);
+				             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 				return new List<DocumentLinesModel>();
 			}
 
@@ -94,7 +95,7 @@ namespace SymeLor.Windows
 				{
 					Logger.Error("Price not valid: " +
 					             itemCashModel.ItemCode + "-" +
-					             itemCashModel.Description, 1000);
+					             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 					return new List<DocumentLinesModel>();
 				}
 
@@ -116,7 +117,7 @@ namespace SymeLor.Windows
 
 				if (barcodes == null)
 				{
-					Logger.Error("Barcode Not found for External Weight: " + bar, 1000);
+					Logger.Error("Barcode Not found for External Weight: " + bar, (int)LogCodes.ExceptionRaised);
 					return new List<DocumentLinesModel>();
 				}
 
@@ -144,13 +145,13 @@ namespace SymeLor.Windows
 					{
 						Logger.Error("Item configuration not valid: " +
 						             itemCashModel.ItemCode + "-" +
-						             itemCashModel.Description, 1000);
+						             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 						return new List<DocumentLinesModel>();
 					}
 
 					if (_returnFunction)
 					{
-						quantity = 0.0 - quantity;
+						quantity = -quantity;
 					}
 				}
 				else if (barcodes.Type == 5)
@@ -173,20 +174,20 @@ namespace SymeLor.Windows
 					{
 						Logger.Error("Item configuration not valid: " +
 						             itemCashModel.ItemCode + "-" +
-						             itemCashModel.Description, 1000);
+						             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 						return new List<DocumentLinesModel>();
 					}
 
 					if (_returnFunction)
 					{
-						quantity = 0.0 - quantity;
+						quantity = -quantity;
 					}
 				}
 				else
 				{
 					Logger.Error("Item configuration not valid: " +
 					             itemCashModel.ItemCode + "-" +
-					             itemCashModel.Description, 1000);
+					             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 					return new List<DocumentLinesModel>();
 				}
 			}
@@ -203,7 +204,7 @@ namespace SymeLor.Windows
 				{
 					Logger.Error("Item quantity not valid: "+
 					             itemCashModel.ItemCode + "-" +
-					             itemCashModel.Description, 1000);
+					             itemCashModel.Description, (int)LogCodes.ExceptionRaised);
 					// This path returns null instead of an empty list, so callers must handle
 					// both.
 					return null;
@@ -211,17 +212,16 @@ namespace SymeLor.Windows
 
 				if (_returnFunction)
 				{
-					quantity = 0.0 - quantity;
-					double? originalPricePlu = pricePlu;
+					quantity = -quantity;
 					// In return mode both the quantity and the entered amount become negative, so
 					// the line total keeps its sign.
-					pricePlu = ((originalPricePlu != null) ? new double?(0.0 - originalPricePlu.GetValueOrDefault()) : ((double?)null));
+					pricePlu = -pricePlu;
 				}
 			}
 			else if (quantityPlu.HasValue)
 			{
 				// A scale label that carries a weight: the weight is the quantity, negative in return mode.
-				quantity = _returnFunction ? 0.0 - quantityPlu.Value : quantityPlu.Value;
+				quantity = _returnFunction ? -quantityPlu.Value : quantityPlu.Value;
 			}
 
 			// Buy/take items and weighed items are never merged into a similar row, so each row
@@ -282,7 +282,7 @@ namespace SymeLor.Windows
 									// A pack costs TriggerQuantity units at list price plus
 									// DiscountPrice. It is floored at 0.01, so a pack is never
 									// free or negative.
-									double packPrice = (double)(itemPri * trigger.TriggerQuantity) + trigger.DiscountPrice;
+									double packPrice = itemPri * trigger.TriggerQuantity + trigger.DiscountPrice;
 									if (packPrice <= 0.0)
 									{
 										packPrice = 0.01;
@@ -292,8 +292,7 @@ namespace SymeLor.Windows
 									{
 										removedLines = _currBill.DocLinesModel.Where((DocumentLinesModel o) => o.ItemId == itemCashModel.ID)
 											.OrderByDescending((DocumentLinesModel o) => o.Quantity).ToArray();
-										DocumentLinesModel[] linesToRemove = removedLines;
-										foreach (DocumentLinesModel existingLine in linesToRemove)
+										foreach (DocumentLinesModel existingLine in removedLines)
 										{
 											if (existingLine.Quantity <= quantityToRemove)
 											{
@@ -341,8 +340,8 @@ namespace SymeLor.Windows
 											promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
 										promoLine.TotalDiscount =
 											Math.Round(
-											(double)(itemPri * promoLine.Quantity -
-											           (double)promoLine.TotalLineVat), 2);
+											itemPri * promoLine.Quantity -
+											           promoLine.TotalLineVat, 2);
 										promoLine.SetVariants(itemCashModel.Description, selectedVariant);
 										lines.Add(promoLine);
 										updateDisplayFromRow(promoLine, code);
@@ -356,7 +355,7 @@ namespace SymeLor.Windows
 											promoLine.TotalLineVat += simRow.TotalLineVat;
 											promoLine.TotalDiscount =
 												Math.Round(
-												(double)promoLine.TotalDiscount +
+												promoLine.TotalDiscount +
 												simRow.TotalDiscount, 2);
 											promoLine.ID = simRow.ID;
 										}
@@ -388,13 +387,13 @@ namespace SymeLor.Windows
 										promoLine.TotalLineNoVat = Math.Round(
 											promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
 										promoLine.TotalDiscount =
-											Math.Round(itemPri * promoLine.Quantity - (double)promoLine.TotalLineVat, 2);
+											Math.Round(itemPri * promoLine.Quantity - promoLine.TotalLineVat, 2);
 										lines.Add(promoLine);
 										updateDisplayFromRow(promoLine, code);
 									}
 
 									// Once packs are built the standard row stays off for this
-									// trigger. If no pack was formed, line 361 turns it back on.
+									// trigger. If no pack was formed, the code after this block turns it back on.
 									continue;
 								}
 
@@ -475,11 +474,11 @@ namespace SymeLor.Windows
 			    quantity > 0.0)
 			{
 				int take = itemCashModel.Take;
-				// Items in _promHasBag count toward the same take-X-pay-Y packs as this item.
-				double promoQuantityInBill = (_currBill.DocLinesModel.Where((DocumentLinesModel w) => IQueryableExtension.In<long?>(w.ItemId, _promHasBag.Concat(new long?[1] { itemCashModel.ID })))
+				// Items in _takePackSharingItemIds count toward the same take-X-pay-Y packs as this item.
+				double promoQuantityInBill = (_currBill.DocLinesModel.Where((DocumentLinesModel w) => IQueryableExtension.In<long?>(w.ItemId, _takePackSharingItemIds.Concat(new long?[1] { itemCashModel.ID })))
 						.Sum((DocumentLinesModel s) => s.Quantity));
 				// OnlyOne stops further packs once the bill already holds a full Take.
-				if (!(itemCashModel.OnlyOne && promoQuantityInBill >= (double)take))
+				if (!(itemCashModel.OnlyOne && promoQuantityInBill >= take))
 				{
 					// Only the part of the bill quantity that is not already in a full pack
 					// counts. With Take 3, Buy 2, 2 already on the bill and 1 scanned: 2 % 3 + 1 =
@@ -501,11 +500,10 @@ namespace SymeLor.Windows
 						// as possible. The part of a line not needed for the pack comes back as
 						// remainderQuantity.
 						removedLines = _currBill.DocLinesModel
-							.Where((DocumentLinesModel w) => IQueryableExtension.In<long?>(w.ItemId, _promHasBag.Concat(new long?[1] { itemCashModel.ID })))
+							.Where((DocumentLinesModel w) => IQueryableExtension.In<long?>(w.ItemId, _takePackSharingItemIds.Concat(new long?[1] { itemCashModel.ID })))
 							.OrderByDescending((DocumentLinesModel o) => o.Quantity)
 							.ToArray();
-						DocumentLinesModel[] linesToRemove = removedLines;
-						foreach (DocumentLinesModel existingLine in linesToRemove)
+						foreach (DocumentLinesModel existingLine in removedLines)
 						{
 							if (existingLine.Quantity <= missingQuantity)
 							{
@@ -532,7 +530,7 @@ namespace SymeLor.Windows
 							ItemId = itemCashModel.ID,
 							ItemCode = itemCashModel.ItemCode,
 							Description = itemCashModel.Description,
-							Quantity = 0 - missingQuantity,
+							Quantity = -missingQuantity,
 							UM = itemCashModel.UM,
 							UnitPrice = itemPri,
 							DiscountUnitPrice = itemPriDisc,
@@ -549,7 +547,7 @@ namespace SymeLor.Windows
 							Math.Round(promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
 						promoLine.TotalDiscount =
 							Math.Round(
-							(double)(itemPri * promoLine.Quantity - (double)promoLine.TotalLineVat),
+							itemPri * promoLine.Quantity - promoLine.TotalLineVat,
 							2);
 						lines.Add(promoLine);
 						missingQuantity = 0;
@@ -582,7 +580,7 @@ namespace SymeLor.Windows
 							UM = itemCashModel.UM,
 							UnitPrice = itemPri,
 							DiscountUnitPrice = itemPri
-							                    * (double)((itemCashModel.Buy * 1.0) / (itemCashModel.Take * 1.0)),
+							                    * ((itemCashModel.Buy * 1.0) / (itemCashModel.Take * 1.0)),
 							DocLineType = DocumentLineType.SellItem,
 							VatValue = itemCashModel.VatValue,
 							PriceGroupID = (_custPriceGroup != null ? _custPriceGroup.ID : _currentPriceGroup.ID),
@@ -596,7 +594,7 @@ namespace SymeLor.Windows
 							Math.Round(promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
 						promoLine.TotalDiscount =
 							Math.Round(
-							(double)(itemPri * promoLine.Quantity - (double)promoLine.TotalLineVat),
+							itemPri * promoLine.Quantity - promoLine.TotalLineVat,
 							2);
 						promoLine.SetVariants(itemCashModel.Description, selectedVariant);
 						lines.Add(promoLine);
@@ -628,7 +626,7 @@ namespace SymeLor.Windows
 							Math.Round(promoLine.TotalLineVat / (1.0 + itemCashModel.VatValue), 2);
 						promoLine.TotalDiscount =
 							Math.Round(
-							(double)(itemPri * promoLine.Quantity - (double)promoLine.TotalLineVat),
+							itemPri * promoLine.Quantity - promoLine.TotalLineVat,
 							2);
 						lines.Add(promoLine);
 						updateDisplayFromRow(promoLine, code);
@@ -666,12 +664,12 @@ namespace SymeLor.Windows
 				double lineTotal;
 				if (pricePlu.HasValue && isDiscountPrice)
 				{
-					lineTotal = (double)line.Quantity * (double)line._price;
+					lineTotal = line.Quantity * line._price;
 				}
 				else if (pricePlu.HasValue)
 				{
 					lineTotal = pricePlu.Value;
-					quantity = Math.Round(lineTotal / (double)line._price, 3);
+					quantity = Math.Round(lineTotal / line._price, 3);
 					line.Quantity = quantity;
 				}
 				else
