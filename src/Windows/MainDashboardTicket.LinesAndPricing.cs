@@ -14,6 +14,7 @@ using DbCashManager;
 using CashRt;
 using Common.GlobalProperties;
 using StandardHelper.Enum;
+using StandardHelper.ExceptionH;
 using CR_ClientManagerService;
 using CynerenLabels._Labels;
 using StandardHelper.Models;
@@ -42,7 +43,7 @@ namespace SymeLor.Windows
 
             if (currLine == null || _currBill?.DocLinesModel == null)
             {
-                Logger.Error($"isSimilarRow: dati non pronti (currLine null: {currLine == null}, _currBill null: {_currBill == null}, DocLinesModel null: {_currBill?.DocLinesModel == null})", 1000, nameof(isSimilarRow));
+                Logger.Error($"isSimilarRow: dati non pronti (currLine null: {currLine == null}, _currBill null: {_currBill == null}, DocLinesModel null: {_currBill?.DocLinesModel == null})", (int)LogCodes.ExceptionRaised, nameof(isSimilarRow));
                 return false;
             }
 
@@ -82,7 +83,7 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, "playNakSound");
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, "playNakSound");
             }
         }
 
@@ -104,25 +105,25 @@ namespace SymeLor.Windows
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, 1000, "playAckSound");
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, "playAckSound");
             }
         }
 
-        private void updateDisplayFromRow(DocumentLinesModel itemCashModel, string code)
+        private void updateDisplayFromRow(DocumentLinesModel line, string code)
         {
-            var total = itemCashModel._price;
+            var total = line._price;
             // A fractional quantity (weighed goods) shows the line total instead of the unit
             // price; 1.5 % 1 is 0.5 and -1.5 % 1 is -0.5, so the total is used.
-            if (itemCashModel.Quantity % 1 != 0)
-                total = itemCashModel.TotalLineVat;
+            if (line.Quantity % 1 != 0)
+                total = line.TotalLineVat;
 
             // Customer display rows are padded to 20 characters, description on the left and
             // amount on the right.
-            string row1 = $"{itemCashModel.Quantity}x{itemCashModel.Description}".PadRight(20, ' ');
+            string row1 = $"{line.Quantity}x{line.Description}".PadRight(20, ' ');
             string row2 = total.ToString("0.00").PadLeft(20, ' ');
 
-            _lblDisplayLeft.Content = "  " + itemCashModel.Quantity + " x ";
-            _lblDisplayRowMain.Content = itemCashModel.Description;
+            _lblDisplayLeft.Content = "  " + line.Quantity + " x ";
+            _lblDisplayRowMain.Content = line.Description;
             _lblDisplayRowSub.Content = code;
             _lblDisplayRight.Content = total.ToString("0.00") + " €  ";
 
@@ -357,7 +358,7 @@ namespace SymeLor.Windows
             {
                 // On any failure, including a missing PriceTable, the values computed so far are
                 // returned, so price may stay 0 and the line may be sold at zero.
-                Logger.Error(ex, 1000, "calcRowPrice");
+                Logger.Error(ex, (int)LogCodes.ExceptionRaised, "calcRowPrice");
             }
 
             return (price, pricePromo, appliedCardDiscount);
