@@ -78,8 +78,8 @@ namespace SymeLor.Windows
                             }
 
                             var item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
-                            bool firstOfRows = true;
-                            bool dontStockChange = false;
+                            bool checkTrigger = true;
+                            bool error = false;
 
                             // Units are added one at a time so each addition can fire promotions,
                             // a fraction of a unit (weighed goods) on the last pass. That pass
@@ -110,23 +110,23 @@ namespace SymeLor.Windows
                                     (variant1s, variant2s) = Queries.GetItemVariantLines((long)line.Variant1, line.Variant2);
                                 }
 
-                                var var = new StandardHelper.Models.ItemVariantSelectedModel()
+                                var selectedVariant = new StandardHelper.Models.ItemVariantSelectedModel()
                                 {
                                     Result = true
                                     ,SelectedVariantLineID1 = variant1s.Where(w => w.ID == line.Variant1).FirstOrDefault()
                                     ,SelectedVariantLineID2 = variant2s.Where(w => w.ID == line.Variant2).FirstOrDefault()
                                 };
 
-                                addItemBase2(Math.Min(1, Math.Round(diff - i + 1, 3)), item, var, line.ItemCode, null, null, false, false, i >= diff, null
-                                    , ref firstOfRows, ref dontStockChange, null);
-                                // Once addItemBase2 clears firstOfRows, the units still missing
+                                addItemBase2(Math.Min(1, Math.Round(diff - i + 1, 3)), item, selectedVariant, line.ItemCode, null, null, false, false, i >= diff, null
+                                    , ref checkTrigger, ref error, null);
+                                // Once addItemBase2 clears checkTrigger, the units still missing
                                 // are added in one call and the loop stops. Example: diff 5,
                                 // cleared at i = 1, so rest = 4.
-                                if (!firstOfRows && i < diff)
+                                if (!checkTrigger && i < diff)
                                 {
                                     var rest = diff - i;
-                                    addItemBase2(rest, item, var, line.ItemCode, null, null, false, false, true, null
-                                        , ref firstOfRows, ref dontStockChange, null);
+                                    addItemBase2(rest, item, selectedVariant, line.ItemCode, null, null, false, false, true, null
+                                        , ref checkTrigger, ref error, null);
                                     break;
                                 } 
                             }
@@ -207,13 +207,13 @@ namespace SymeLor.Windows
                     // UnitPrice 10.00 and 20 gives 8.00.
                     if (_funcPerc)
                     {
-                        double prcgInv = line.UnitPrice * (1 - dgt.Value / 100);
+                        double discountedPrice = line.UnitPrice * (1 - dgt.Value / 100);
                         bool authorized = true;
                         // Needs another user's authorization when the cashier lacks discount
                         // rights or the requested percent is over the operator's maximum. A null
                         // maximum means no operator cap.
                         if (!GlobalPropertyCash.Instance().CashUser.HasCashPermission(CashPriviledge.ManageDiscount)
-                           || (GlobalPropertyCash.Instance().CashUser.MaxDiscountOperator ?? double.MaxValue) < (100 * (line.UnitPrice - prcgInv) / line.UnitPrice))
+                           || (GlobalPropertyCash.Instance().CashUser.MaxDiscountOperator ?? double.MaxValue) < (100 * (line.UnitPrice - discountedPrice) / line.UnitPrice))
                         {
                             if (!SymeLor.Utility.UtilityModules.CashPermissionAuth(CashPriviledge.ManageDiscount))
                             {
@@ -229,7 +229,7 @@ namespace SymeLor.Windows
                             if (dgt == 0)
                                 line.DiscountUnitPrice = null;
                             else if (dgt < 100)
-                                line.DiscountUnitPrice = Math.Round(prcgInv, 2);
+                                line.DiscountUnitPrice = Math.Round(discountedPrice, 2);
                         }
                     }
                     else
@@ -313,8 +313,7 @@ namespace SymeLor.Windows
                  || !_currBill.FidelityCode.IsNullOrEmpties()
                 )
             {
-                var item = new ItemCashModel();
-                item = Queries.GetItemForSell(null, line.ItemId.Value, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
+                var item = Queries.GetItemForSell(null, line.ItemId.Value, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
 
                 if (item.SellType != SellType.Kit
                     && item.SellType != SellType.Film)
@@ -326,7 +325,7 @@ namespace SymeLor.Windows
                     {
                         if (item.PricePromo == null || item.PricePromo > lastCallPrice) item.PricePromo = lastCallPrice;
                     }
-                    (var unitPrice, var prcDisc, var nonUsurabile) = calcRowPrice(item);
+                    (var unitPrice, var prcDisc, var appliedCardDiscount) = calcRowPrice(item);
                     if (unitPrice > 0)
                     {
                         if (line.UnitPrice != unitPrice)
@@ -360,10 +359,10 @@ namespace SymeLor.Windows
                 }
                 else if (item != null && item.SellType == SellType.Film && custCardDiscountPercent > 0)
                 {
-                    (var unitPrice, var prcDisc, var nonUsurabile) = calcRowPrice(item);
+                    (var unitPrice, var prcDisc, var appliedCardDiscount) = calcRowPrice(item);
                     // Film items are repriced only through the customer card discount, and only
                     // when the line still has its list price and no discount.
-                    if (nonUsurabile && line.Quantity > 0)//Il pezzo non è usurabile, quantità 1
+                    if (appliedCardDiscount && line.Quantity > 0)
                     {
                         if (line.DiscountUnitPrice == null && line.UnitPrice == unitPrice)
                         {
