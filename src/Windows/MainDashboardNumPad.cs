@@ -550,18 +550,18 @@ namespace SymeLor.Windows
                                     // The bag's contents are fetched from the server by balance
                                     // group and bag number; a failed result or an empty bag list
                                     // is reported as item not found.
-                                    GetBagResponse res2 = _client.EncryptedClient.Post(new GetBagRequest(res.BalanceGroup.Value, res.Bag.Value));
-                                    if (res2.Result)
+                                    GetBagResponse bagResponse = _client.EncryptedClient.Post(new GetBagRequest(res.BalanceGroup.Value, res.Bag.Value));
+                                    if (bagResponse.Result)
                                     {
                                         using (SymeLorEntities context = new SymeLorEntities())
                                         {
                                             descrizioneItemGruppoBil = context.Balances.Where(w => w.BalanceGroup == res.BalanceGroup.Value && w.SlaveBalance == false).Select(s => s.Balance).FirstOrDefault();
                                         }
 
-                                        if (res2.Bags.Any())
+                                        if (bagResponse.Bags.Any())
                                         {
                                             List<string> pluNotFounds = new List<string>();
-                                            foreach (var line in res2.Bags)
+                                            foreach (var line in bagResponse.Bags)
                                             {
                                                 long itemIdFromPlu;
                                                 using (SymeLorEntities context = new SymeLorEntities())
@@ -589,7 +589,7 @@ namespace SymeLor.Windows
                                                     // Each found line is added at the price sent by the
                                                     // server, and every line gets the weight parsed from
                                                     // the label.
-                                                    addItem(itemFromPlu, null, code, (double?)line.Price, res.Weight, true, false, null);
+                                                    addItem(itemFromPlu, null, code, line.Price, res.Weight, true, false, null);
                                                     // Only lines whose item was found add to the total,
                                                     // so the customer display shows what was actually
                                                     // added, not the bag's full value.

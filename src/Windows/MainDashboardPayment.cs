@@ -162,7 +162,7 @@ namespace SymeLor.Windows
                         var bankit = _globalProperty.GetSetting<bool>(CashSetting.BankitEnabled);
                         // Item1 reports success and Item2 carries the terminal's response data,
                         // which is stored on payments only when the charge succeeds.
-                        var request = await(pos.PaymentRequest(bankit, payments.TotalCard,
+                        var paymentResult = await(pos.PaymentRequest(bankit, payments.TotalCard,
                             _globalProperty.GetSetting<string>(posOrNormalPayment ? CashSetting.PosReceiptSerialNumber : CashSetting.TerminalCode)));
 
                         //Chiude popup di attesa pagamento pos.
@@ -171,7 +171,7 @@ namespace SymeLor.Windows
                         // ShowPopupWaitPosPayment can see the payment is over; _waitPopUp may not
                         // exist yet, hence the null check.
                         _waitPopUp?.Close();
-                        if (!request.Item1)
+                        if (!paymentResult.Item1)
                         {
 
                             _cashRt?.SendToDisplay(_Labels.Labels.PaymentFailed, " ",
@@ -204,7 +204,7 @@ namespace SymeLor.Windows
 
                         // The terminal data is copied to an array so it travels with the payments
                         // into the fiscal document.
-                        payments.PosPayment = request.Item2.ToArray();
+                        payments.PosPayment = paymentResult.Item2.ToArray();
 
                         _cashRt?.SendToDisplay(_Labels.Labels.PaymentCompleted, " ",
                             _Labels.Labels.PaymentCompleted, " ");

@@ -138,7 +138,7 @@ namespace SymeLor.Windows
                             // Null customer fields become empty lines so the receipt keeps a fixed
                             // line layout. City and province are always printed, even when empty,
                             // as e.g. "Roma (RM)".
-                            var couponValue = new List<string>
+                            var invoiceHeaderLines = new List<string>
                                         {
                                             $"Segue fattura N. {takeNumerationResponse.NumerationsModel.GetNumerationCode()}",
                                             "Intestata a:",
@@ -151,7 +151,7 @@ namespace SymeLor.Windows
                                     };
                             // The invoice lines are appended after any existing end strings rather
                             // than replacing them.
-                            payments.EndStrings = payments.EndStrings.Concat(couponValue).ToArray();
+                            payments.EndStrings = payments.EndStrings.Concat(invoiceHeaderLines).ToArray();
 
                             createCouponTicketDetail(payments);
 

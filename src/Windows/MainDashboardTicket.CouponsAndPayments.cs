@@ -181,7 +181,7 @@ namespace SymeLor.Windows
                         {
                             double value = 0;
                             List<DocumentLinesModel> linesToAdd = new List<DocumentLinesModel>();
-                            List<DocumentLinesModel> linesToReomve = new List<DocumentLinesModel>();
+                            List<DocumentLinesModel> linesToRemove = new List<DocumentLinesModel>();
                             // The date window is checked only when dateStart is present. A coupon
                             // with an end date but no start date is not date-checked at all. An
                             // unparsable date skips the coupon, and both bounds are inclusive of
@@ -262,7 +262,7 @@ namespace SymeLor.Windows
                                                                     // value holds the saving, not the price. Example:
                                                                     // _price 3.00, c.value 1.00 and c.qty 2 give 4.00.
                                                                     value = Math.Round(((line._price - c.value) * c.qty), 2);
-                                                                    linesToReomve.Add(line);
+                                                                    linesToRemove.Add(line);
                                                                     removeDocumentLine(line);
 
                                                                     var docLineModel = new DocumentLinesModel()
@@ -325,7 +325,7 @@ namespace SymeLor.Windows
                                                                     {
                                                                         value = Math.Round(((line._price - c.value) * c.qty), 2);
                                                                         line.Coupons = c.code;
-                                                                        line.DiscountUnitPrice = (double)c.value;
+                                                                        line.DiscountUnitPrice = c.value;
                                                                         line.TotalLineVat = Math.Round(line.Quantity * line._price, 2);
                                                                         line.TotalLineNoVat = Math.Round(line.TotalLineVat / (1 + line.VatValue), 2);
                                                                         line.TotalDiscount = Math.Round((line.UnitPrice * line.Quantity) - line.TotalLineVat, 2);
@@ -353,9 +353,9 @@ namespace SymeLor.Windows
                                         // after the foreach over it has finished. Changing the
                                         // collection during that loop would invalidate the
                                         // enumerator.
-                                        if (linesToReomve.Any() || linesToAdd.Any())
+                                        if (linesToRemove.Any() || linesToAdd.Any())
                                         {
-                                            foreach (var removed in linesToReomve)
+                                            foreach (var removed in linesToRemove)
                                                 _currBill.DocLinesModel.Remove(removed);
 
                                             foreach (var add in linesToAdd)
@@ -594,13 +594,13 @@ namespace SymeLor.Windows
 
                         // Progress events arrive off the UI thread, so the popup text is updated
                         // through the dispatcher.
-                        AutomaticCashManager.UpdatePayment onUpdatePayment = (double amuount, double inserted, double rest, double notDispensed) =>
+                        AutomaticCashManager.UpdatePayment onUpdatePayment = (double amount, double inserted, double rest, double notDispensed) =>
                         {
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 if (_waitPopUp != null)
                                 {
-                                    _waitPopUp.Message.Text = updateCashPaymentReport(amuount, inserted, rest);
+                                    _waitPopUp.Message.Text = updateCashPaymentReport(amount, inserted, rest);
                                 }
                             }));
                         };
