@@ -30,9 +30,6 @@ using AutomaticCashManager;
 
 namespace SymeLor.Windows
 {
-    /// <summary>
-    /// Interaction logic for MainWindow.xaml
-    /// </summary>
     public partial class MainDashboard : PageCashAncestral
     {
     }

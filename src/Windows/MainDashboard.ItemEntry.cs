@@ -124,7 +124,7 @@ namespace SymeLor.Windows
             if (settingType! == typeof(long))
             {
                 // The price group editors fall back to 0 when the stored value is not a number.
-                if ((CashSetting)keyValue.Key == CashSetting.DefaultCustomerPricingGroupID)
+                if (keyValue.Key == CashSetting.DefaultCustomerPricingGroupID)
                 {
                     var cmb = content.AddComboBox(name, style);
                     cmb.AddSource(Queries.GetPricesGroups(), "ID", "PriceGroup");
@@ -135,7 +135,7 @@ namespace SymeLor.Windows
 
                     return cmb;
                 }
-                else if ((CashSetting)keyValue.Key == CashSetting.RestaurantTablePriceGroupID)
+                else if (keyValue.Key == CashSetting.RestaurantTablePriceGroupID)
                 {
                     var cmb = content.AddComboBox(name, style);
                     cmb.AddSource(Queries.GetPricesGroups(), "ID", "PriceGroup");
@@ -364,9 +364,8 @@ namespace SymeLor.Windows
         {
             // The unit value is cleared first, so it is set only by a voucher input that parsed.
             _ticketUnitVal = null;
-            double ttt = _currBill.Total;
             // The amount cannot go above the voucher limit or the remaining total passed in.
-            var total = Math.Min(getMaximumValuePayedWithTickets(ttt), preTotal);
+            var total = Math.Min(getMaximumValuePayedWithTickets(_currBill.Total), preTotal);
 
             var strDigit = _txtNumDigit.Text.Trim();
             if (strDigit!.Trim().StartsWith("*"))
