@@ -14,6 +14,15 @@ namespace SymeLor.Windows
     public partial class MainDashboard : PageCashAncestral
     {
         /// <summary>
+        /// The size of the <paramref name="piece"/>-th piece (from 1) when a quantity is re-added
+        /// one unit at a time: a whole unit, or the fractional rest for the last piece.
+        /// </summary>
+        private static double unitPiece(double quantity, int piece)
+        {
+            return Math.Min(1d, Math.Round(quantity - piece + 1, 3));
+        }
+
+        /// <summary>
         /// Re-adds reward lines so that the number of discounted units matches what the trigger
         /// quantities on the bill earn. Returns true when the item has any pair or trigger data,
         /// even if no line changed.
@@ -40,7 +49,7 @@ namespace SymeLor.Windows
                             ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
                             for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                             {
-                                foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
+                                foreach (DocumentLinesModel newLine in addItemBase(unitPiece(line.Quantity, quantity), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                 {
                                     _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                     newLine.DataChanged();
@@ -100,7 +109,7 @@ namespace SymeLor.Windows
                                 // piece of the line.
                                 for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                 {
-                                    foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
+                                    foreach (DocumentLinesModel newLine in addItemBase(unitPiece(line.Quantity, quantity), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                     {
                                         _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                         newLine.DataChanged();
@@ -117,7 +126,7 @@ namespace SymeLor.Windows
                                 ItemCashModel item = Queries.GetItemForSell(null, line.ItemId, null, _currentPriceGroup.ID, custPriceGroupIdForPrices, _currBill, _specificPriceGroupsID);
                                 for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                 {
-                                    foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
+                                    foreach (DocumentLinesModel newLine in addItemBase(unitPiece(line.Quantity, quantity), item, selectedVariant, item.ItemCode, null, null, false, quantity >= line.Quantity, isExternalWeight, 0d, null))
                                     {
                                         _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                         newLine.DataChanged();
@@ -188,7 +197,7 @@ namespace SymeLor.Windows
                                         // The variant is taken from the removed line so that the
                                         // re-added units keep the same variant.
                                         ItemVariantSelectedModel variant = new ItemVariantSelectedModel(line);
-                                        foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
+                                        foreach (DocumentLinesModel newLine in addItemBase(unitPiece(line.Quantity, quantity), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                             changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;
@@ -247,7 +256,7 @@ namespace SymeLor.Windows
                                     for (int quantity = 1; quantity < line.Quantity + 1; quantity++)
                                     {
                                         ItemVariantSelectedModel variant = new ItemVariantSelectedModel(line);
-                                        foreach (DocumentLinesModel newLine in addItemBase(Math.Min(1d, Math.Round(line.Quantity - quantity + 1, 3)), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
+                                        foreach (DocumentLinesModel newLine in addItemBase(unitPiece(line.Quantity, quantity), item, variant, item.ItemCode, null, null, false, true, false, 0d, null))
                                         {
                                             _currBill.DocLinesModel.Add(saveDocumentLine(newLine));
                                             changed |= newLine.DiscountUnitPrice != line.DiscountUnitPrice;

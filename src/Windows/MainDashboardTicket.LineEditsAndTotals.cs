@@ -117,7 +117,7 @@ namespace SymeLor.Windows
                                     ,SelectedVariantLineID2 = variant2s.Where(w => w.ID == line.Variant2).FirstOrDefault()
                                 };
 
-                                addItemBase2(Math.Min(1, Math.Round(diff - i + 1, 3)), item, selectedVariant, line.ItemCode, null, null, false, false, i >= diff, null
+                                addItemBase2(unitPiece(diff, i), item, selectedVariant, line.ItemCode, null, null, false, false, i >= diff, null
                                     , ref checkTrigger, ref error, null);
                                 // Once addItemBase2 clears checkTrigger, the units still missing
                                 // are added in one call and the loop stops. Example: diff 5,
